@@ -1,7 +1,5 @@
 using Telmetra.StarDynasties.Engine.Actions;
-using Telmetra.StarDynasties.Engine.Delegates.Ship;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
-using Telmetra.StarDynasties.Engine.Views.Ship;
 using System;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
-using Telmetra.StarDynasties.Engine.Storybook;
 using UnityEngine;
 
 /// <summary>

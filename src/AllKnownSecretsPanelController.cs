@@ -257,7 +257,7 @@ internal class AllKnownSecretsPanelController : TopLevelWindowController, IListV
 		SetTitle(Telmetra.StarDynasties.Engine.Parameters.GetString("SecretsWindow.Title"));
 		SecretListView = ListViewController.Create(Content);
 		// Width adds the right margin so the list can extend into it.
-		UIFactory.SetPositionInFixedParent(SecretListView.gameObject, new Rect(0f, 0f, ContentSize.x + WindowController.Margin.z, ContentSize.y));
+		UIFactory.SetPositionInFixedParent(SecretListView.gameObject, new Rect(0f, 0f, ContentSize.x + Margin.z, ContentSize.y));
 		SecretListView.InitializeListViewController(this);
 		UIFactory.SetSize(base.gameObject, Size);
 	}
@@ -279,7 +279,7 @@ internal class AllKnownSecretsPanelController : TopLevelWindowController, IListV
 	protected override void OnRectTransformDimensionsChange()
 	{
 		base.OnRectTransformDimensionsChange();
-		UIFactory.SetPositionInFixedParent(SecretListView.gameObject, new Rect(0f, 0f, ContentSize.x + WindowController.Margin.z, ContentSize.y));
+		UIFactory.SetPositionInFixedParent(SecretListView.gameObject, new Rect(0f, 0f, ContentSize.x + Margin.z, ContentSize.y));
 	}
 
 	public int GetNumItems()

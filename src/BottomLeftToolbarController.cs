@@ -1,6 +1,4 @@
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.IO;
-using Telmetra.StarDynasties.Engine.Rules;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;

@@ -1,5 +1,4 @@
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Levers;
 using Telmetra.StarDynasties.Engine.Memory;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Text;

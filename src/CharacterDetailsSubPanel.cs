@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Memory;
-using Telmetra.StarDynasties.Engine.Parameters;
 using Telmetra.StarDynasties.Engine.Simulation.Emotion;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
-using Telmetra.StarDynasties.Engine.Util;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using TMPro;
@@ -165,7 +163,7 @@ internal class CharacterDetailsSubPanel : ExternalSubPanelController, TabbedSubP
     
     private void UpdateOpinion(bool forceUpdate = false)
     {
-        var potentialNewContrast = GameManager.ContrastedCharacterManager.DetermineLocalContrast(Character);
+        var potentialNewContrast = GameManager.ContrastedCharacterManager.DetermineLocalContrast(Character, null);
         // A null contrast always re-renders, so the prompt text is refreshed. A non-null contrast
         // re-renders only when it differs from the one already shown.
         if (forceUpdate || potentialNewContrast == null || potentialNewContrast != ContrastCharacter)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Parameters;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views;
@@ -206,7 +205,7 @@ internal class CharacterSkillsBarController : GalaxyUpdateLinkedBehaviour
             // Hidden characters get a generic unknown tooltip and a "?" score instead of their
             // levels.
             TooltipController.SetTooltipText(MarkerObjects[skill.Name],
-                LazyText.Get(string.Format(Parameters.GetString("CharacterSummary.SkillsBar.Unknown"), skill.Name)));
+                LazyText.Get(string.Format(Parameters.GetString("CharacterSummary.SkillsBar.Unknown"), skill.DisplayName)));
 
             ScoreTexts[skill.Name].SetText(LazyText.Get("?"), ColorLibrary.TextNormal.ToColor());
         }

@@ -1,9 +1,6 @@
 using log4net;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Configuration;
-using Telmetra.StarDynasties.Engine.CursorSystem;
 using Telmetra.StarDynasties.Engine.DataModel;
-using Telmetra.StarDynasties.Engine.Events;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup;
 using Telmetra.StarDynasties.Engine.Simulation.Military;
@@ -131,21 +128,21 @@ internal class CombatBuildupWindowController : TopLevelWindowController
     public void InitializeCombatBuildupWindowController(GameManager gameManager)
     {
         InitializeTopLevelWindowController(gameManager, null, WindowBackgroundController.ShadowType.Normal,
-            WindowBackgroundController.SigilType.Normal, true, HeaderType.Window, true, false);
+            WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true, false);
 
         AttackerLabel.InitializeTextRenderer(GameManager, TextType.Bold, TextAlignmentOptions.Left,
-            LazyText.Get(Parameters.GetString("Combat.Buildup.Panel.Attacker.Title")), textLinkMode: TextLinkMode.TooltipOnly);
+            LazyText.Get(Parameters.GetString("Combat.Buildup.Panel.Attacker.Title")), linkMode: TextLinkMode.TooltipOnly);
         AttackerPanel.InitializeCombatSidePanelController(GameManager, true, SidePanelSize.x, FleetLeaderCardHeight,
             CommanderCardHeight, ParticipantCardHeight, 0, true);
         DefenderLabel.InitializeTextRenderer(GameManager, TextType.Bold, TextAlignmentOptions.Left,
-            LazyText.Get(Parameters.GetString("Combat.Buildup.Panel.Defender.Title")), textLinkMode: TextLinkMode.Inactive);
+            LazyText.Get(Parameters.GetString("Combat.Buildup.Panel.Defender.Title")), linkMode: TextLinkMode.Inactive);
         DefenderPanel.InitializeCombatSidePanelController(GameManager, true, SidePanelSize.x, FleetLeaderCardHeight,
             CommanderCardHeight, ParticipantCardHeight, 0, true);
 
         TextLog.InitializeScrollableTextRenderer(GameManager, TextType.Regular, TextAlignmentOptions.TopLeft, null, TextLinkMode.Active);
 
         HireMercsLabel.InitializeTextRenderer(GameManager, TextType.Bold, TextAlignmentOptions.Left,
-            null, textLinkMode: TextLinkMode.Inactive);
+            null, linkMode: TextLinkMode.Inactive);
 
         // Centres the window horizontally on the scaled screen, e.g. a scaled width of 1600 gives
         // 1600 * 0.5 - 400 * 0.5 = 600.

@@ -8,18 +8,13 @@ using UnityEngine.UI;
 using TMPro;
 
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Audio;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
-using Telmetra.StarDynasties.Engine.Simulation.Colonies.Effects;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution;
 using Telmetra.StarDynasties.Engine.Simulation.Combat.CombatResolution.Round;
 using Telmetra.StarDynasties.Engine.Simulation.Military;
-using Telmetra.StarDynasties.Engine.Simulation.Military.GrandStrategies.Effect;
-using Telmetra.StarDynasties.Engine.Simulation.Planets;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views.Views;
-using Telmetra.StarDynasties.Engine.AI.Diplomacy;
 using Telmetra.StarDynasties.Engine.Memory;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
 
@@ -168,7 +163,7 @@ internal class CombatWindowController : TopLevelWindowController
     {
         InitializeTopLevelWindowController(gameManager);
 
-        TextBox.InitializeTextRenderer(GameManager, TextType.WindowContent, TextAlignmentOptions.TopLeft, hasExtraSpace: true);
+        TextBox.InitializeTextRenderer(GameManager, TextType.WindowContent, TextAlignmentOptions.TopLeft);
 
         LeftSidePanel.InitializeCombatSidePanelController(GameManager, true, SidePanelSize.x, FleetLeaderCardHeight, CommanderCardHeight, ParticipantCardHeight, ModifierTextHeight);
         RightSidePanel.InitializeCombatSidePanelController(GameManager, false, SidePanelSize.x, FleetLeaderCardHeight, CommanderCardHeight, ParticipantCardHeight, ModifierTextHeight);

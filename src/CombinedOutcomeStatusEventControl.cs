@@ -37,7 +37,7 @@ using UnityEngine;
             ForceShowActor = forceShowActor;
             
             TooltipController.InitializeTooltipController(gameManager);
-            TokenRow.InitializeTokenRow(size, maxTokenSpacing, align);
+            TokenRow.InitializeTokenRow(size, maxTokenSpacing, align, false);
         }
         
         public void Set(IList<MoralActOutcomeView> outcomeList, IList<SocialStatusEventView> eventList)

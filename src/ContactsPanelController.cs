@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.SocialRank;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.UI;
@@ -221,12 +220,12 @@ internal class ContactsPanelController : TopLevelWindowController, IListViewCont
         TextRenderer orderByHeader = TextRenderer.CreateWithinContainer(TogglePanel);
         UIFactory.SetPositionInFixedParent(orderByHeader.ContainerObject, OrderByLabelRect);
         orderByHeader.InitializeTextRenderer(
-            textStyle: null,
+            gameManager: GameManager,
             textType: TextType.Header,
-            defaultAlignment: TMPro.TextAlignmentOptions.BottomLeft,
+            alignment: TMPro.TextAlignmentOptions.BottomLeft,
             text: LazyText.Get(Parameters.GetString("ContactsWindow.OrderByHeader")),
             linkMode: TextLinkMode.Inactive,
-            textColor: ColorLibrary.Header.ToColor());
+            color: ColorLibrary.Header.ToColor());
 
         // Order by rank.
         OrderByRankToggle = ToggleController.Create(TogglePanel);
@@ -274,12 +273,12 @@ internal class ContactsPanelController : TopLevelWindowController, IListViewCont
         TextRenderer filterByHeader = TextRenderer.CreateWithinContainer(TogglePanel);
         UIFactory.SetPositionInFixedParent(filterByHeader.ContainerObject, FilterByLabelRect);
         filterByHeader.InitializeTextRenderer(
-            textStyle: null,
+            gameManager: GameManager,
             textType: TextType.Header,
-            defaultAlignment: TMPro.TextAlignmentOptions.BottomLeft,
+            alignment: TMPro.TextAlignmentOptions.BottomLeft,
             text: LazyText.Get(Parameters.GetString("ContactsWindow.FilterByHeader")),
             linkMode: TextLinkMode.Inactive,
-            textColor: ColorLibrary.Header.ToColor());
+            color: ColorLibrary.Header.ToColor());
 
         // Living "filter by".
         FilterByLivingToggle = ToggleController.Create(TogglePanel);
@@ -318,12 +317,12 @@ internal class ContactsPanelController : TopLevelWindowController, IListViewCont
         TextRenderer biologicalSexLabel = TextRenderer.CreateWithinContainer(TogglePanel);
         UIFactory.SetPositionInFixedParent(biologicalSexLabel.ContainerObject, BiologicalSexLabelRect);
         biologicalSexLabel.InitializeTextRenderer(
-            textStyle: null,
+            gameManager: GameManager,
             textType: TextType.SecondaryHeader,
-            defaultAlignment: TMPro.TextAlignmentOptions.BottomLeft,
+            alignment: TMPro.TextAlignmentOptions.BottomLeft,
             text: LazyText.Get(Parameters.GetString("ContactsWindow.FilterBy.BiologicalSex")),
             linkMode: TextLinkMode.Inactive,
-            textColor: ColorLibrary.Header.ToColor());
+            color: ColorLibrary.Header.ToColor());
 
         // Male "filter by".
         FilterByMaleToggle = ToggleController.Create(TogglePanel);
@@ -345,12 +344,12 @@ internal class ContactsPanelController : TopLevelWindowController, IListViewCont
         TextRenderer marriageStatusLabel = TextRenderer.CreateWithinContainer(TogglePanel);
         UIFactory.SetPositionInFixedParent(marriageStatusLabel.ContainerObject, MarriageStatusLabelRect);
         marriageStatusLabel.InitializeTextRenderer(
-            textStyle: null,
+            gameManager: GameManager,
             textType: TextType.SecondaryHeader,
-            defaultAlignment: TMPro.TextAlignmentOptions.BottomLeft,
+            alignment: TMPro.TextAlignmentOptions.BottomLeft,
             text: LazyText.Get(Parameters.GetString("ContactsWindow.FilterBy.MarriageStatus")),
             linkMode: TextLinkMode.Inactive,
-            textColor: ColorLibrary.Header.ToColor());
+            color: ColorLibrary.Header.ToColor());
 
         // Married "filter by".
         FilterByMarriedToggle = ToggleController.Create(TogglePanel);
@@ -372,12 +371,12 @@ internal class ContactsPanelController : TopLevelWindowController, IListViewCont
         TextRenderer rankOfHouseLabel = TextRenderer.CreateWithinContainer(TogglePanel);
         UIFactory.SetPositionInFixedParent(rankOfHouseLabel.ContainerObject, HouseRankLabelRect);
         rankOfHouseLabel.InitializeTextRenderer(
-            textStyle: null,
+            gameManager: GameManager,
             textType: TextType.SecondaryHeader,
-            defaultAlignment: TMPro.TextAlignmentOptions.BottomLeft,
+            alignment: TMPro.TextAlignmentOptions.BottomLeft,
             text: LazyText.Get(Parameters.GetString("ContactsWindow.FilterBy.RankOfHouse")),
             linkMode: TextLinkMode.Inactive,
-            textColor: ColorLibrary.Header.ToColor());
+            color: ColorLibrary.Header.ToColor());
 
         // Great house "filter by".
         FilterByGreatHouseToggle = ToggleController.Create(TogglePanel);
@@ -415,12 +414,12 @@ internal class ContactsPanelController : TopLevelWindowController, IListViewCont
         TextRenderer roleInHouseLabel = TextRenderer.CreateWithinContainer(TogglePanel);
         UIFactory.SetPositionInFixedParent(roleInHouseLabel.ContainerObject, HouseRoleLabelRect);
         roleInHouseLabel.InitializeTextRenderer(
-            textStyle: null,
+            gameManager: GameManager,
             textType: TextType.SecondaryHeader,
-            defaultAlignment: TMPro.TextAlignmentOptions.BottomLeft,
+            alignment: TMPro.TextAlignmentOptions.BottomLeft,
             text: LazyText.Get(Parameters.GetString("ContactsWindow.FilterBy.RoleInHouse")),
             linkMode: TextLinkMode.Inactive,
-            textColor: ColorLibrary.Header.ToColor());
+            color: ColorLibrary.Header.ToColor());
 
         // Head "filter by".
         FilterByHeadToggle = ToggleController.Create(TogglePanel);

@@ -71,7 +71,7 @@ internal class ContextActionsWindow : ExtendedBehaviour, IPointerExitHandler
     {
         GameManager = gameManager;
 
-        Window.InitializeWindowController(GameManager, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, isHeaderPresent: false);
+        Window.InitializeWindowController(GameManager, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, headerType: WindowController.HeaderType.None);
 
         // Starts hidden; Show is what turns it on.
         gameObject.SetParent(GameManager.ContextActionWindowCanvas.gameObject);

@@ -7,7 +7,6 @@ using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Engine.Views.Events;
 using Param = Telmetra.StarDynasties.Engine.Parameters;
 
 

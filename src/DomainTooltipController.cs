@@ -2,9 +2,9 @@ using UnityEngine;
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Utility;
 using Telmetra.StarDynasties.Engine.UI;
-using Telmetra.StarDynasties.Engine.Views.Events;
 using Param = Telmetra.StarDynasties.Engine.Parameters;
 using Telmetra.StarDynasties.Engine.Views;
+using Telmetra.Framework.Engine.Extension;
 
 
 /// <summary>

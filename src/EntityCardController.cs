@@ -8,7 +8,6 @@ using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Memory;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
-using Telmetra.StarDynasties.Engine.Views.Events;
 using TMPro;
 
 
@@ -61,13 +60,13 @@ internal class EntityCardController : GalaxyUpdateLinkedBehaviour {
             CharacterCard.InitializeRevisedCharacterCardController(gameManager, IsTooltipped, IsClickable);
         }
         if (DomainCard != null) {
-            DomainCard.InitializeDomainCardController(gameManager, IsClickable, IsTooltipped);
+            DomainCard.InitializeDomainCardController(gameManager, IsTooltipped, IsClickable);
         }
         if (StarSystemCard != null) {
-            StarSystemCard.InitializeStarSystemCardController(gameManager, IsClickable, IsTooltipped);
+            StarSystemCard.InitializeStarSystemCardController(gameManager, IsTooltipped, IsClickable);
         }
         if(DeadFactionCard != null) {
-            DeadFactionCard.InitializeDeadFactionCardController(gameManager, IsClickable, IsTooltipped);
+            DeadFactionCard.InitializeDeadFactionCardController(gameManager, IsTooltipped, IsClickable);
         }
     }
 

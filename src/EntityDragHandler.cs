@@ -1,5 +1,4 @@
 using System;
-using Telmetra.StarDynasties.Engine.Views.Representables;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using UnityEngine.EventSystems;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Telmetra.StarDynasties.Engine.Views.Representables;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Telmetra.StarDynasties.Engine.Memory.Structures;
 using Telmetra.StarDynasties.Engine.Views;
 using Param = Telmetra.StarDynasties.Engine.Parameters;
 using Telmetra.StarDynasties.Engine.Views.Views;
@@ -26,7 +25,7 @@ internal class EntityPanel : PooledGalaxyUpdateLinkedBehaviour {
         gameObject.AddComponent<GraphicRaycaster>();
         UIFactory.SetSize(gameObject, 320);
 
-        if(Settings.UIType == ForceUIType.Dark)  {
+        if(Settings.UIType == Settings.UITypeSetting.Prototype)  {
             gameObject.AddComponent<Image>().material = UIFactory._DarkBlur;
         }
         // Width stays fixed at 320 while height follows the vertical layout's preferred size.

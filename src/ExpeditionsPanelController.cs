@@ -1,9 +1,6 @@
 using UnityEngine;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Controller;
 using Telmetra.StarDynasties.Engine.Diagnostics;
-using Telmetra.StarDynasties.Engine.Errors;
-using Telmetra.StarDynasties.Engine.Factory;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;

@@ -1,6 +1,5 @@
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Text;
-using Telmetra.StarDynasties.Engine.Text.Lazy;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.UI.Interfaces;
 using Telmetra.StarDynasties.Engine.Views;
@@ -96,9 +95,7 @@ internal class ExternalCharacterRibbonController : ControlController<ICharacterR
         set
         {
             base.Rect = value;
-            // Unlike the card wrapper, this copies the full rect including its x and y. A wrapper
-            // moved to (10, 20) therefore also offsets the ribbon by (10, 20) inside itself.
-            UIFactory.SetPositionInFixedParent(CharacterRibbon.gameObject, value.ToRect());
+            UIFactory.SetPositionInFixedParent(CharacterRibbon.gameObject, new Rect(0, 0, value.Width, value.Height));
         }
     }
 

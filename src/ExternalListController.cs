@@ -34,8 +34,7 @@ internal class ExternalListController : ControlController<IListSubController>, I
         set
         {
             base.Rect = value;
-            // Copies the full rect, position included, onto the child list view.
-            UIFactory.SetPositionInFixedParent(ListView.gameObject, value.ToRect());
+            UIFactory.SetPositionInFixedParent(ListView.gameObject, new Rect(0, 0, value.Width, value.Height));
         }
     }
 

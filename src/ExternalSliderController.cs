@@ -27,7 +27,7 @@ internal class ExternalSliderController : ControlController<ISliderSubController
         set
         {
             base.Rect = value;
-            UIFactory.SetPositionInFixedParent(SliderController.gameObject, value.ToRect());
+            UIFactory.SetPositionInFixedParent(SliderController.gameObject, new Rect(0, 0, value.Width, value.Height));
         }
     }
 

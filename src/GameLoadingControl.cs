@@ -1,7 +1,6 @@
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Appearance;
 using Telmetra.StarDynasties.Engine.Creator;
-using Telmetra.StarDynasties.Engine.Map;
 using Telmetra.StarDynasties.Engine.Memory;
 using Telmetra.StarDynasties.Engine.Simulation.Roles;
 using Telmetra.StarDynasties.Engine.Steam;

@@ -3,14 +3,11 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-using EasterEggs.DataAccess;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Logging;
 using Telmetra.StarDynasties.Engine.Simulation.Roles;
 using Telmetra.StarDynasties.Engine.Text;
 
 using TMPro;
-using Telmetra.StarDynasties.Engine.FilesAndFolders;
 
 /// <summary>
 /// New-game panel with five mutually exclusive difficulty toggles and an optional Mods button.
@@ -236,8 +233,7 @@ class GameSettingsSelector : ExtendedBehaviour
         }
         else if (!ToggleEasy.IsChecked && !ToggleMedium.IsChecked && !ToggleHard.IsChecked && !ToggleVeryHard.IsChecked)
         {
-            // This branch re-checks Very Hard rather than Custom, and Settings is left unchanged.
-            ToggleVeryHard.SetCheckedSilent(true);
+            ToggleCustom.SetCheckedSilent(true);
         }
     }
 

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
-using Telmetra.StarDynasties.Engine.Linq;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Drawing;
 using TMPro;
 using UnityEngine.EventSystems;
 

@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Controller;
 using Telmetra.StarDynasties.Engine.Diagnostics;
-using Telmetra.StarDynasties.Engine.Factory;
 using Telmetra.StarDynasties.Engine.Simulation.Core.Components;
-using Telmetra.StarDynasties.Engine.Simulation.Core.Interfaces;
 using Telmetra.StarDynasties.Engine.UI;
 using UnityEngine.UI;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
@@ -57,7 +54,7 @@ internal class GraphController : GalaxyUpdateLinkedBehaviour
         {
             case ProgressStatType.Score:
                 title.Append(Parameters.GetString("Graphs.Score.Label"));
-                tooltip.Append(Parameters.GetString("Graphs.Power.Label"));
+                tooltip.Append(Parameters.GetString("Graphs.Score.Tooltip"));
                 minY = 0;
                 maxY = 2000;
 

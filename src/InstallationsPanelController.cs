@@ -2,12 +2,10 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Telmetra.StarDynasties.Engine.Collections;
 using Color = UnityEngine.Color;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Engine.Simulation.Installations;
 
 internal class InstallationsPanelController : ExtendedBehaviour {
 	public Vector2 Size { get; private set; }

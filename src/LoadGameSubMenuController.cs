@@ -2,14 +2,12 @@ using UnityEngine;
 using UnityEngine.UI;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
-using Telmetra.StarDynasties.Engine.Linq;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Drawing;
 using System;
 using TMPro;
 using UnityEngine.EventSystems;
 using System.Collections.Generic;
-using Telmetra.StarDynasties.Engine.GameLoader;
+using static Telmetra.StarDynasties.Engine.GameLoader;
 
 /// <summary>
 /// Two-step load screen: a campaign list first, then the saves in the chosen campaign. A third

@@ -1,4 +1,3 @@
-using Telmetra.StarDynasties.Engine.Main;
 using UnityEngine;
 using UnityEngine.UI;
 

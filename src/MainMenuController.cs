@@ -39,7 +39,7 @@ internal class MainMenuController : ExtendedBehaviour
     private RevisedNewGameSubMenuController RevisedNewGameSubMenu;
     private LoadGameSubMenuController LoadGameSubMenu;
     private OptionsSubMenuController OptionsSubMenu;
-    private WelcomeSubMenuController WelcomeSubMenu;
+    private GeneralNoticeSubMenuController WelcomeSubMenu;
     private CreditsSubMenuController CreditsSubMenu;
     private ReleaseNotesSubMenuController ReleaseNotesSubMenu;
     private GeneralNoticeSubMenuController GeneralNoticeSubMenu;
@@ -749,8 +749,8 @@ internal class MainMenuController : ExtendedBehaviour
     {
         System.Diagnostics.Process p = new System.Diagnostics.Process();
 
-        p.StartInfo = new System.Diagnostics.ProcessStartInfo(Environment.CurrentDirectory + "\\Creator\\Creator.exe");
-        p.StartInfo.WorkingDirectory = Environment.CurrentDirectory + "\\Creator";
+        p.StartInfo = new System.Diagnostics.ProcessStartInfo(Environment.CurrentDirectory + "/Creator/Creator.exe");
+        p.StartInfo.WorkingDirectory = Environment.CurrentDirectory + "/Creator";
         p.StartInfo.Arguments = "\"" + SteamWorkshopHandler.ModsPath + "\"";
 
         p.Start();

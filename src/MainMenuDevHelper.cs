@@ -15,7 +15,7 @@ class MainMenuDevHelper : ExtendedBehaviour
 {
     #region Static Aspects
 
-    static readonly string ConfigPath = "Config\\";
+    static readonly string ConfigPath = "Config/";
     static readonly Color PanelBackgroundTint = new Color(0, 0, 0, 0.7f);
     static readonly Color GeneralPanelTitleBackgroundColor = new Color(0.3f, 0.3f, 0.3f);
     static readonly Color PanelTitleColor = Color.yellow;
@@ -34,7 +34,7 @@ class MainMenuDevHelper : ExtendedBehaviour
         string[] file = Directory.GetFiles(ConfigPath, "*.pal");
 
         for (int i = 0; i < file.Length; ++i)
-            PaletteList.Add(file[i].Replace("Config\\color_", string.Empty).Replace(".pal", string.Empty));
+            PaletteList.Add(file[i].Replace("Config/color_", string.Empty).Replace(".pal", string.Empty));
         PaletteList.Sort();
     }
 
@@ -223,11 +223,11 @@ class MainMenuDevHelper : ExtendedBehaviour
     {
         // "dark" is turned back into "Config\color_dark.pal", the reverse of the name trimming in
         // the static constructor.
-        filename = "Config\\color_" + filename + ".pal";
+        filename = "Config/color_" + filename + ".pal";
 
         // Overwrites the active colour file. The new palette takes effect only after the restart
         // below.
-        File.Copy(filename, "Config\\colors.csv", true);
+        File.Copy(filename, "Config/colors.csv", true);
 
         // "Game_Data" becomes "Game.exe", which assumes the executable sits beside the data
         // folder. The new process is started before this one quits.

@@ -334,7 +334,7 @@ internal class ModsSubMenuController : SubMenuController
         }
     }
 
-    private const string SteamAppId = "YOUR_STEAM_APP_ID";
+    private static readonly string SteamAppId = SteamManager.AppID.ToString();
 
     public static readonly Vector2 Size =
         new(340, 400);

@@ -31,7 +31,7 @@ internal class NoMatchesRowController : PooledBehaviour
       UIFactory.SetSize(this.gameObject, NoMatchesRowController.Size.x, NoMatchesRowController.Size.y);
       this.MsgTxt = TextRenderer.CreateWithinContainer(this.gameObject);
       UIFactory.SetPositionInFixedParent(this.MsgTxt.ContainerObject, new Rect(2f, 2f, NoMatchesRowController.InnerSize.x, NoMatchesRowController.InnerSize.y));
-      this.MsgTxt.InitializeTextRenderer((GameManager) null, TextType.Normal, TextAlignmentOptions.Center, LazyText.Get((object) Parameters.GetString("RecentEventsWindow.EmptyListMessage", true, (object) null), (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null), TextLinkMode.Inactive, new Color?(), (IPopup) null, true);
+      this.MsgTxt.InitializeTextRenderer((GameManager) null, TextType.Normal, TextAlignmentOptions.Center, LazyText.Get((object) Parameters.GetString("RecentEventsWindow.EmptyListMessage", true, (object) null), (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null), TextLinkMode.Inactive, new Color?(), null, true);
    }
 
    public void InitializeNoMatchesRowController()

@@ -78,7 +78,7 @@ class OptionsSubMenuController : SubMenuController
         UIFactory.AddContentSizeFitter(contents);
 
         TextRenderer titleRenderer = TextRenderer.CreateWithinContainer(contents);
-        titleRenderer.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.Title".GetString()), type: TextType.Title);
+        titleRenderer.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.Title".GetString()), textType: TextType.Title);
         titleRenderer.ContainerLayoutElement.SetConcise(300, 0, 0, 32);
 
         GameObject musicVolume = UIFactory.CreateEmpty("Music Volume Label and Slider", contents);
@@ -87,7 +87,7 @@ class OptionsSubMenuController : SubMenuController
 
         TextRenderer musicVolumeLabelTextRenderer = TextRenderer.CreateWithinContainer(musicVolume);
         musicVolumeLabelTextRenderer.ContainerLayoutElement.SetConcise(64);
-        musicVolumeLabelTextRenderer.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.MusicVolumeLabel".GetString()), type: TextType.Label, alignment: TextAlignmentOptions.MidlineLeft);
+        musicVolumeLabelTextRenderer.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.MusicVolumeLabel".GetString()), textType: TextType.Label, alignment: TextAlignmentOptions.MidlineLeft);
 
         SliderController musicVolumeSlider = SliderController.Create(musicVolume);
         ColorBlock musicVolumeSliderColor = new ColorBlock();
@@ -108,7 +108,7 @@ class OptionsSubMenuController : SubMenuController
 
         TextRenderer soundEffectsVolumeLabelTextRenderer = TextRenderer.CreateWithinContainer(soundEffectsVolume);
         soundEffectsVolumeLabelTextRenderer.ContainerLayoutElement.SetConcise(64);
-        soundEffectsVolumeLabelTextRenderer.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.SoundEffectsVolumeLabel".GetString()), type: TextType.Label, alignment: TextAlignmentOptions.MidlineLeft);
+        soundEffectsVolumeLabelTextRenderer.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.SoundEffectsVolumeLabel".GetString()), textType: TextType.Label, alignment: TextAlignmentOptions.MidlineLeft);
 
         SliderController soundEffectsVolumeSlider = SliderController.Create(soundEffectsVolume);
         ColorBlock soundEffectsVolumeSliderColor = new ColorBlock();
@@ -142,7 +142,7 @@ class OptionsSubMenuController : SubMenuController
 
         TextRenderer scaleLabel = TextRenderer.CreateWithinContainer(uiScalingContainer);
         scaleLabel.ContainerLayoutElement.SetConcise(64);
-        scaleLabel.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.UIScaling.Label".GetString()), type: TextType.Label, alignment: TextAlignmentOptions.MidlineLeft);
+        scaleLabel.InitializeTextRenderer(text: LazyText.Get("Menu.OptionsSubMenu.UIScaling.Label".GetString()), textType: TextType.Label, alignment: TextAlignmentOptions.MidlineLeft);
 
         GameObject scaleContainer = UIFactory.CreateEmpty("Grid", uiScalingContainer);
         GridLayoutGroup scaleGrid = scaleContainer.AddComponent<GridLayoutGroup>();
@@ -512,7 +512,7 @@ class OptionsSubMenuController : SubMenuController
     {
         TextRenderer renderer = TextRenderer.CreateWithinContainer(container);
         renderer.ContainerLayoutElement.SetConcise(300, 0, 0, 24);
-        renderer.InitializeTextRenderer(text: LazyText.Get(header), type: TextType.Label, alignment: TextAlignmentOptions.Left);
+        renderer.InitializeTextRenderer(text: LazyText.Get(header), textType: TextType.Label, alignment: TextAlignmentOptions.Left);
 
         // A null tooltip means no tooltip is registered. An empty string is still passed on.
         if (tooltip != null)

@@ -123,7 +123,7 @@ internal class PopupSettingsNoticeController : TopLevelWindowController
 
     public void InitializeTurnDownUpdatesNoticeController(GameManager gameManager)
     {
-        InitializeTopLevelWindowController(gameManager, headerType: HeaderType.Window);
+        InitializeTopLevelWindowController(gameManager, headerType: WindowController.HeaderType.Window);
     }
 
     public override void UpdateContents()

@@ -331,7 +331,7 @@ class PortraitSelector : ExtendedBehaviour
 	{
 		var label = UIFactory.CreateWithComponent<PortraitSelectorLabel>(gameObject);
 
-		label.TextRenderer.SetLazyText(LazyText.Get(name));
+		label.TextRenderer.SetText(LazyText.Get(name));
 
 		UIFactory.SetPositionInFixedParent(label.gameObject, positionRect);
 

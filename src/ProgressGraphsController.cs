@@ -22,6 +22,7 @@ internal class ProgressGraphsController : ExtendedBehaviour
 
     GameManager GameManager;
     List<GraphController> GraphList = new List<GraphController>();
+    List<ProgressStatType> StatList = new List<ProgressStatType>();
     TextRenderer NotEnoughDataMessageRenderer;
     bool ShowCharts;
 
@@ -34,6 +35,7 @@ internal class ProgressGraphsController : ExtendedBehaviour
             ProgressStatType progressStat = (ProgressStatType)i;
             if (progressStat == ProgressStatType.Students) { continue; }
             GraphList.Add(UIFactory.CreateWithComponent<GraphController>(gameObject));
+            StatList.Add(progressStat);
         }
 
         // A 75% black backing covers the whole area while the message is shown.
@@ -46,9 +48,7 @@ internal class ProgressGraphsController : ExtendedBehaviour
         GameManager = gameManager;
         for (int i = 0; i < GraphList.Count; i++)
         {
-            // The chart at list index i gets stat (ProgressStatType)i. Once Students has been
-            // skipped in Awake, this index-to-stat mapping shifts for later entries.
-            GraphList[i].InitializeGraphController(gameManager, (ProgressStatType)i);
+            GraphList[i].InitializeGraphController(gameManager, StatList[i]);
         }
         NotEnoughDataMessageRenderer.InitializeTextRenderer(gameManager, TextType.Header, TMPro.TextAlignmentOptions.Center, LazyText.Get(Parameters.GetString("Graphs.NotEnoughDataMessage")));
     }

@@ -25,7 +25,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
         try
         {
             string releaseNotes;
-            using (StreamReader sr = new StreamReader(@"Config\releasenotes.txt"))
+            using (StreamReader sr = new StreamReader(@"Config/releasenotes.txt"))
             {
                 releaseNotes = sr.ReadToEnd();
             }
@@ -68,7 +68,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
         chooseLogContainer.AddContentSizeFitter(ContentSizeFitter.FitMode.Unconstrained, ContentSizeFitter.FitMode.PreferredSize);
 
         var titleTR = TextRenderer.CreateWithinContainer(chooseLogContainer);
-        titleTR.InitializeTextRenderer(text: LazyText.Get(Parameters.GetString("Menu.ReleaseNotesSubMenu.ChooseVersion.Title")), textType: UI.TextType.Title, alignmentOptions: TMPro.TextAlignmentOptions.Center);
+        titleTR.InitializeTextRenderer(text: LazyText.Get(Parameters.GetString("Menu.ReleaseNotesSubMenu.ChooseVersion.Title")), textType: UI.TextType.Title, alignment: TMPro.TextAlignmentOptions.Center);
         titleTR.ContainerLayoutElement.SetConcise(preferredHeight: 32f);
 
         ChooseLogScrollView = ScrollViewController.Create(chooseLogContainer);
@@ -119,7 +119,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
         letContainer.AddContentSizeFitter(ContentSizeFitter.FitMode.Unconstrained, ContentSizeFitter.FitMode.PreferredSize);
 
         SubMenuTitle = TextRenderer.CreateWithinContainer(letContainer);
-        SubMenuTitle.InitializeTextRenderer(text: LazyText.Get(string.Format(Parameters.GetString("Menu.ReleaseNotesSubMenu.ReleaseNotes.Title"), Main.Version.ToString())), textType: UI.TextType.Title, alignmentOptions: TMPro.TextAlignmentOptions.Center);
+        SubMenuTitle.InitializeTextRenderer(text: LazyText.Get(string.Format(Parameters.GetString("Menu.ReleaseNotesSubMenu.ReleaseNotes.Title"), Main.Version.ToString())), textType: UI.TextType.Title, alignment: TMPro.TextAlignmentOptions.Center);
         SubMenuTitle.ContainerLayoutElement.SetConcise(preferredHeight: 32f);
 
         ReleaseNoteScrollView = ScrollViewController.Create(letContainer);
@@ -164,7 +164,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
         SubMenu.SetActive(true);
         // The title is re-initialized each click so it names the chosen version instead of the
         // running one set at startup.
-        SubMenuTitle.InitializeTextRenderer(text: LazyText.Get(string.Format(Parameters.GetString("Menu.ReleaseNotesSubMenu.ReleaseNotes.Title"),ChangeLogVersionList[index].ToString())), textType: UI.TextType.Title, alignmentOptions: TMPro.TextAlignmentOptions.Center);
+        SubMenuTitle.InitializeTextRenderer(text: LazyText.Get(string.Format(Parameters.GetString("Menu.ReleaseNotesSubMenu.ReleaseNotes.Title"),ChangeLogVersionList[index].ToString())), textType: UI.TextType.Title, alignment: TMPro.TextAlignmentOptions.Center);
         ReleaseNotesText.SetText(ChangeLogContentList[index]);
         // Resets the scroll so a newly selected version is read from its top, not where the
         // previous one was left.

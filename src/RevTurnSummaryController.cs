@@ -84,7 +84,7 @@ internal class RevTurnSummaryController : TopLevelWindowController, IListViewCon
    public void InitializeRevTurnSummaryController(GameManager gameManager)
    {
       this.SetTitle(Parameters.GetString("RecentEventsWindow.Title", true, (object) null));
-      this.InitializeTopLevelWindowController(gameManager, (WindowManagerController) null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true, false);
+      this.InitializeTopLevelWindowController(gameManager, null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true, false);
       this.TooltipController.InitializeTooltipController(this.GameManager);
       this.name = "Turn Summary Panel";
    }
@@ -171,13 +171,13 @@ internal class RevTurnSummaryController : TopLevelWindowController, IListViewCon
    {
       // The cell type string is the enum name produced by GetCellType.
       if (cellType == UpdateLogRowType.NoMatches.ToString())
-         return (ExtendedBehaviour) MainManager.GlobalObjectPool.Get<NoMatchesRowController>((object[]) null);
-      return (ExtendedBehaviour) MainManager.GlobalObjectPool.Get<LargeUpdateRowController>((object[]) null);
+         return (ExtendedBehaviour) MainManager.GlobalObjectPool.Get<NoMatchesRowController>();
+      return (ExtendedBehaviour) MainManager.GlobalObjectPool.Get<LargeUpdateRowController>();
    }
 
    public void DestroyCell(ExtendedBehaviour cell)
    {
-      MainManager.GlobalObjectPool.Release((object) (cell as PooledBehaviour));
+      MainManager.GlobalObjectPool.Release(cell as PooledBehaviour);
    }
 
    public Vector2 GetCellSize()

@@ -4,7 +4,6 @@ using System.Linq;
 using log4net;
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Actions;
-using Telmetra.StarDynasties.Engine.Context;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Simulation.Morality;
@@ -226,10 +225,10 @@ internal class RevisedActionListController : ExtendedBehaviour, IListViewControl
 		while (node.ChildList.Count == 1) {
 			node.GroupName = node.ChildList[0].GroupName;
 			node.Action = node.ChildList[0].Action;
-			// Parent links of the grandchildren still point at the removed child, so DrillUp from
-			// them lands on a node no longer in the list; the loop ends once ChildList is empty or
-			// has two or more entries.
 			node.ChildList = node.ChildList[0].ChildList;
+			foreach (var grandchild in node.ChildList) {
+				grandchild.Parent = node;
+			}
 		}
 
 		foreach (var child in node.ChildList) {
@@ -569,8 +568,7 @@ internal class RevisedActionListController : ExtendedBehaviour, IListViewControl
 			} else {
 				this.TooltipController.SetDelayedTooltipText(
 					SummaryText.ContainerObject,
-					ActionNode.Action.Description,
-					allowCustomTooltips: false
+					ActionNode.Action.Description
 				);
 			}
 		}

@@ -7,7 +7,6 @@ using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
 using Telmetra.StarDynasties.Engine.Simulation;
 using Telmetra.StarDynasties.Engine.Simulation.Map;
-using Telmetra.StarDynasties.Engine.Simulation.Core.Transfer;
 using Telmetra.StarDynasties.Engine.UI;
 
 /// <summary>

@@ -54,10 +54,10 @@ internal class RevisedTextBoxController : TopLevelWindowController
 
    public void InitializeRevisedTextBoxController(GameManager gameManager)
    {
-      this.InitializeTopLevelWindowController(gameManager, (WindowManagerController) null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true, false);
+      this.InitializeTopLevelWindowController(gameManager, null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true, false);
       // TextBox is created in Awake but only usable after this call, so Set must not run before
       // initialization.
-      this.TextBox.InitializeTextRenderer(gameManager, TextType.Essays, TextAlignmentOptions.TopLeft, (LazyText) null, TextLinkMode.Active, new Color?(), (IPopup) null, true);
+      this.TextBox.InitializeTextRenderer(gameManager, TextType.Essays, TextAlignmentOptions.TopLeft, (LazyText) null, TextLinkMode.Active, new Color?(), null, true);
    }
 
    public void Set(LazyText title, LazyText text)

@@ -1,5 +1,4 @@
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Templates;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using System;

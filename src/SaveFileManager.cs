@@ -24,11 +24,11 @@ public class SaveFileManager
 
     public SaveFileManager()
     {
-        SavesPath = @"Saves\";
+        SavesPath = @"Saves/";
         var version = Main.Version.ToString().Split(new char[] { '.' });
         // The folder uses only the first two version parts, e.g. version 0.10.3 saves to
         // Saves\0.10\.
-        SavesPath += version[0] + "." + version[1] + @"\"; // 0.10
+        SavesPath += version[0] + "." + version[1] + @"/"; // 0.10
 
         Directory.CreateDirectory(SavesPath);
 
@@ -36,9 +36,9 @@ public class SaveFileManager
 
         // In product version 1, major version 0, the 0.9 folder is also listed so its saves remain
         // loadable.
-        if (Main.Version.ProductVersion == 1 && Main.Version.MajorVersion == 0 && Directory.Exists(@"Saves\0.9\"))
+        if (Main.Version.ProductVersion == 1 && Main.Version.MajorVersion == 0 && Directory.Exists(@"Saves/0.9/"))
         {
-            SavePathList.Add(@"Saves\0.9\");
+            SavePathList.Add(@"Saves/0.9/");
         }
 
         RefreshSaveFileDictionary();

@@ -29,7 +29,7 @@ internal class SaveSubMenuController : SubMenuController
         gameSettingsMenuContainer.AddContentSizeFitter(ContentSizeFitter.FitMode.Unconstrained, ContentSizeFitter.FitMode.PreferredSize);
 
         SaveMessage = TextRenderer.CreateWithinContainer(gameSettingsMenuContainer);
-        SaveMessage.InitializeTextRenderer(textType: UI.TextType.Heading, alignmentOptions: TMPro.TextAlignmentOptions.Center);
+        SaveMessage.InitializeTextRenderer(textType: UI.TextType.Heading, alignment: TMPro.TextAlignmentOptions.Center);
         SaveMessage.ContainerLayoutElement.SetConcise(300f, preferredHeight: 64f);
 
         OKButton = MainMenuController.AddButton(gameSettingsMenuContainer, Parameters.GetString("Menu.General.OKButton"));
@@ -40,7 +40,7 @@ internal class SaveSubMenuController : SubMenuController
         SavingGameMessageObject = UIFactory.CreateEmpty("Saving Message", this.MainMenuController.Canvas.gameObject);
         SavingGameMessageObject.AddComponent<Image>().SetConcise(new Color(0, 0, 0, 0.5f), null, null, Image.Type.Simple);
         var SavingGameMessageTR = TextRenderer.CreateWithinContainer(SavingGameMessageObject);
-        SavingGameMessageTR.InitializeTextRenderer(text: LazyText.Get(Parameters.GetString("Menu.SavingGameMessage")), textType: UI.TextType.Subtitle, alignmentOptions: TMPro.TextAlignmentOptions.Center);
+        SavingGameMessageTR.InitializeTextRenderer(text: LazyText.Get(Parameters.GetString("Menu.SavingGameMessage")), textType: UI.TextType.Subtitle, alignment: TMPro.TextAlignmentOptions.Center);
         // Stretched over the full canvas, with the text band at 40 to 60 percent of the height.
         SavingGameMessageObject.SetCustomStretch(new Rect(0f, 0f, 100f, 100f), new Rect(0f, 40f, 100f, 20f));
         SavingGameMessageTR.ContainerObject.SetCustomStretch(0f, 0f, 1f, 1f);

@@ -7,7 +7,7 @@ using Telmetra.StarDynasties.Engine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using Telmetra.StarDynasties.Engine.GameLoader;
+using static Telmetra.StarDynasties.Engine.GameLoader;
 using UI = Telmetra.StarDynasties.Engine.UI;
 
 /// <summary>
@@ -33,10 +33,10 @@ internal class SavedFilePanelController : PooledBehaviour
 
         Portrait = MainManager.GlobalObjectPool.Get<PortraitController>(panelContainer);
         Portrait.LayoutElement.SetConcise(preferredWidth: 64, preferredHeight: 64);
-        Text = TextRenderer.CreateWithinContainer(panelContainer, color: new Color(0f, 0f, 0f, 0.5f));
+        Text = TextRenderer.CreateWithinContainer(panelContainer, backgroundColor: new Color(0f, 0f, 0f, 0.5f));
         Text.ContainerLayoutElement.SetConcise(preferredWidth: 152, preferredHeight: 64);
         Text.margin = new Vector4(4, 4, 4, 4);
-        Text.InitializeTextRenderer(textType: UI.TextType.Message, alignmentOptions: TMPro.TextAlignmentOptions.Left);
+        Text.InitializeTextRenderer(textType: UI.TextType.Message, alignment: TMPro.TextAlignmentOptions.Left);
         Text.overflowMode = TMPro.TextOverflowModes.Truncate;
 
         var flagContainer = UIFactory.CreateEmpty("Faction Flag", panelContainer);

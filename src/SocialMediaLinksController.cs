@@ -1,4 +1,3 @@
-using Telmetra.StarDynasties.Engine.Util.Math;
 using UnityEngine;
 using UnityEngine.UI;
 

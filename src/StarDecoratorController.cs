@@ -142,7 +142,7 @@ internal class StarDecoratorController : MapUpdateLinkedBehaviour
         // The badge starts with a two-digit placeholder; UpdateContents replaces it with the real
         // count.
         ContextRenderer.InitializeTextRenderer(gameManager, TextType.MapNotification, alignment: TextAlignmentOptions.Top, 
-            initialText: LazyText.Get("99"), linkMode: TextLinkMode.Inactive, defaultColor: Color.black, interactable: false);
+            text: LazyText.Get("99"), linkMode: TextLinkMode.Inactive, color: Color.black, isHoverSensitive: false);
         // UpdateContents fills SymbolList and MapModeText, which Update reads every frame, so it
         // must run before the first Update.
         UpdateContents();
@@ -262,6 +262,7 @@ internal class StarDecoratorController : MapUpdateLinkedBehaviour
         gameObject.SetActive(shouldBeActive);
         if (shouldBeActive)
         {
+            BackgroundPanelGameObject.SetActive(true);
             TextMesh.alignment = TextAlignmentOptions.Center;
 
             // This branch reads Faction without a null check, so it expects capital systems to

@@ -112,8 +112,7 @@ internal class StarLaneController : MapUpdateLinkedBehaviour
                 {
                     color1 = faction1.Flag.GetPrimaryColor(1) * Alpha;
 
-                    // faction2's visibility is not checked here, unlike the branch below.
-                    if (faction2 != null)
+                    if (faction2 != null && faction2.IsVisible)
                         color3 = faction2.Flag.GetPrimaryColor(1) * Alpha;
                 }
             }

@@ -144,16 +144,16 @@ internal class StarSystemSummaryDataController : GalaxyUpdateLinkedBehaviour
 	public void Set(StarSystemView starSystem)
 	{
 		StarSystem = starSystem;
-		CurrentRulerPortrait.Set(starSystem.CurrentRuler);
+		CurrentRulerPortrait.Set(starSystem.CurrentRuler, null);
 		// The second portrait shows the legal ruler when someone else holds the system, and the
 		// heir otherwise.
 		if (starSystem.CurrentRuler != starSystem.LegalRuler)
 		{
-			LegalOrHeirPortrait.Set(starSystem.LegalRuler);
+			LegalOrHeirPortrait.Set(starSystem.LegalRuler, null);
 		}
 		else
 		{
-			LegalOrHeirPortrait.Set(starSystem.Heir);
+			LegalOrHeirPortrait.Set(starSystem.Heir, null);
 		}
 		// Portraits are set before UpdateContents so they match the system whose text is built
 		// next.

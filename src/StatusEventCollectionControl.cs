@@ -1,7 +1,4 @@
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Messages.Simulation.Common;
-using Telmetra.StarDynasties.Engine.Messages.Simulation.SocialStatus;
-using Telmetra.StarDynasties.Engine.Simulation.Common;
 using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;

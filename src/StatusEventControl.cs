@@ -1,4 +1,3 @@
-using Telmetra.StarDynasties.Engine.Simulation.Common;
 using Telmetra.StarDynasties.Engine.Simulation.SocialStatus;
 using System.Collections.Generic;
 using UnityEngine;

@@ -13,7 +13,7 @@ public class SteamManager : MonoBehaviour {
     /// time, so this field sees its real value.
     /// </summary>
     public static readonly AppId_t AppId_t = new AppId_t(AppID);
-    public const uint AppID = 0;
+    public const uint AppID = 1194590;
 
     protected static bool s_EverInitialized = false;
 

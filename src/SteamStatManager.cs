@@ -148,7 +148,7 @@ internal class SteamStatManager : MonoBehaviour, IStatChangeListener, IAchieveme
         }
 
         // Ignores callbacks for any other app ID.
-        if (1194590ul == pCallback.m_nGameID)
+        if (SteamManager.AppID == pCallback.m_nGameID)
         {
             if (EResult.k_EResultOK == pCallback.m_eResult)
             {
@@ -167,7 +167,7 @@ internal class SteamStatManager : MonoBehaviour, IStatChangeListener, IAchieveme
 
     private void OnUserStatsStored(UserStatsStored_t pCallback)
     {
-        if (1194590ul == pCallback.m_nGameID)
+        if (SteamManager.AppID == pCallback.m_nGameID)
         {
             if (EResult.k_EResultOK == pCallback.m_eResult)
             {
@@ -208,8 +208,8 @@ internal class SteamStatManager : MonoBehaviour, IStatChangeListener, IAchieveme
 
             // The relative path needs an existing tmp folder under the working directory; the file
             // is then opened with its associated application.
-            File.WriteAllText("tmp\\globalstats.csv", stringBuilder.ToString());
-            Process.Start("tmp\\globalstats.csv");
+            File.WriteAllText("tmp/globalstats.csv", stringBuilder.ToString());
+            Process.Start("tmp/globalstats.csv");
         }
     }
 

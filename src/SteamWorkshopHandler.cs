@@ -41,10 +41,8 @@ public class SteamWorkshopHandler
             if (itemCount > 0)
             {
                 PublishedFileId_t[] publishedFileIDs = new PublishedFileId_t[itemCount];
-                // Loops over the array length, not the returned count, so entries never filled
-                // stay at their default value.
                 itemCount = SteamUGC.GetSubscribedItems(publishedFileIDs, itemCount);
-                for (int i = 0; i < publishedFileIDs.Length; i++)
+                for (int i = 0; i < itemCount; i++)
                 {
                     uint state = SteamUGC.GetItemState(publishedFileIDs[i]);
                     Log.Debug("Mod " + publishedFileIDs[i] + " has item state = " + state);
@@ -146,7 +144,7 @@ public class SteamWorkshopHandler
         var steamModFolder = new DirectoryInfo(pchFolder);
         // The local copy takes the workshop folder's last path segment as its name, under the Mods
         // folder in the working directory.
-        var localModFolder = ModsPath + "\\" + steamModFolder.Name;
+        var localModFolder = ModsPath + "/" + steamModFolder.Name;
 
         ExtraIO.CopyDirectory(pchFolder, localModFolder);
         SetLastInstalledTimestamp(steamPublishedFileID, punTimeStamp);
@@ -214,7 +212,7 @@ public class SteamWorkshopHandler
         {
             // Follows the process working directory, not the executable location, and uses a
             // Windows path separator.
-            return Environment.CurrentDirectory + "\\Mods";
+            return Environment.CurrentDirectory + "/Mods";
         }
     }
 }

@@ -403,7 +403,7 @@ internal class TabbedSubPanelsController : ExtendedBehaviour
 
 				try
 				{
-					var subPanelController = GameManager.PanelManager.SubPanelByFactoryPool.Get((factory, drawArea.ToUISize()));
+					var subPanelController = GameManager.PanelManager.SubPanelByFactoryPool.Get(new ValueTuple<EntitySubPanelFactory, UISize>(factory, drawArea.ToUISize()));
 					
 					subPanelController.SetEntity(Entity);
 					(subPanelController.gameObject).SetParent(SubPanelContainer);

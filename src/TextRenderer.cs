@@ -13,6 +13,8 @@ using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using CharacterView = Telmetra.StarDynasties.Engine.Views.CharacterView;
 using HouseView = Telmetra.StarDynasties.Engine.Views.HouseView;
+using StarSystemView = Telmetra.StarDynasties.Engine.Views.StarSystemView;
+using FactionView = Telmetra.StarDynasties.Engine.Views.FactionView;
 
 internal class TextRenderer : TextMeshProUGUI, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, IHoveredEntityChangedHandler
 {
@@ -152,7 +154,7 @@ internal class TextRenderer : TextMeshProUGUI, IPointerDownHandler, IPointerUpHa
     }
 
     public void InitializeTextRenderer(
-        GameManager gameManager,
+        GameManager gameManager = null,
         TextType textType = TextType.OpenSans15Pt,
         TextAlignmentOptions alignment = TextAlignmentOptions.TopLeft,
         LazyText text = null,

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Models;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Telmetra.StarDynasties.Engine.Debugging;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using UnityEngine;

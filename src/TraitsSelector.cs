@@ -96,7 +96,7 @@ internal class TraitsSelector : ExtendedBehaviour
             ScoreTextRenderer.SetText(LazyText.Get().AppendColorCoded(trait.Score));
 
             LazyText traitDetailsTooltip = LazyText.Get(trait.Description, Environment.NewLine + Environment.NewLine, string.Format(Parameters.GetString("Main.NewGame.TraitsSelector.TraitTooltip.PointCost"), trait.Score));
-            TooltipController.SetTooltipText(OverlayImage.gameObject, traitDetailsTooltip, overrideObjectActive: false);
+            TooltipController.SetTooltipText(OverlayImage.gameObject, traitDetailsTooltip);
 
             // Overlay = 0.5 alpha grey if `showDisabled` otherwise 0%/transparent.
             if (showDisabled)
@@ -249,7 +249,7 @@ internal class TraitsSelector : ExtendedBehaviour
         UIFactory.SetPositionInFixedParent(ReputationWarningMarker.gameObject, reputationWarningRect);
         ReputationWarningMarker.sprite = MainManager.ResourceManager.GetImage("mod_outdated");
         ReputationWarningMarker.color = Color.yellow;
-        TooltipController.SetTooltipText(ReputationWarningMarker.gameObject, LazyText.Get(Parameters.GetString("Main.NewGame.TraitsSelector.ReputationWarning")), overrideObjectActive: false);
+        TooltipController.SetTooltipText(ReputationWarningMarker.gameObject, LazyText.Get(Parameters.GetString("Main.NewGame.TraitsSelector.ReputationWarning")));
 
 
 
@@ -539,7 +539,7 @@ internal class TraitsSelector : ExtendedBehaviour
         RemainingTextRenderer.SetText(LazyText.Get(string.Format(Parameters.GetString("Main.NewGame.TraitsSelector.BonusLabel.Revised"), budgetScore - score)));
 
         var tooltip = LazyText.Get(string.Format(Parameters.GetString("CustomizeStart.Bonus.Tooltip.Revised"), GameConfig.GetName(Settings.NewGame_Difficulty), GameConfig.GetTraitPointBudget(Settings.NewGame_Difficulty)));
-        TooltipController.SetTooltipText(RemainingTextRenderer.ContainerObject, tooltip, overrideObjectActive: false);
+        TooltipController.SetTooltipText(RemainingTextRenderer.ContainerObject, tooltip);
 
         // Each entry in the full list is greyed out when it is already selected or incompatible
         // with any selected trait in either direction. This must rerun after every change to the

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Location;
 using Telmetra.StarDynasties.Engine.Memory;
 using Telmetra.StarDynasties.Engine.Memory.Collections;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.Views;
-using Telmetra.StarDynasties.Engine.Views.Events;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Telmetra.StarDynasties.Engine.Characters;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Views;
 using UnityEngine;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Factions;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Views;
 using UnityEngine;

@@ -1,15 +1,7 @@
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.AI;
-using Telmetra.StarDynasties.Engine.Attributes;
-using Telmetra.StarDynasties.Engine.Diplomacy;
-using Telmetra.StarDynasties.Engine.Factions;
-using Telmetra.StarDynasties.Engine.Generation;
-using Telmetra.StarDynasties.Engine.Modding;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Steam;
-using Telmetra.StarDynasties.Engine.Telemetry;
-using Telmetra.StarDynasties.Engine.Trade;
 using Telmetra.StarDynasties.Engine.Views;
 using UnityEngine;
 using UnityEngine.SceneManagement;

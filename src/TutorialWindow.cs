@@ -73,7 +73,7 @@ internal class TutorialWindow : TopLevelWindowController
             SetTitle(title);
             // The title and body each need their own LazyText, because appending twice to one
             // instance gives undefined results.
-            BodyTextRenderer.InitializeTextRenderer(GameManager, TextType.Large, bodyText: message.AppendBody(LazyText.Get() /* Uses new instance, because TextRenderer might parse the object inbetween calls */));
+            BodyTextRenderer.InitializeTextRenderer(GameManager, TextType.Large, text: message.AppendBody(LazyText.Get() /* Uses new instance, because TextRenderer might parse the object inbetween calls */));
 
             // Resize must run before RePosition, because the clamped placement depends on the
             // final window size.

@@ -277,7 +277,7 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 			num2 -= ShownExplanationContainerSize.x;
 		}
 		// Title height is at least 40, and 20 of padding is added to the text's preferred height.
-		num += Math.Max(40f, TitleText.GetPreferredValues((showOnlySummary ? update.Summary : update.Title).ToString(), num2).y + 20f);
+		num += Math.Max(40f, TitleText.GetPreferredValues((showOnlySummary ? update.Summary : update.Title).ToString(), num2, 0).y + 20f);
 		if (!showOnlySummary)
 		{
 			num += 170f;
@@ -325,7 +325,7 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 		{
 			num2 -= ShownExplanationContainerSize.x;
 		}
-		float num3 = Math.Max(40f, TitleText.GetPreferredValues(num2).y + 20f);
+		float num3 = Math.Max(40f, TitleText.GetPreferredValues(num2, 0).y + 20f);
 		UIFactory.SetPositionInFixedParent(TitleText.ContainerObject, new Rect(ContentPos.x, PanelHeight, num2, num3));
 		PanelHeight += num3;
 		// Icons are vertically centred on the title row; PanelHeight is already at the row's

@@ -60,7 +60,7 @@ internal class UpdateContextPanelController : ExtendedBehaviour, IListViewContro
         Window = UIFactory.CreateWithComponent<WindowController>( gameObject );
         UIFactory.SetCustomStretch( Window.gameObject );
 
-        gameObject.AddComponent<ExtendedPointerExitHandler>().PointerExited += UpdateContextPanelController_PointerExited;
+        gameObject.AddComponent<PointerExitHandler>().PointerExited += UpdateContextPanelController_PointerExited;
 
         BackImage = UIFactory.CreateWithComponent<Image>( Window.Content );
         BackImage.color = ColorLibrary.WindowBackgroundDarkerTint.ToColor();

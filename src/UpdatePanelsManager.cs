@@ -1,7 +1,6 @@
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Evaluator;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
-using Telmetra.StarDynasties.Engine.Templates;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.UI.Interfaces;
 using Telmetra.StarDynasties.Engine.Views;
@@ -10,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Telmetra.StarDynasties.Engine.Randomization;
 
 /// <summary>
 /// A subclass of GalaxyUpdateLinkedBehaviour - to be used for any panels that need to display updates.

@@ -19,7 +19,7 @@ internal class UploaderSubMenuController : SubMenuController
 	public static readonly Vector2 Size = new Vector2(340f, 400f);
 	public static readonly Vector2 DetailsSize = new Vector2(340f, 400f);
 	private static readonly log4net.ILog Log = log4net.LogManager.GetLogger(typeof(UploaderSubMenuController));
-	private const uint SteamAppId = 0u;
+	private const uint SteamAppId = SteamManager.AppID;
 	
 	private class ModItem : PooledBehaviour
 	{
@@ -505,9 +505,9 @@ internal class UploaderSubMenuController : SubMenuController
 			SteamUGC.SetItemContent(handle, CurrentMod.Path);
 			// The preview image is optional. It is only set when preview.jpg exists directly in
 			// the mod folder.
-			if (System.IO.File.Exists(CurrentMod.Path + "\\preview.jpg"))
+			if (System.IO.File.Exists(CurrentMod.Path + "/preview.jpg"))
 			{
-				SteamUGC.SetItemPreview(handle, CurrentMod.Path + "\\preview.jpg");
+				SteamUGC.SetItemPreview(handle, CurrentMod.Path + "/preview.jpg");
 			}
 			// The change note is only used to tell a first upload apart from an update.
 			var result = SteamUGC.SubmitItemUpdate(handle, isFirstTimeUpload ? "New workshop item" : "Update");

@@ -1,5 +1,4 @@
 using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Main;
 using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System;
 using System.Diagnostics;
 using UnityEngine;
 using UnityEngine.UI;
-using UIParameters = Telmetra.StarDynasties.Engine.UI.Parameters;
 
 namespace Assets.Scripts.MainMenu
 {

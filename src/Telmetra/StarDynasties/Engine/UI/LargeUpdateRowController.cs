@@ -117,9 +117,9 @@ namespace Telmetra.StarDynasties.Engine.UI
             SummaryText = TextRenderer.CreateWithinContainer(gameObject, ColorLibrary.TextboxLight.ToColor());
             UIFactory.SetPositionInFixedParent(SummaryText.ContainerObject, TextRect);
 
-            // Three secondary card slots are built once and start hidden. Initialization shows
+            // Four secondary card slots are built once and start hidden. Initialization shows
             // only as many as there are extra related characters.
-            for (var i = 0; i < 3; i++)
+            for (var i = 0; i < 4; i++)
             {
                 CardList.Add(UIFactory.CreateWithComponent<ReactionCharacterCardController>(gameObject));
                 UIFactory.SetPositionInFixedParent(CardList[i].gameObject, new Rect(CardBankRect.x + (i * (CardSize.x + Spacing.x)), CardBankRect.y, CardSize.x, CardSize.y));
@@ -181,7 +181,7 @@ namespace Telmetra.StarDynasties.Engine.UI
             SummaryText.margin = new Vector4(4, 4, 4, 4);
 
             // Character 0 is the lead card, so character x goes into bank slot x - 1.
-            for(var x = 1; x < relatedCharList.Count; x++)
+            for(var x = 1; x < relatedCharList.Count && x <= CardList.Count; x++)
             {
                 CardList[x - 1].gameObject.SetActive(true);
                 CardList[x - 1].InitializeReactionCharacterCardController(GameManager, true, true, true, false);

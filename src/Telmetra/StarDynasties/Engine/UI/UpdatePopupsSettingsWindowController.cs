@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine;
 using Telmetra.StarDynasties.Engine.Evaluator;
 using Telmetra.StarDynasties.Engine.Simulation;
-using Telmetra.StarDynasties.Engine.Statements;
 using Telmetra.StarDynasties.Engine.Text;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -26,7 +25,7 @@ namespace Telmetra.StarDynasties.Engine.UI
         /// The width is the label plus the dropdown plus the margins from the base window. The
         /// height works out to 310 + 192 + 16 - 10 = 508.
         /// </summary>
-        private static readonly Vector2 Size = new Vector2(LabelSize.x + DropdownSize.x + Spacing.x + Margin.x + Margin.y, 310 + (IntroHeight * 2) + (Spacing.y * 2) - 10);
+        private static readonly Vector2 Size = new Vector2(LabelSize.x + DropdownSize.x + Spacing.x + Margin.x + Margin.z, 310 + (IntroHeight * 2) + (Spacing.y * 2) - 10);
         
         private DropdownController OverallDropdown;
         private DropdownController HouseDropdown;
@@ -121,7 +120,7 @@ namespace Telmetra.StarDynasties.Engine.UI
         {
             // Awake has already built the geometry. This only binds the game manager and the
             // window style.
-            InitializeTopLevelWindowController(gameManager, null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, HeaderType.Window, true);
+            InitializeTopLevelWindowController(gameManager, null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true);
         }
 
         // ====================================================================

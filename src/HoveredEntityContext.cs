@@ -1,0 +1,8 @@
+/// <summary>
+/// Where the pointer found the entity it hovers.
+/// </summary>
+internal enum HoveredEntityContext
+{
+    Text,
+    Portrait,
+}

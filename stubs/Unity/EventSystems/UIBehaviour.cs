@@ -1,0 +1,31 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour: the base of the UI components, with overridable message methods.
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        protected virtual void OnRectTransformDimensionsChange()
+        {
+        }
+
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+    }
+}
