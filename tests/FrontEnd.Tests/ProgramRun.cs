@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using Steamworks;
+using UnityEngine.Host;
+
+/// <summary>
+/// Starts the program as the player does (the Main scene on the stand-in's runner) in a working
+/// folder of its own, with its own preferences, and drives it with typed commands.
+/// </summary>
+internal sealed class ProgramRun : IDisposable
+{
+    private readonly StringWriter Output = new StringWriter();
+    private readonly TextWriter ConsoleOut = Console.Out;
+    private int Read;
+
+    public Runner Runner { get; }
+    public string Folder { get; }
+
+    /// <param name="owned">Makes the Steam stand-in owned, as only a test's own call may.</param>
+    /// <param name="folder">A working folder to reuse (a restart); a new one when null.</param>
+    public ProgramRun(bool owned = true, string folder = null, int width = 1920, int height = 1080, Action<string> prepare = null)
+    {
+        Folder = folder ?? CreateFolder();
+        prepare?.Invoke(Folder);
+        SteamStandIn.IsOwned = owned;
+        // What the stand-ins and log4net print to the console belongs to the run's output too.
+        Console.SetOut(Output);
+        SteamReset.AllowNewSession();
+        Runner = new Runner(Output);
+        Runner.Start(Folder, width, height);
+        Program.BuildMainScene();
+    }
+
+    /// <summary>
+    /// A fresh working folder holding the Resources and Config folders, as the install folder does.
+    /// </summary>
+    private static string CreateFolder()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "frontend-tests", Guid.NewGuid().ToString("N"));
+        foreach (string name in new[] { "Resources", "Config" })
+        {
+            string source = Path.Combine(AppContext.BaseDirectory, name);
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(folder, name, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+        }
+        return folder;
+    }
+
+    /// <summary>Runs the commands and returns what the program printed meanwhile.</summary>
+    public string Do(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Runner.Execute(command);
+        }
+        string all = Output.ToString();
+        string added = all.Substring(Read);
+        Read = all.Length;
+        return added;
+    }
+
+    public string Screen()
+    {
+        return Runner.Screen();
+    }
+
+    /// <summary>Everything printed since the start.</summary>
+    public string Printed => Output.ToString();
+
+    public void Dispose()
+    {
+        if (!Runner.HasQuit)
+        {
+            Runner.Execute("quit");
+        }
+        SteamStandIn.IsOwned = false;
+        Console.SetOut(ConsoleOut);
+    }
+
+    /// <summary>
+    /// Unity starts each play session with fresh statics; the runner keeps one process, so the
+    /// once-per-process Steam flag is cleared between runs.
+    /// </summary>
+    private class SteamReset : SteamManager
+    {
+        public static void AllowNewSession()
+        {
+            s_EverInitialized = false;
+        }
+    }
+}
