@@ -248,11 +248,12 @@ internal static class FrontEndExtensions
     }
 
     /// <summary>
-    /// The system's place in the map's world space: map units on x and y, on the plane z = 0.
+    /// The system's place in the map's world space, on the plane z = 0: ten world units a map unit,
+    /// the scale the map's star sizes, camera distances and label fades are set for.
     /// </summary>
     public static Vector3 GetPosition(this StarSystemView starSystem)
     {
-        return new Vector3(starSystem.Position.X, starSystem.Position.Y, 0f);
+        return new Vector3(starSystem.Position.X * 10f, starSystem.Position.Y * 10f, 0f);
     }
 
     public static PointerData ToPointerData(this PointerEventData eventData)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
-using UnityEngine;
 
 /// <summary>
 /// Holds the entity panels on the main UI canvas: the left one shows the focused entity, the right

@@ -1,4 +1,3 @@
-using System;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
 using UnityEngine;

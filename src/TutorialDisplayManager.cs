@@ -167,7 +167,9 @@ internal class TutorialDisplayManager : ExtendedBehaviour
 
     private TutorialMessage CreateMessage(Type messageType)
     {
-        return (TutorialMessage)Activator.CreateInstance(messageType, GameManager);
+        // An array, since a lone GameManager would convert to bool (Unity objects do) and pick the
+        // parameterless overload.
+        return (TutorialMessage)Activator.CreateInstance(messageType, new object[] { GameManager });
     }
 
     private void Show(Type messageType)
@@ -222,6 +224,8 @@ internal class TutorialDisplayManager : ExtendedBehaviour
         TutorialStateManager.CurrentlyShownMessageType = null;
         if (Window != null)
         {
+            // Hidden at once: Destroy waits for the end of the frame.
+            Window.gameObject.SetActive(false);
             Destroy(Window.gameObject);
         }
 

@@ -22,6 +22,14 @@ namespace Steamworks
         {
             SteamSession.AddSubscribedItem(id, installFolder, timestamp);
         }
+
+        /// <summary>
+        /// Ends the subscriptions a test added, so that the next program start finds none.
+        /// </summary>
+        public static void ClearSubscribedItems()
+        {
+            SteamSession.ClearSubscribedItems();
+        }
     }
 
     public static class SteamAPI

@@ -229,6 +229,14 @@ namespace Steamworks
             }));
         }
 
+        public static void ClearSubscribedItems()
+        {
+            lock (Gate)
+            {
+                SubscribedItems.Clear();
+            }
+        }
+
         public static WorkshopItem[] GetSubscribedItems()
         {
             lock (Gate)

@@ -32,7 +32,8 @@ internal sealed class ProgramRun : IDisposable
     }
 
     /// <summary>
-    /// A fresh working folder holding the Resources and Config folders, as the install folder does.
+    /// A fresh working folder holding the Resources and Config folders and the guided scenario's save,
+    /// as the install folder does.
     /// </summary>
     private static string CreateFolder()
     {
@@ -47,6 +48,7 @@ internal sealed class ProgramRun : IDisposable
                 File.Copy(file, target);
             }
         }
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "tutorial.sav"), Path.Combine(folder, "tutorial.sav"));
         return folder;
     }
 
@@ -63,9 +65,32 @@ internal sealed class ProgramRun : IDisposable
         return added;
     }
 
+    /// <summary>
+    /// Starts a new game with the New Game screen's defaults, past the first launch (which would load
+    /// the guided scenario) and the intro, and runs until its first turn shows.
+    /// </summary>
+    public string StartNewGame()
+    {
+        UnityEngine.PlayerPrefs.SetInt("FirstTimeLoad", 0);
+        string printed = Do("frames 3", "key Space", "frames 3", "click New Game", "frames 3", "click Start");
+        // The engine builds the galaxy on a worker thread; the game joins the frames once it is done.
+        for (int i = 0; i < 500 && UnityEngine.Object.FindObjectOfType<GameManager>()?.Game == null; i++)
+        {
+            System.Threading.Thread.Sleep(10);
+            printed += Do("frames 1");
+        }
+        return printed + Do("frames 5");
+    }
+
     public string Screen()
     {
         return Runner.Screen();
+    }
+
+    /// <summary>Whether `screen` shows the control holding this text as disabled.</summary>
+    public bool IsShownDisabled(string text)
+    {
+        return System.Text.RegularExpressions.Regex.IsMatch(Screen(), @"\(disabled\)\n\s*[^\n]*: ""?" + System.Text.RegularExpressions.Regex.Escape(text) + @"""?\n");
     }
 
     /// <summary>Everything printed since the start.</summary>
@@ -78,7 +103,23 @@ internal sealed class ProgramRun : IDisposable
             Runner.Execute("quit");
         }
         SteamStandIn.IsOwned = false;
+        SteamStandIn.ClearSubscribedItems();
         Console.SetOut(ConsoleOut);
+    }
+
+    /// <summary>
+    /// Adds preferences to a working folder before the start, in the file the Unity stand-in
+    /// reads (UserData/PlayerPrefs.txt); an int, float or string value each.
+    /// </summary>
+    public static void WritePreferences(string folder, params (string Key, object Value)[] preferences)
+    {
+        Directory.CreateDirectory(Path.Combine(folder, "UserData"));
+        foreach ((string key, object value) in preferences)
+        {
+            string type = value is int ? "int" : value is float ? "float" : "string";
+            File.AppendAllText(Path.Combine(folder, "UserData", "PlayerPrefs.txt"),
+                type + "\t" + key + "\t" + Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture) + "\n");
+        }
     }
 
     /// <summary>

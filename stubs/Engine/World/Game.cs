@@ -44,6 +44,7 @@ namespace Telmetra.StarDynasties.Engine
             IsStatic = true;
             IsInPlayerTurn = true;
             TutorialStateManager = makeTutorialStateManager(World);
+            ModLibrary.Reloaded += ModLibrary_Reloaded;
         }
 
         internal World World { get; }
@@ -124,12 +125,8 @@ namespace Telmetra.StarDynasties.Engine
 
         public event EventHandler<GameEndingEventArgs> GameEnding;
 
-        /// <summary>The stand-in does not reload mods while a game runs.</summary>
-        public event Action ModsReloaded
-        {
-            add { }
-            remove { }
-        }
+        /// <summary>Raised when the engine reloads the mod library while the game runs.</summary>
+        public event Action ModsReloaded;
 
         #endregion
 
@@ -186,6 +183,12 @@ namespace Telmetra.StarDynasties.Engine
         {
             IsStopped = true;
             StarSystemChoice = null;
+            ModLibrary.Reloaded -= ModLibrary_Reloaded;
+        }
+
+        private void ModLibrary_Reloaded()
+        {
+            ModsReloaded?.Invoke();
         }
 
         /// <summary>The updates of the turn just ended and of this one.</summary>

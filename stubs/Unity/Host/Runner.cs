@@ -205,9 +205,13 @@ namespace UnityEngine.Host
             }
         }
 
+        /// <summary>
+        /// As Unity: only what is enabled when the phase begins takes part (what a call enables waits for the
+        /// next phase), and what a call disables is skipped.
+        /// </summary>
         private static void RunPhase(string message)
         {
-            foreach (Behaviour behaviour in SceneState.Behaviours.Where(b => SceneState.HasMessage(b, message)).ToList())
+            foreach (Behaviour behaviour in SceneState.Behaviours.Where(b => SceneState.HasMessage(b, message) && b.isActiveAndEnabled).ToList())
             {
                 if (behaviour.Started && !behaviour.IsDestroyed && behaviour.isActiveAndEnabled)
                 {
@@ -507,7 +511,7 @@ namespace UnityEngine.Host
             }
         }
 
-        /// <summary>Press on FROM, begin drag, drag steps to TO's centre, release (up, drop on TO, end drag: Unity's order).</summary>
+        /// <summary>Pointer onto FROM (resting a frame), press, begin drag, drag steps to TO's centre, release (up, drop on TO, end drag: Unity's order).</summary>
         private void Drag(string text)
         {
             (string fromName, string rest) = SplitTarget(text);
@@ -520,7 +524,20 @@ namespace UnityEngine.Host
             }
 
             PointerEventData data = NewPointer(from.Position, PointerEventData.InputButton.Left);
-            MoveOver(from.GameObject, data);
+
+            // A pointer rests on what it is about to drag for at least a frame, so per-frame hover
+            // tracking (a text's link under the pointer) has run before the press.
+            if (Hovered != from.GameObject)
+            {
+                MoveOver(from.GameObject, data);
+                Frame();
+
+                if (HasQuit)
+                {
+                    return;
+                }
+            }
+
             GameObject press = ExecuteEvents.ExecuteHierarchy(from.GameObject, data, ExecuteEvents.pointerDownHandler)
                 ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(from.GameObject);
             data.pointerPress = press;

@@ -132,6 +132,14 @@ namespace UnityEngine.Host
             if (behaviour.EnabledValue && !behaviour.EnableCalled && !behaviour.IsDestroyed && behaviour.gameObject.activeInHierarchy)
             {
                 behaviour.EnableCalled = true;
+
+                // Unity appends a re-enabled behaviour to its update list: it now runs after those enabled before it.
+                if (behaviour.Started)
+                {
+                    Behaviours.Remove(behaviour);
+                    Behaviours.Add(behaviour);
+                }
+
                 Send(behaviour, "OnEnable");
             }
         }

@@ -3,11 +3,12 @@ using System;
 
 namespace UnityEngine.Profiling
 {
+    /// <summary>The collector's figures stay zero until its first collection, so the live total is their floor.</summary>
     public static class Profiler
     {
         public static long GetMonoHeapSizeLong()
         {
-            return GC.GetGCMemoryInfo().HeapSizeBytes;
+            return Math.Max(GC.GetGCMemoryInfo().HeapSizeBytes, GetMonoUsedSizeLong());
         }
 
         public static long GetMonoUsedSizeLong()
@@ -18,12 +19,12 @@ namespace UnityEngine.Profiling
         public static long GetTotalAllocatedMemoryLong()
         {
             GCMemoryInfo info = GC.GetGCMemoryInfo();
-            return info.HeapSizeBytes - info.FragmentedBytes;
+            return Math.Max(info.HeapSizeBytes - info.FragmentedBytes, GetMonoUsedSizeLong());
         }
 
         public static long GetTotalReservedMemoryLong()
         {
-            return GC.GetGCMemoryInfo().TotalCommittedBytes;
+            return Math.Max(GC.GetGCMemoryInfo().TotalCommittedBytes, GetMonoHeapSizeLong());
         }
 
         public static long GetTotalUnusedReservedMemoryLong()

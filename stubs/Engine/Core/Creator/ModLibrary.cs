@@ -17,6 +17,11 @@ namespace Telmetra.StarDynasties.Engine.Creator
         private static string ModsPath => Path.Combine(Directory.GetCurrentDirectory(), "Mods");
 
         /// <summary>
+        /// Raised when the library is to be read again; a running game reloads its mods then.
+        /// </summary>
+        internal static event Action Reloaded;
+
+        /// <summary>
         /// The folder is read again the next time a mod is asked for.
         /// </summary>
         public static void ReloadLibraryLazy()
@@ -25,6 +30,8 @@ namespace Telmetra.StarDynasties.Engine.Creator
             {
                 Mods = null;
             }
+
+            Reloaded?.Invoke();
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             new ActionDefinition
             {
                 Title = "Host a Feast",
-                Hierarchy = new[] { "Family" },
+                Hierarchy = new[] { "Dynasty", "Family" },
                 Cost = 40f,
                 HelpTopic = "happiness",
                 MoralAct = MoralActType.Favour,
@@ -46,7 +46,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             new ActionDefinition
             {
                 Title = "Arrange a Marriage",
-                Hierarchy = new[] { "Family" },
+                Hierarchy = new[] { "Dynasty", "Family" },
                 HelpTopic = "marriage",
                 Targets = w => w.PlayerCharacter.House.Members.Where(c => c.IsAdult && !c.IsMarried).OrderByDescending(c => c == c.House.Heir).ThenByDescending(c => c.IsPlayerCharacter),
                 IsValid = (w, t) => MarriageCandidates(w, (CharacterView)t).Any(),

@@ -57,8 +57,10 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             List<StarSystemView> systems = AddSystems(world, random);
             progress(20f);
 
-            // The player's faction: a home system and the one next to it, ruled by a noble house.
-            StarSystemView home = systems.OrderBy(s => Math.Abs(s.Data.X) + Math.Abs(s.Data.Y)).First();
+            // The player's faction: a home system and the one next to it, ruled by a noble house. Home
+            // is the best-linked system (the most central on a tie), so that a colony site and the rival
+            // can both lie next to the player's systems.
+            StarSystemView home = systems.OrderByDescending(s => s.Data.LinkedIDs.Count).ThenBy(s => Math.Abs(s.Data.X) + Math.Abs(s.Data.Y)).First();
             StarSystemView vassalSystem = home.LinkedSystems.First();
             List<StarSystemView> free = systems.Where(s => s != home && s != vassalSystem).ToList();
             // Keep one neighbour of the player's systems free to colonise.
@@ -87,7 +89,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             league.Data.Name = "League of " + archonSystems[0].GetName();
 
             // A rival next to the player, at war with them.
-            StarSystemView rivalSeat = free.OrderBy(s => Distance(s, home)).First();
+            StarSystemView rivalSeat = free.OrderBy(s => s.LinkedSystems.Contains(home) || s.LinkedSystems.Contains(vassalSystem) ? 0 : 1).ThenBy(s => Distance(s, home)).First();
             List<StarSystemView> rivalSystems = TakeCluster(free, rivalSeat, 2);
             HouseView rivalHouse = AddNpcHouse(world, random, rivalSystems[0]);
             FactionView rivalFaction = AddFaction(world, random, rivalHouse, league, null);
@@ -147,7 +149,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
 
             pc.Data.ActionPoints = TurnRules.BaseActionPoints;
             TurnRules.RecordStats(world);
-            AddWelcome(world, pc, playerFaction, league);
+            AddWelcome(world, pc, playerFaction, league, archonHouse.CurrentHead, rivalHouse.CurrentHead);
             progress(100f);
             return data;
         }
@@ -426,13 +428,15 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             });
         }
 
-        private static void AddWelcome(World world, CharacterView pc, FactionView faction, LeagueView league)
+        /// <summary>The first update: the player's character, spouse and heir, the league's archon and the rival.</summary>
+        private static void AddWelcome(World world, CharacterView pc, FactionView faction, LeagueView league, CharacterView archon, CharacterView rival)
         {
+            CharacterView spouse = pc.Spouses.First(), heir = pc.House.Heir;
             UpdateData data = Updates.New("Game.WelcomeUpdate", 3, pc.Location,
                 "The rise of " + world.Token(pc.House),
                 world.Token(pc) + " takes the lead of " + world.Token(faction) + ".",
-                world.Token(pc) + " of " + world.Token(pc.House) + " rules " + world.Token(faction) + " from " + world.Token(pc.Location) + ", within the " + world.Token(league) + ". The league's archon watches from afar; the neighbours are restless.",
-                pc);
+                world.Token(pc) + " of " + world.Token(pc.House) + " rules " + world.Token(faction) + " from " + world.Token(pc.Location) + " with " + world.Token(spouse) + " and the heir " + world.Token(heir) + ", within the " + world.Token(league) + ". Its archon " + world.Token(archon) + " watches from afar; " + world.Token(rival) + " is at war with you.",
+                pc, spouse, heir, archon, rival);
             data.MaximizeHint = true;
             Updates.Show(world, data);
         }
