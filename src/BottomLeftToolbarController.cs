@@ -184,7 +184,7 @@ internal class BottomLeftToolbarController : GalaxyUpdateLinkedBehaviour
     /// </summary>
     public void InitializeBottomLeftToolbarController(GameManager gameManager)
     {
-        InitializeGalaxyUpdateLinkedBehaviour(gameManager, false);
+        InitializeGalaxyUpdateLinkedBehaviour(gameManager);
         TooltipController.InitializeTooltipController(GameManager);
 
         Window.InitializeWindowController(GameManager, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.FloralLarge, false, WindowController.HeaderType.None, false, false);

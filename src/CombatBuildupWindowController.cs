@@ -144,9 +144,8 @@ internal class CombatBuildupWindowController : TopLevelWindowController
         HireMercsLabel.InitializeTextRenderer(GameManager, TextType.Bold, TextAlignmentOptions.Left,
             null, linkMode: TextLinkMode.Inactive);
 
-        // Centres the window horizontally on the scaled screen, e.g. a scaled width of 1600 gives
-        // 1600 * 0.5 - 400 * 0.5 = 600.
-        SetDragOffset(new Vector2(MainManager.UIScaleManager.ScaledScreenWidth * .5f - Size.x * .5f, 0f));
+        // Centres the window: the drag offset is measured from the canvas's centre.
+        SetDragOffset(Vector2.zero);
     }
 
     protected override void OnDestroy()
@@ -203,12 +202,11 @@ internal class CombatBuildupWindowController : TopLevelWindowController
     }
 
     /// <summary>
-    /// Recentres with the new scaled width whenever the UI scale changes, since the offset depends
-    /// on it.
+    /// Recentres the window, dropping any drag, whenever the UI scale changes.
     /// </summary>
     private void UIScaleManager_ScaleChanged(float scaleMultiplier)
     {
-        SetDragOffset(new Vector2(MainManager.UIScaleManager.ScaledScreenWidth * .5f - Size.x * .5f, 0f));
+        SetDragOffset(Vector2.zero);
     }
 
     /// <summary>

@@ -328,6 +328,8 @@ internal class ListViewController : ScrollViewController
             {
                 ActiveCells[index] = ShowCell(index);
             }
+            // A reused cell keeps its old place among the siblings; they are put in row order.
+            ActiveCells[index].transform.SetAsLastSibling();
         }
     }
 

@@ -1,4 +1,3 @@
-using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views;
 using UnityEngine;
@@ -9,8 +8,7 @@ using UnityEngine.UI;
 /// One star on the map, at its system's position on the map's world-space canvas: sized by the
 /// system's rank (capital, colonised, empty), coloured by its star, ringed while the system is
 /// highlighted. A click is a click on the system (left focuses it, right opens its actions, and
-/// it answers a pending choice of system); a double click opens the system's map once system maps
-/// are unlocked.
+/// it answers a pending choice of system).
 /// </summary>
 internal class StarController : MapUpdateLinkedBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler
 {
@@ -85,11 +83,6 @@ internal class StarController : MapUpdateLinkedBehaviour, IPointerClickHandler, 
         if (eventData.button == PointerEventData.InputButton.Left)
         {
             GameManager.ChooseSystemController.OnFocusStarSystem(StarSystem);
-
-            if (eventData.clickCount >= 2 && GameManager.Game.TutorialStateManager.IsUnlocked(TutorialLock.SystemMapsAvailable))
-            {
-                GameManager.MapLevelContainer.Open(StarSystem);
-            }
         }
     }
 

@@ -82,6 +82,48 @@ internal sealed class ProgramRun : IDisposable
         return printed + Do("frames 5");
     }
 
+    /// <summary>Past the first launch (which would load the guided scenario) and the intro: the main menu.</summary>
+    public string OpenMenu()
+    {
+        UnityEngine.PlayerPrefs.SetInt("FirstTimeLoad", 0);
+        return Do("frames 3", "key Space", "frames 3");
+    }
+
+    /// <summary>Runs frames until the condition holds: the engine loads and creates games on a worker thread.</summary>
+    public string RunUntil(Func<bool> condition)
+    {
+        string printed = string.Empty;
+        for (int i = 0; i < 500 && !condition(); i++)
+        {
+            System.Threading.Thread.Sleep(10);
+            printed += Do("frames 1");
+        }
+        return printed;
+    }
+
+    /// <summary>
+    /// Sees the updates on show (OK on each, the last choice on a decision), ends the turn and sees
+    /// the next turn's updates, as a player does.
+    /// </summary>
+    public string EndTurn()
+    {
+        GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
+        string printed = SeeUpdates(game) + Do("click End Turn", "frames 5");
+        return printed + SeeUpdates(game);
+    }
+
+    /// <summary>Sees the updates on show, until one shows that isDone accepts.</summary>
+    public string SeeUpdates(GameManager game, Func<bool> isDone = null)
+    {
+        string printed = string.Empty;
+        for (int i = 0; i < 10 && game.UpdatePanelsManager.CurrentUpdate != null && isDone?.Invoke() != true; i++)
+        {
+            var decision = game.UpdatePanelsManager.CurrentDecision;
+            printed += Do(decision == null ? "click OK" : "click \"" + System.Linq.Enumerable.Last(decision.GetChoices()).Title + "\"", "frames 3");
+        }
+        return printed;
+    }
+
     public string Screen()
     {
         return Runner.Screen();

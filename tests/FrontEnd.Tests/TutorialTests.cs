@@ -1,38 +1,176 @@
-using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Steamworks;
+using Telmetra.StarDynasties.Engine.RevisedTutorial;
+using Telmetra.StarDynasties.Engine.Views;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
-using Xunit.Abstractions;
-using Telmetra.StarDynasties.Engine;
-using Telmetra.StarDynasties.Engine.Simulation.Roles;
 
+/// <summary>The tutorial of the guided scenario, which the first launch loads (tutorial.sav).</summary>
 public class TutorialTests
 {
-    private readonly ITestOutputHelper Out;
-    public TutorialTests(ITestOutputHelper o) { Out = o; }
+    /// <summary>The player's portrait on the character card of the bottom-left toolbar.</summary>
+    private const string CardPortrait = "click \"Character Card (Dex Kroath)/Portrait (Dex Kroath)\"";
+
+    private static GameManager Game => Object.FindObjectOfType<GameManager>();
+
+    private static void StartGuidedScenario(ProgramRun run)
+    {
+        run.Do("frames 3", "key Space");
+        run.RunUntil(() => Game?.Game != null);
+        run.Do("frames 3");
+    }
+
+    private static List<RectTransform> Annotations(string name)
+    {
+        return Game.TutorialUIAnnotationsCanvas.GetComponentsInChildren<Image>()
+            .Where(image => image.name == name).Select(image => image.rectTransform).ToList();
+    }
 
     [Fact]
-    public void ScratchWalk()
+    public void WelcomeChainRunsFromInitThroughNextAndTheSelectionToTheCharacterPanel()
     {
         using (var run = new ProgramRun())
         {
+            StartGuidedScenario(run);
+            Assert.Contains("\"Welcome\"", run.Screen());
+            run.Do("frames 30");
+            Assert.Contains("Playing music tutorial", run.Printed);
+
+            run.Do("click Next");
+            Assert.Contains("\"The Menu\"", run.Screen());
+            Assert.True(Game.Game.TutorialStateManager.IsSeen<WelcomeMessage>());
+            run.Do("click Next");
+            Assert.Contains("\"The Map\"", run.Screen());
+            run.Do("click Next");
+            Assert.Contains("\"Your Character\"", run.Screen());
+            Assert.DoesNotContain("\"Next\"", run.Screen());
+
+            // Waits for EntitySelected, which the click on the player's card raises.
+            run.Do(CardPortrait);
+            Assert.Contains("\"Your Character Panel\"", run.Screen());
+            Assert.DoesNotContain("\"Your Character\"", run.Screen());
+            Assert.Same(Game.Game.GalaxyView.PlayerCharacter, Game.EntityViewManager.LeftEntity);
+        }
+    }
+
+    [Fact]
+    public void WindowSitsAtItsStepsCornerAndStaysOnScreenAfterADrag()
+    {
+        using (var run = new ProgramRun())
+        {
+            StartGuidedScenario(run);
+            run.Do("click Next", "click Next");
+            // The Map step: its title and body from its keys, the Next button, the top-right
+            // corner 150 in from both edges.
+            Assert.Matches("\"The map shows the star systems[^\n]*\"\n(.*\n)*.*\"Next\"\n(.*\n)*.*\"The Map\"", run.Screen());
+            RectTransform window = (RectTransform)Object.FindObjectOfType<TutorialWindow>().transform;
+            Assert.Equal(new Vector2(1f, 1f), window.anchorMin);
+            Assert.Equal(new Vector2(-150f, -150f), window.anchoredPosition);
+
+            // Dragged by its header down onto the card: it follows, but stops at the screen's bottom edge.
+            run.Do("drag \"Tutorial Window (The Map)/Window/GameObject/Window Header\" \"Character Card (Dex Kroath)\"");
+            Assert.InRange(window.anchoredPosition.x, -(1920f - window.rect.width), -400f);
+            Assert.Equal(-(1080f - window.rect.height), window.anchoredPosition.y);
+        }
+    }
+
+    [Fact]
+    public void AnnotationsAppearWhereTheStepsSayFollowTheMapAndClearWithTheStep()
+    {
+        using (var run = new ProgramRun())
+        {
+            StartGuidedScenario(run);
+            run.Do("click Next", "click Next", "click Next");
+            // Your Character: a fixed arrow pointing down at the card, 60 long.
+            Rect card = BottomLeftToolbarController.CardRect;
+            RectTransform arrow = Assert.Single(Annotations("Tutorial Arrow"));
+            Assert.Equal(new Vector2((card.xMin + card.xMax) / 2f + 8f, card.yMax + 20f), arrow.anchoredPosition);
+            Assert.Equal(new Vector2(60f, 12f), arrow.sizeDelta);
+            Assert.Equal(-90f, arrow.localEulerAngles.z);
+
+            run.Do(CardPortrait);
+            Assert.Empty(Annotations("Tutorial Arrow"));
+
+            // Factions: a glow over each system of the player's faction and an arrow at the home
+            // system, kept over them while the camera moves there.
+            run.Do("click Next", "click Next", "click Next", "click Next", "click Next", "frames 60");
+            Assert.Contains("\"Your house leads a faction: the glowing systems are all of it.\"", run.Screen());
+            Camera camera = Game.MapCameraMovement.Camera;
+            FactionView faction = Game.Game.GalaxyView.PlayerFaction;
+            List<RectTransform> glows = Annotations("Tutorial Glow");
+            Assert.Equal(faction.Systems.Count(), glows.Count);
+            Assert.All(faction.Systems, system => Assert.Contains(glows,
+                glow => glow.anchoredPosition == camera.WorldToScreenPoint(system.GetPosition()).Scale()));
+            Vector2 home = camera.WorldToScreenPoint(Game.Game.GalaxyView.PlayerHomeSystem.GetPosition() + new Vector3(20f, 20f, 0f)).Scale();
+            Assert.Contains(Annotations("Tutorial Arrow"), a => a.anchoredPosition == home);
+
+            run.Do("click Next");
+            Assert.Empty(Annotations("Tutorial Glow"));
+            Assert.Empty(Annotations("Tutorial Arrow"));
+            run.Do("click Next");
+            Assert.Equal(Game.Game.GalaxyView.PlayerLeague.NumSystems, Annotations("Tutorial Glow").Count);
+        }
+    }
+
+    [Fact]
+    public void StepsOpenTheirLocksCountersCountAndTheLastStepOpensEverything()
+    {
+        using (var run = new ProgramRun())
+        {
+            StartGuidedScenario(run);
+            // Before Your Character unlocks PlayerCharacterSelfSelectable, the card does not select.
+            run.Do("click Next", "click Next", CardPortrait);
+            Assert.Null(Game.EntityViewManager.LeftEntity);
+            run.Do("click Next", CardPortrait);
+            Assert.Same(Game.Game.GalaxyView.PlayerCharacter, Game.EntityViewManager.LeftEntity);
+            Assert.DoesNotContain("\"End Turn\"", run.Screen());
+
+            // Nothing starts the Health lesson that leads to the last step, so it is shown directly.
+            Game.TutorialDisplayManager.ShowMessage<HaveFunMessage>();
+            run.Do("frames 2");
+            Assert.Contains("\"Have Fun\"", run.Screen());
+            Assert.Contains("\"End Turn\"", run.Screen());
+            Assert.False(run.IsShownDisabled("End Turn"));
+            Assert.Contains("Steam overlay: achievement unlocked: CompleteTutorial", run.Printed);
+            Assert.True(SteamUserStats.GetStat("Funnel_080_TutorialTurn10", out int ended) && ended == 1);
+
+            run.Do("click Next");
+            Assert.True(Game.Game.TutorialStateManager.IsSeen<HaveFunMessage>());
+            Assert.False(run.IsShownDisabled("Victory"));
+
+            // The codex button counts its clicks; the count is kept with the save.
+            run.Do("click OK", "click ?", "key Escape", "click Save Game");
+            string save = Assert.Single(Directory.GetFiles(Path.Combine(run.Folder, "Saves"), "*.sav", SearchOption.AllDirectories));
+            Assert.Contains("\"CodexButtonClickCounter\": 1", File.ReadAllText(save));
+        }
+    }
+
+    [Fact]
+    public void LoadingShowsTheSavedStepAgainAndTheChainGoesOn()
+    {
+        string folder;
+        using (var run = new ProgramRun())
+        {
+            folder = run.Folder;
+            StartGuidedScenario(run);
+            run.Do("click Next");
+            // The welcome update waits for the player, so the menu cannot save yet: the game saves itself.
+            Directory.CreateDirectory(Path.Combine(folder, "Saves", "1.2"));
+            Game.Game.Save(Path.Combine(folder, "Saves", "1.2", "Tutorial.sav"));
+        }
+        using (var run = new ProgramRun(folder: folder))
+        {
+            run.OpenMenu();
+            run.Do("click Continue");
+            run.RunUntil(() => Game?.Game != null);
             run.Do("frames 3");
-            Settings.IsFirstEverLoad = false;
-            Settings.HasSeenCurrentReleaseNotes = true;
-            Out.WriteLine(run.Do("key Space", "frames 2"));
-            var menu = UnityEngine.Object.FindObjectOfType<MainMenuController>();
-            menu.NewGame(Difficulty.Medium, HouseRole.Diplomacy, isUsingTutorial: true);
-            for (int i = 0; i < 50 && menu.CurrentGameManager == null; i++) Out.WriteLine(run.Do("frames 5"));
-            Out.WriteLine(run.Do("frames 10"));
-            Out.WriteLine("=== SCREEN 1"); Out.WriteLine(run.Screen());
-            for (int k = 2; k <= 4; k++)
-            {
-                Out.WriteLine(run.Do("click Tutorial.Window.NextButton", "frames 3"));
-                Out.WriteLine("=== SCREEN " + k); Out.WriteLine(run.Screen());
-            }
-            Out.WriteLine(run.Do("click " + menu.CurrentGameManager.Game.GalaxyView.PlayerCharacter.GetName(), "frames 3"));
-            Out.WriteLine("=== SCREEN 5"); Out.WriteLine(run.Screen());
-            Out.WriteLine(run.Do("click Tutorial.Window.NextButton", "frames 3"));
-            Out.WriteLine("=== SCREEN 6"); Out.WriteLine(run.Screen());
+            Assert.Contains("\"The Menu\"", run.Screen());
+            Assert.DoesNotContain("\"Welcome\"", run.Screen());
+            run.Do("click Next");
+            Assert.Contains("\"The Map\"", run.Screen());
         }
     }
 }

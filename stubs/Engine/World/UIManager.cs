@@ -15,7 +15,7 @@ namespace Telmetra.StarDynasties.Engine
     public class UIManager
     {
         /// <summary>The engine's entity sub-panels, in tab order.</summary>
-        public List<EntitySubPanelFactory> OrderedSubPanelFactoryList { get; } = new List<EntitySubPanelFactory>();
+        public List<EntitySubPanelFactory> OrderedSubPanelFactoryList { get; } = new List<EntitySubPanelFactory>(SubPanelFactories.CreateList());
 
         public event Action<IList<StarSystemView>> HighlightSystemsRequested;
 

@@ -122,14 +122,22 @@ namespace UnityEngine.Host
                     return false;
                 case "key":
                     KeyCode key;
+                    (string keyName, string then) = SplitTarget(rest);
 
-                    if (!Enum.TryParse(rest, true, out key))
+                    if (!Enum.TryParse(keyName, true, out key))
                     {
-                        Print("Unknown key: " + rest);
+                        Print("Unknown key: " + keyName);
                         break;
                     }
 
                     Input.HeldKeys.Add(key);
+
+                    // `key NAME COMMAND` holds the key through the command and its frame (Left Shift and a click).
+                    if (then.Length > 0)
+                    {
+                        return Execute(then);
+                    }
+
                     break;
                 case "click":
                 case "rclick":
@@ -319,8 +327,9 @@ namespace UnityEngine.Host
 
         /// <summary>
         /// Finds the first shown match in scene order: (1) an object whose path ends with the name, (2) an
-        /// object whose visible text is the name, (3) a text with a link whose visible text is the name (the
-        /// pointer goes over the link), (4) a button label of the last OnGUI pass.
+        /// object whose visible text is the name (on its link if the text is one), or whose image shows the
+        /// sprite named in [brackets], (3) a text with a link whose visible text is the name (the pointer goes
+        /// over the link), (4) a button label of the last OnGUI pass.
         /// </summary>
         private Target Find(string name)
         {
@@ -332,9 +341,18 @@ namespace UnityEngine.Host
                 found = objects.FirstOrDefault(g => g.GetComponent<TMP_Text>() is TMP_Text t && t.enabled && t.VisibleText.Trim() == name);
             }
 
+            if (found == null && name.StartsWith("[") && name.EndsWith("]"))
+            {
+                // An icon, as `screen` shows it: [sprite name].
+                found = objects.FirstOrDefault(g => g.GetComponent<Image>() is Image i && i.enabled && i.sprite != null && "[" + i.sprite.name + "]" == name);
+            }
+
             if (found != null)
             {
-                return new Target { GameObject = found, Position = Centre(found) };
+                // A text that is one link (an entity's name) is pointed at on the link, not on its rect's centre.
+                TMP_Text foundText = found.GetComponent<TMP_Text>();
+                int foundLink = foundText != null && foundText.enabled ? foundText.LinkIndex(name) : -1;
+                return new Target { GameObject = found, Position = foundLink >= 0 ? foundText.LinkPosition(foundLink) : Centre(found) };
             }
 
             foreach (GameObject g in objects)

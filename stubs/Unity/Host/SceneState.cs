@@ -12,7 +12,7 @@ namespace UnityEngine.Host
     {
         internal static readonly List<GameObject> Roots = new List<GameObject>();
 
-        /// <summary>Awoken behaviours in wake order: the frame phases walk this list.</summary>
+        /// <summary>Awoken behaviours in wake order, a re-enabled one moved last: the frame phases walk this list.</summary>
         internal static readonly List<Behaviour> Behaviours = new List<Behaviour>();
 
         private static readonly List<Object> PendingDestroy = new List<Object>();

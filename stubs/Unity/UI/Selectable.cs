@@ -98,7 +98,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    /// <summary>A horizontal slider: a press or drag sets the value from the pointer's place across it, as in Unity.</summary>
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         public class SliderEvent : UnityEvent<float>
         {
@@ -134,6 +135,33 @@ namespace UnityEngine.UI
         {
             get { return ValueField; }
             set { Set(value); }
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+            UpdateDrag(eventData);
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            UpdateDrag(eventData);
+        }
+
+        private void UpdateDrag(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
+            {
+                return;
+            }
+
+            Vector3[] corners = new Vector3[4];
+            ((RectTransform)transform).GetWorldCorners(corners);
+            float width = corners[2].x - corners[0].x;
+
+            if (width > 0)
+            {
+                value = Mathf.Lerp(MinValueField, MaxValueField, (eventData.position.x - corners[0].x) / width);
+            }
         }
 
         private void Set(float input)

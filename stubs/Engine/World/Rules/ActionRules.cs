@@ -34,7 +34,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             new ActionDefinition
             {
                 Title = "Host a Feast",
-                Hierarchy = new[] { "Dynasty", "Family" },
+                Hierarchy = new[] { "Dynasty", "Household", "Family" },
                 Cost = 40f,
                 HelpTopic = "happiness",
                 MoralAct = MoralActType.Favour,
@@ -46,7 +46,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             new ActionDefinition
             {
                 Title = "Arrange a Marriage",
-                Hierarchy = new[] { "Dynasty", "Family" },
+                Hierarchy = new[] { "Dynasty", "Household", "Family" },
                 HelpTopic = "marriage",
                 Targets = w => w.PlayerCharacter.House.Members.Where(c => c.IsAdult && !c.IsMarried).OrderByDescending(c => c == c.House.Heir).ThenByDescending(c => c.IsPlayerCharacter),
                 IsValid = (w, t) => MarriageCandidates(w, (CharacterView)t).Any(),
@@ -56,7 +56,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             new ActionDefinition
             {
                 Title = "Assign a Task",
-                Hierarchy = new[] { "Council" },
+                Hierarchy = new[] { "Dynasty", "Household", "Council" },
                 HelpTopic = "assignments",
                 Targets = w => new EntityView[] { w.PlayerCharacter.House },
                 IsValid = (w, t) => AssignableCharacters(w).Any() && w.PlayerCharacter.GetFaction().Systems.Any(),

@@ -20,37 +20,42 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             CharacterView heir = pc.House.Heir;
             if (heir != null && heir.IsAlive && heir.IsAdult && !heir.IsMarried)
             {
-                list.Add(new Suggestion("UnmarriedHeir", "people", "Your heir " + heir.GetName() + " is of age and unmarried.", heir));
+                list.Add(new Suggestion("UnmarriedHeir", "people", "Your heir " + heir.GetName() + " is of age and unmarried.", typeof(FamilySubPanel), heir));
             }
 
             List<StarSystemView> restless = pc.GetFaction().Systems.Where(s => s.Unrest > 50f).ToList();
             if (restless.Count > 0)
             {
-                list.Add(new Suggestion("HighUnrest", "security", "Unrest is high in " + string.Join(", ", restless.Select(s => s.GetName())) + ".", restless.ToArray()));
+                list.Add(new Suggestion("HighUnrest", "security", "Unrest is high in " + string.Join(", ", restless.Select(s => s.GetName())) + ".", typeof(RebellionRiskSubPanel), restless.ToArray()));
             }
 
             List<StarSystemView> unsettled = world.Systems.Where(s => !s.IsColonized && s.LinkedSystems.Any(l => l.Faction == pc.GetFaction())).ToList();
             if (unsettled.Count > 0 && pc.Wealth >= 100f)
             {
-                list.Add(new Suggestion("ColonySite", "balance", "You can afford to settle a free system next to yours.", unsettled.ToArray()));
+                list.Add(new Suggestion("ColonySite", "balance", "You can afford to settle a free system next to yours.", null, unsettled.ToArray()));
             }
 
             if (pc.ActionPoints > 0)
             {
-                list.Add(new Suggestion("UnusedActionPoints", "contexttree", "You have " + pc.ActionPoints + " action points left this turn.", pc));
+                list.Add(new Suggestion("UnusedActionPoints", "contexttree", "You have " + pc.ActionPoints + " action points left this turn.", null, pc));
             }
             return list;
         }
 
-        /// <summary>A hint by key, pointing at one or more entities; the first is where the camera goes.</summary>
+        /// <summary>
+        /// A hint by key, pointing at one or more entities, and at the sub-panel of theirs to open if
+        /// any; the first entity is where the camera goes.
+        /// </summary>
         private sealed class Suggestion : IPlayerSuggestion
         {
             private readonly EntityView[] Entities;
+            private readonly System.Type[] InfoSequence;
 
-            public Suggestion(string key, string iconID, string tooltip, params EntityView[] entities)
+            public Suggestion(string key, string iconID, string tooltip, System.Type subPanel, params EntityView[] entities)
             {
                 Key = key;
                 Entities = entities;
+                InfoSequence = subPanel == null ? new System.Type[0] : new[] { subPanel };
                 Icon = new SimpleTextElement(key, LazyText.Get(tooltip), entities[0], new SimpleImage(iconID, ColorLibrary.UIHighlighted));
             }
 
@@ -58,7 +63,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
 
             public ITextElement Icon { get; }
 
-            public IEnumerable<SuggestedInfoView> SuggestedInfos => Entities.Select(e => new SuggestedInfoView(e, new System.Type[0])).ToList();
+            public IEnumerable<SuggestedInfoView> SuggestedInfos => Entities.Select(e => new SuggestedInfoView(e, InfoSequence)).ToList();
         }
     }
 }

@@ -275,7 +275,10 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             int children = 1 + random.Next(2);
             for (int i = 0; i < children; i++)
             {
-                CharacterView child = AddCharacter(world, random, house, random.Next(2) == 0 ? BiologicalSex.Male : BiologicalSex.Female, 8 + random.Next(14), seat);
+                // The heir is grown and unmarried, a woman in every other house, so that there are
+                // matches to offer to a character of either sex.
+                BiologicalSex childSex = i == 0 ? (world.Houses.Count() % 2 == 0 ? BiologicalSex.Female : BiologicalSex.Male) : random.Next(2) == 0 ? BiologicalSex.Male : BiologicalSex.Female;
+                CharacterView child = AddCharacter(world, random, house, childSex, i == 0 ? 18 + random.Next(4) : 8 + random.Next(14), seat);
                 child.Data.ParentIDs.Add(head.Data.ID);
                 child.Data.ParentIDs.Add(spouse.Data.ID);
                 if (i == 0)
