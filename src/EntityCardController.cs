@@ -207,8 +207,6 @@ internal class EntityCardController : GalaxyUpdateLinkedBehaviour {
             // which is why only it is released in OnDestroy.
             CharacterCard = MainManager.GlobalObjectPool.Get<RevisedCharacterCardController>(gameObject);
             UIFactory.SetCustomStretch(CharacterCard.gameObject, 0, 0, 1, 1);
-            // The character card takes the tooltip flag before the click flag, the reverse of the
-            // domain, star system and dead faction cards.
             CharacterCard.InitializeRevisedCharacterCardController(GameManager, IsTooltipped, IsClickable);
             CharacterCard.PortraitClicked += CharacterCard_PortraitClicked;
 

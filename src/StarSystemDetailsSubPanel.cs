@@ -3,34 +3,27 @@ using Telmetra.StarDynasties.Engine.Text;
 using Telmetra.StarDynasties.Engine.UI;
 using Telmetra.StarDynasties.Engine.Views;
 using Telmetra.StarDynasties.Engine.Views.Views;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
 /// The star-system panel's own tab: the cards of the system's installations
-/// (InstallationsPanelController), or a line saying it has none.
+/// (InstallationsPanelController).
 /// </summary>
 internal class StarSystemDetailsSubPanel : ExternalSubPanelController, TabbedSubPanelsController.IInternalSubPanel
 {
-    private const float TextHeight = 40f;
-
     private InstallationsPanelController Installations;
-    private TextRenderer NoInstallationsText;
 
     protected override void Awake()
     {
         base.Awake();
         Installations = UIFactory.CreateWithComponent<InstallationsPanelController>(MainPanel);
-        NoInstallationsText = TextRenderer.CreateWithinContainer(MainPanel);
     }
 
     public void InitializeInternalPanel(GameManager gameManager, EntityView entity, Vector2 drawArea)
     {
         InitializeExternalSubPanelController(gameManager, null, drawArea.ToUISize());
         Installations.InitializeInstallationsPanelController(GameManager, MainPanelSize.x);
-        NoInstallationsText.InitializeTextRenderer(GameManager, TextType.ContentText, TextAlignmentOptions.Center,
-            LazyText.Get(Parameters.GetString("StarSystemPanel.DetailsSubPanel.NoInstallations")));
     }
 
     public override void SetEntity(EntityView entity)
@@ -44,13 +37,8 @@ internal class StarSystemDetailsSubPanel : ExternalSubPanelController, TabbedSub
         Installations.Set(starSystem);
 
         // No rows, no height: an empty colonised system comes out a row's spacing below zero.
-        bool hasInstallations = Installations.Size.y > 0f;
-        Installations.gameObject.SetActive(hasInstallations);
-        NoInstallationsText.ContainerObject.SetActive(!hasInstallations);
-
-        float height = hasInstallations ? Installations.Size.y : TextHeight;
-        Installations.gameObject.SetPositionInFixedParent(new Rect(0f, 0f, MainPanelSize.x, Mathf.Max(0f, Installations.Size.y)));
-        NoInstallationsText.ContainerObject.SetPositionInFixedParent(new Rect(0f, 0f, MainPanelSize.x, TextHeight));
+        float height = Mathf.Max(0f, Installations.Size.y);
+        Installations.gameObject.SetPositionInFixedParent(new Rect(0f, 0f, MainPanelSize.x, height));
 
         MainPanel.GetComponent<LayoutElement>().preferredHeight = height;
     }

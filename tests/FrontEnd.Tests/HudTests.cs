@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -48,7 +49,7 @@ public class HudTests
             }
 
             // The labels follow what an action spends.
-            run.Do("click Actions", "frames 3", Drill, "frames 2", Drill, "frames 2", "click Act", "frames 3", "click \"Wait for better offers\"", "frames 5");
+            run.Do("click Actions", "frames 3", TurnTests.Drill, "frames 2", TurnTests.Drill, "frames 2", "click Act", "frames 3", "click \"Wait for better offers\"", "frames 5");
             Assert.Matches("\"2\"\\n\\s*AP Icon", run.Screen());
         }
     }
@@ -67,8 +68,10 @@ public class HudTests
             Assert.Contains(hint, run.Screen());
 
             run.Do("click " + FirstHint, "frames 3");
+            // The heir's panel opens on the Family tab the hint names, not on its first tab.
             Assert.Same(heir, game.EntityViewManager.LeftEntity);
             Assert.Contains("\"Family\"", run.Screen());
+            Assert.DoesNotContain("\"Feelings\"", run.Screen());
 
             run.Do("rclick " + FirstHint, "frames 2", "hover " + FirstHint, "frames 30");
             Assert.DoesNotContain(hint, run.Screen());
@@ -111,6 +114,116 @@ public class HudTests
         }
     }
 
+    [Fact]
+    public void GuidedScenarioKeepsTheBottomRightToolbarAndEndTurnBehindTheirLocks()
+    {
+        using (var run = new ProgramRun())
+        {
+            run.Do("frames 3", "key Space", "frames 3");
+            run.RunUntil(() => Object.FindObjectOfType<GameManager>()?.Game != null);
+            run.Do("frames 5");
+            var tutorial = Object.FindObjectOfType<GameManager>().Game.TutorialStateManager;
+            Assert.DoesNotContain("\"End Turn\"", run.Screen());
+
+            // The guided scenario's messages open the locks as it goes.
+            tutorial.Unlock(TutorialLock.ShowBottomRightPanel);
+            run.Do("frames 2");
+            Assert.True(run.IsShownDisabled("End Turn"));
+            tutorial.Unlock(TutorialLock.EndTurnButton);
+            run.Do("frames 2");
+            Assert.False(run.IsShownDisabled("End Turn"));
+        }
+    }
+
+    [Fact]
+    public void QuickbarPinsADroppedEntityKeepsItInTheSaveAndLetsItGo()
+    {
+        string folder, name;
+        using (var run = new ProgramRun())
+        {
+            folder = run.Folder;
+            run.StartNewGame();
+            run.Do("click OK", "frames 3");
+            GameManager game = Object.FindObjectOfType<GameManager>();
+            name = game.Game.GalaxyView.PlayerCharacter.GetName();
+
+            run.Do("drag \"Portrait (" + name + ")\" \"Slot (2)/Background Test\"", "frames 2");
+            Assert.Same(game.Game.GalaxyView.PlayerCharacter, game.Quickbar[1]);
+            run.Do("key LeftControl rclick " + SlotPortrait(2, name), "frames 2");
+            Assert.Null(game.Quickbar[1]);
+            run.Do("drag \"Portrait (" + name + ")\" \"Slot (3)/Background Test\"", "frames 2", "drag " + SlotPortrait(3, name) + " \"End Turn\"", "frames 2");
+            Assert.Null(game.Quickbar[2]);
+
+            run.Do("drag \"Portrait (" + name + ")\" \"Slot (4)/Background Test\"", "frames 2", "key Escape", "frames 2", "click Save Game", "frames 3");
+        }
+        using (var run = new ProgramRun(folder: folder))
+        {
+            run.OpenMenu();
+            run.Do("click Continue");
+            run.RunUntil(() => Object.FindObjectOfType<GameManager>()?.Game != null);
+            run.Do("frames 5");
+            Assert.Equal(name, Object.FindObjectOfType<GameManager>().Quickbar[3]?.GetName());
+        }
+    }
+
+    [Fact]
+    public void ContrastFollowsHoverThenPinThenPlayerAndTheFlipButtonSwapsItWithTheFocus()
+    {
+        using (var run = new ProgramRun())
+        {
+            run.StartNewGame();
+            run.Do("click OK", "frames 3");
+            GameManager game = Object.FindObjectOfType<GameManager>();
+            var pc = game.Game.GalaxyView.PlayerCharacter;
+            var heir = pc.House.Heir;
+            Assert.Contains("\"" + pc.GetName() + " (you)\"", run.Screen());
+
+            // The heir's hint opens the heir's panel, whose portrait is dropped on the contrast slot.
+            run.Do("click " + FirstHint, "frames 2", "drag \"Portrait (" + heir.GetName() + ")\" \"Slot (1)/Background Test\"", "frames 2");
+            Assert.Same(heir, game.ContrastedCharacterManager.ContrastCharacter);
+            Assert.Contains("\"" + heir.GetName() + " of " + pc.House.GetName() + "\"", run.Screen());
+            run.Do("hover \"Portrait (" + pc.GetName() + ")\"", "frames 2");
+            Assert.Same(pc, game.ContrastedCharacterManager.ContrastCharacter);
+            run.Do("hover \"End Turn\"", "frames 2");
+            Assert.Same(heir, game.ContrastedCharacterManager.ContrastCharacter);
+
+            run.Do("click \"Portrait (" + pc.GetName() + ")\"", "frames 2", "click [verticalflip]", "frames 2");
+            Assert.Same(heir, game.EntityViewManager.LeftEntity);
+            Assert.Same(pc, game.Quickbar.ContrastedCharacter);
+
+            run.Do("key LeftControl rclick " + SlotPortrait(1, pc.GetName()), "frames 2");
+            Assert.Null(game.Quickbar.ContrastedCharacter);
+            Assert.Same(pc, game.ContrastedCharacterManager.ContrastCharacter);
+        }
+    }
+
+    [Fact]
+    public void ExpeditionsPanelFillsEachTurnAndOpensItsCodexTopic()
+    {
+        using (var run = new ProgramRun())
+        {
+            run.StartNewGame();
+            run.Do("click OK", "frames 3");
+            GameManager game = Object.FindObjectOfType<GameManager>();
+            run.Do("hover \"Expeditions Panel/Tooltip Detector\"", "frames 30");
+            Assert.Contains("\"Expedition points: 0 of 1,300. |", run.Screen());
+
+            run.Do("click End Turn", "frames 5", "hover \"Expeditions Panel/Tooltip Detector\"", "frames 30");
+            Assert.Contains("\"Expedition points: " + game.Game.GalaxyView.ExpeditionPoints.ToString("n0") + " of 1,300. |", run.Screen());
+            Assert.True(game.Game.GalaxyView.ExpeditionPoints > 0);
+            Assert.Equal(game.Game.GalaxyView.ExpeditionPoints / 1300f, game.ActionManager.BottomRightToolbarController.ExpeditionsPanel.GetComponentInChildren<BarController>().Value);
+
+            run.Do("click \"Expeditions Panel/Tooltip Detector\"", "frames 2");
+            Assert.Equal("Codex: Expeditions", WindowTitle(run.Screen()));
+        }
+    }
+
+    /// <summary>The portrait of the character card in a quickbar slot (numbered from 1).</summary>
+    private static string SlotPortrait(int slot, string name)
+    {
+        return "\"Slot (" + slot + ")/Entity Card (" + name + ")/Revised Character Card (" + name + ")/Character Card (" + name + ")/Portrait (" + name + ")\"";
+    }
+
     /// <summary>The title on the header tab of the window shown, if any.</summary>
     private static string WindowTitle(string screen)
     {
@@ -119,23 +232,4 @@ public class HudTests
     }
 
     private const string FirstHint = "\"Hints Panel/IconStyledButtonController\"";
-
-    private const string Drill = "click \"Action List Item/IconStyledButtonController\"";
-}
-
-public class HudExplore
-{
-    [Fact]
-    public void Explore()
-    {
-        using (var run = new ProgramRun())
-        {
-            run.Do("frames 3", "key Space", "frames 3");
-            for (int i = 0; i < 300 && Object.FindObjectOfType<GameManager>()?.Game == null; i++) { System.Threading.Thread.Sleep(10); run.Do("frames 1"); }
-            run.Do("frames 10", "screen");
-            var game = Object.FindObjectOfType<GameManager>();
-            var t = game.Game.TutorialStateManager;
-            System.IO.File.WriteAllText("/tmp/jt-hud.txt", run.Printed + "\nLOCKS " + string.Join(",", System.Enum.GetValues(typeof(Telmetra.StarDynasties.Engine.RevisedTutorial.TutorialLock)).Cast<Telmetra.StarDynasties.Engine.RevisedTutorial.TutorialLock>().Where(l => t.IsUnlocked(l))) + " tut=" + t.IsTutorialGame);
-        }
-    }
 }

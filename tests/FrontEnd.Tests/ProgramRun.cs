@@ -12,6 +12,7 @@ internal sealed class ProgramRun : IDisposable
     private readonly StringWriter Output = new StringWriter();
     private readonly TextWriter ConsoleOut = Console.Out;
     private int Read;
+    private static bool CleanedEndedRoots;
 
     public Runner Runner { get; }
     public string Folder { get; }
@@ -37,7 +38,22 @@ internal sealed class ProgramRun : IDisposable
     /// </summary>
     private static string CreateFolder()
     {
-        string folder = Path.Combine(Path.GetTempPath(), "frontend-tests", Guid.NewGuid().ToString("N"));
+        // One root per test process; a restart reuses its folder, so a run cannot delete its own
+        // when it ends. The roots of test processes that have ended go at the first start.
+        string tests = Path.Combine(Path.GetTempPath(), "frontend-tests");
+        string root = Path.Combine(tests, Environment.ProcessId.ToString());
+        if (!CleanedEndedRoots && Directory.Exists(tests))
+        {
+            CleanedEndedRoots = true;
+            foreach (string other in Directory.GetDirectories(tests))
+            {
+                if (!int.TryParse(Path.GetFileName(other), out int id) || !IsRunning(id))
+                {
+                    Directory.Delete(other, true);
+                }
+            }
+        }
+        string folder = Path.Combine(root, Guid.NewGuid().ToString("N"));
         foreach (string name in new[] { "Resources", "Config" })
         {
             string source = Path.Combine(AppContext.BaseDirectory, name);
@@ -50,6 +66,18 @@ internal sealed class ProgramRun : IDisposable
         }
         File.Copy(Path.Combine(AppContext.BaseDirectory, "tutorial.sav"), Path.Combine(folder, "tutorial.sav"));
         return folder;
+    }
+
+    private static bool IsRunning(int processId)
+    {
+        try
+        {
+            return !System.Diagnostics.Process.GetProcessById(processId).HasExited;
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
     }
 
     /// <summary>Runs the commands and returns what the program printed meanwhile.</summary>

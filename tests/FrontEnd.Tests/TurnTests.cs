@@ -107,6 +107,30 @@ public class TurnTests
     }
 
     [Fact]
+    public void ActionsTabOfAnEntityPanelListsItsActionsWhileThePlayerCanAct()
+    {
+        using (var run = new ProgramRun())
+        {
+            run.StartNewGame();
+            var pc = Object.FindObjectOfType<GameManager>().Game.GalaxyView.PlayerCharacter;
+            run.Do("click \"Portrait (" + pc.GetName() + ")\"", "frames 3", "click Actions", "frames 3");
+            Assert.Contains("\"You cannot act now.\"", run.Screen());
+
+            run.Do("click OK", "frames 3");
+            string screen = run.Screen();
+            Assert.DoesNotContain("\"You cannot act now.\"", screen);
+            Assert.Contains("\"PERSONAL\"", screen);
+            Assert.Contains("\"Travel\"", screen);
+            Assert.Contains("\"Host a Feast\"", screen);
+
+            run.Do("click Act", "frames 5");
+            screen = run.Screen();
+            Assert.Contains("\"Where shall " + pc.GetName() + " travel?\"", screen);
+            Assert.Contains("\"You cannot act now.\"", screen);
+        }
+    }
+
+    [Fact]
     public void DataEntryDecisionTakesTheTypedName()
     {
         using (var run = new ProgramRun())
@@ -315,21 +339,5 @@ public class TurnTests
     }
 
     /// <summary>Drills into the first group row of the All Actions window.</summary>
-    private const string Drill = "click \"Action List Item/IconStyledButtonController\"";
-
-}
-public class TurnExplore
-{
-    [Fact]
-    public void Explore()
-    {
-        using (var run = new ProgramRun())
-        {
-            run.StartNewGame();
-            const string Drill = "click \"Action List Item/IconStyledButtonController\"";
-            run.Do("click OK", "frames 3", "screen", "click Actions", "frames 3", Drill, "frames 2", Drill, "frames 2", "click Act", "frames 5", "click \"Wait for better offers\"", "frames 5", "screen", "hover \"Happiness Indicator\"", "frames 30", "screen");
-            var game = Object.FindObjectOfType<GameManager>();
-            File.WriteAllText("/tmp/jt-printed.txt", run.Printed + "\nAP=" + game.Game.GalaxyView.PlayerCharacter.ActionPoints + " W=" + game.Game.GalaxyView.PlayerCharacter.Wealth);
-        }
-    }
+    internal const string Drill = "click \"Action List Item/IconStyledButtonController\"";
 }
