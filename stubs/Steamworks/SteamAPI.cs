@@ -15,8 +15,9 @@ namespace Steamworks
         public static bool IsOwned { get; set; }
 
         /// <summary>
-        /// Subscribes the user to a Workshop item installed in installFolder; kept across program
-        /// starts, and announced by RemoteStoragePublishedFileSubscribed_t on the next RunCallbacks.
+        /// Subscribes the user to a Workshop item installed in installFolder, as a line in the
+        /// user's file (SteamData/user.txt) does; announced by RemoteStoragePublishedFileSubscribed_t
+        /// on the next RunCallbacks. Added between sessions, it waits for the next SteamAPI.Init.
         /// </summary>
         public static void AddSubscribedItem(ulong id, string installFolder, uint timestamp)
         {
@@ -24,7 +25,8 @@ namespace Steamworks
         }
 
         /// <summary>
-        /// Ends the subscriptions a test added, so that the next program start finds none.
+        /// Drops the subscriptions a test added that no session has taken in; those written to a
+        /// user's file stay there.
         /// </summary>
         public static void ClearSubscribedItems()
         {

@@ -1,4 +1,4 @@
-// Stand-in for Steamworks.NET's SteamUserStats, SteamUGC, SteamFriends, SteamUser and SteamUtils, answering from the in-memory session.
+// Stand-in for Steamworks.NET's SteamUserStats, SteamUGC, SteamFriends, SteamUser and SteamUtils, answering from the session.
 using System;
 using System.IO;
 
@@ -119,6 +119,7 @@ namespace Steamworks
                 Console.WriteLine("Steam overlay: achievement unlocked: " + name);
             }
             SteamSession.UnannouncedAchievements.Clear();
+            SteamSession.Save();
             SteamSession.Queue(() => SteamSession.Dispatch(new UserStatsStored_t
             {
                 m_nGameID = SteamSession.AppId.m_AppId,
@@ -144,8 +145,8 @@ namespace Steamworks
     }
 
     /// <summary>
-    /// Workshop: items the user creates (cleared with the session) and items a test subscribed the
-    /// user to (SteamStandIn.AddSubscribedItem), which are installed where the test says.
+    /// Workshop: items the user creates and items the user is subscribed to (a line in the user's
+    /// file, or SteamStandIn.AddSubscribedItem), which are installed in the folder given there.
     /// </summary>
     public static class SteamUGC
     {
@@ -154,6 +155,7 @@ namespace Steamworks
             SteamSession.Require();
             var item = new WorkshopItem { Id = SteamSession.NextItemId(), AppId = nConsumerAppId };
             SteamSession.CreatedItems[item.Id] = item;
+            SteamSession.Save();
             return SteamSession.Call(new CreateItemResult_t
             {
                 m_eResult = EResult.k_EResultOK,
@@ -207,6 +209,7 @@ namespace Steamworks
                 item.Title = update.Title ?? item.Title;
                 item.ContentFolder = update.ContentFolder ?? item.ContentFolder;
                 item.PreviewFile = update.PreviewFile ?? item.PreviewFile;
+                SteamSession.Save();
             }
             return SteamSession.Call(new SubmitItemUpdateResult_t { m_eResult = result });
         }
@@ -270,14 +273,14 @@ namespace Steamworks
             {
                 punSizeOnDisk += (ulong)file.Length;
             }
-            pchFolder = item.InstallFolder;
+            pchFolder = Path.GetFullPath(item.InstallFolder);
             punTimeStamp = item.TimeStamp;
             return true;
         }
 
         /// <summary>
-        /// Nothing to fetch: the subscribed item's files are where the test put them, so the download
-        /// ends on the next RunCallbacks. False for items the user is not subscribed to.
+        /// Nothing to fetch: the subscribed item's files are where its subscription says, so the
+        /// download ends on the next RunCallbacks. False for items the user is not subscribed to.
         /// </summary>
         public static bool DownloadItem(PublishedFileId_t nPublishedFileID, bool bHighPriority)
         {

@@ -1,6 +1,7 @@
-// Stand-in for the Steam client's side of a session: the user's stats, Workshop items and the callback queue, kept in memory.
+// Stand-in for the Steam client's side of a session: the user's stats, Workshop items and the callback queue, kept in memory and in the user's file.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Steamworks
 {
@@ -20,8 +21,11 @@ namespace Steamworks
     }
 
     /// <summary>
-    /// Everything is per process. Init and Shutdown clear it all except the app id, ownership and
-    /// the subscribed items a test added, so a program started again starts clean.
+    /// Init and Shutdown clear the session, all but the app id, ownership and the subscribed items
+    /// a test added between sessions, which the next Init takes in. What Steam keeps for the user
+    /// between launches (stats, achievements, the items the user created and the subscriptions)
+    /// Init reads from SteamData/user.txt under the working directory, and each change is written
+    /// back there: one line a value, its fields split by tabs.
     /// </summary>
     internal static class SteamSession
     {
@@ -29,6 +33,7 @@ namespace Steamworks
         private static readonly object Gate = new object();
 
         public static bool IsRunning;
+        private static string UserFile;
         public static AppId_t AppId;
         public static SteamAPIWarningMessageHook_t WarningHook;
 
@@ -52,7 +57,17 @@ namespace Steamworks
             lock (Gate)
             {
                 Clear();
+                UserFile = Path.Combine(Environment.CurrentDirectory, "SteamData", "user.txt");
+                bool added = SubscribedItems.Count > 0;
+                if (File.Exists(UserFile))
+                {
+                    Load();
+                }
                 IsRunning = true;
+                if (added)
+                {
+                    Save();
+                }
             }
         }
 
@@ -61,7 +76,73 @@ namespace Steamworks
             lock (Gate)
             {
                 Clear();
+                SubscribedItems.Clear();
+                UserFile = null;
                 IsRunning = false;
+            }
+        }
+
+        /// <summary>
+        /// A subscription a test added before the start stays over the file's line for that item.
+        /// </summary>
+        private static void Load()
+        {
+            foreach (var line in File.ReadAllLines(UserFile))
+            {
+                var fields = line.Split('\t');
+                switch (fields[0])
+                {
+                    case "stat":
+                        Stats[fields[1]] = int.Parse(fields[2]);
+                        break;
+                    case "achievement":
+                        Achievements.Add(fields[1]);
+                        break;
+                    case "item":
+                        var item = new WorkshopItem { Id = ulong.Parse(fields[1]), AppId = new AppId_t(uint.Parse(fields[2])), Title = fields[3], ContentFolder = fields[4], PreviewFile = fields[5] };
+                        CreatedItems[item.Id] = item;
+                        break;
+                    case "subscribed":
+                        var id = ulong.Parse(fields[1]);
+                        if (!SubscribedItems.Exists(subscribed => subscribed.Id == id))
+                        {
+                            SubscribedItems.Add(new WorkshopItem { Id = id, TimeStamp = uint.Parse(fields[2]), InstallFolder = fields[3] });
+                        }
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Writes the user's file again; outside a session there is none to write.
+        /// </summary>
+        public static void Save()
+        {
+            lock (Gate)
+            {
+                if (UserFile == null)
+                {
+                    return;
+                }
+                var lines = new List<string>();
+                foreach (var stat in Stats)
+                {
+                    lines.Add("stat\t" + stat.Key + "\t" + stat.Value);
+                }
+                foreach (var name in Achievements)
+                {
+                    lines.Add("achievement\t" + name);
+                }
+                foreach (var item in CreatedItems.Values)
+                {
+                    lines.Add(string.Join("\t", "item", item.Id, item.AppId.m_AppId, item.Title, item.ContentFolder, item.PreviewFile));
+                }
+                foreach (var item in SubscribedItems)
+                {
+                    lines.Add(string.Join("\t", "subscribed", item.Id, item.TimeStamp, item.InstallFolder));
+                }
+                Directory.CreateDirectory(Path.GetDirectoryName(UserFile));
+                File.WriteAllLines(UserFile, lines);
             }
         }
 
@@ -79,10 +160,6 @@ namespace Steamworks
             CreatedItems.Clear();
             Updates.Clear();
             LastUpdate = 0;
-            foreach (var item in SubscribedItems)
-            {
-                item.DownloadPending = false;
-            }
         }
 
         /// <summary>
@@ -221,6 +298,7 @@ namespace Steamworks
             {
                 SubscribedItems.RemoveAll(item => item.Id == id);
                 SubscribedItems.Add(new WorkshopItem { Id = id, InstallFolder = installFolder, TimeStamp = timestamp });
+                Save();
             }
             Queue(() => Dispatch(new RemoteStoragePublishedFileSubscribed_t
             {
@@ -254,7 +332,7 @@ namespace Steamworks
         }
 
         /// <summary>
-        /// New ids follow every id in use, the test's subscribed items included.
+        /// New ids follow every id in use, the subscribed items' included.
         /// </summary>
         public static ulong NextItemId()
         {
