@@ -105,6 +105,7 @@ public class ModsTests
     [Fact]
     public void UploaderRenamesAndPublishesOwnModThenUpdatesTheSameItem()
     {
+        string folder;
         using (var run = new ProgramRun(prepare: f =>
         {
             Menu(f, true);
@@ -132,6 +133,18 @@ public class ModsTests
             Assert.DoesNotContain("Create Item", printed);
             Assert.Contains("result = k_EResultOK", printed);
             Assert.Contains("Steam overlay: steam://url/CommunityFilePage/1", printed);
+            folder = run.Folder;
+        }
+        // Steam keeps the item: the next launch updates it, and a new mod gets the next id.
+        using (var run = new ProgramRun(folder: folder, prepare: f => Mod(f, "second", "Second")))
+        {
+            string printed = run.Do("frames 5", "key Space", "frames 5", "click UPLOADER", "frames 2", "click My Mod", "frames 2", "click UPLOAD", "frames 3");
+            Assert.DoesNotContain("Create Item", printed);
+            Assert.Contains("result = k_EResultOK", printed);
+            Assert.Contains("Steam overlay: steam://url/CommunityFilePage/1", printed);
+
+            printed = run.Do("click Second", "frames 2", "click UPLOAD", "frames 3");
+            Assert.Contains("Steam overlay: steam://url/CommunityFilePage/2", printed);
         }
     }
 
@@ -171,6 +184,7 @@ public class ModsTests
     [Fact]
     public void WorkshopSyncCopiesNewerItemsAtStartAndTheMenuRebuildsOnModUpdated()
     {
+        string folder;
         using (var run = new ProgramRun(prepare: f =>
         {
             Menu(f, false, ("Mod-700-Timestamp", "100"));
@@ -190,6 +204,24 @@ public class ModsTests
             SteamStandIn.AddSubscribedItem(701, Path.Combine(run.Folder, "Workshop", "701"), 50);
             Assert.Contains("\"Fresh\"", run.Do("frames 3", "screen"));
             Assert.True(File.Exists(Path.Combine(run.Folder, "Mods", "701", "mod.json")));
+            folder = run.Folder;
+        }
+        // A subscription placed in the Steam stand-in's folder is copied at the next start, and
+        // again at the start after its timestamp grows.
+        string user = Path.Combine(folder, "SteamData", "user.txt");
+        Mod(folder, "../SteamData/Workshop/702", "Placed", "702", user: "999");
+        File.AppendAllText(user, "subscribed\t702\t10\tSteamData/Workshop/702\n");
+        using (var run = new ProgramRun(folder: folder))
+        {
+            run.Do("frames 3");
+            Assert.True(File.Exists(Path.Combine(folder, "Mods", "702", "mod.json")));
+        }
+        File.WriteAllText(Path.Combine(folder, "SteamData", "Workshop", "702", "data.txt"), "newer");
+        File.WriteAllText(user, File.ReadAllText(user).Replace("702\t10\t", "702\t20\t"));
+        using (var run = new ProgramRun(folder: folder))
+        {
+            run.Do("frames 3");
+            Assert.Equal("newer", File.ReadAllText(Path.Combine(folder, "Mods", "702", "data.txt")));
         }
     }
 

@@ -19,6 +19,7 @@ public class SteamTests
     [Fact]
     public void OpeningTheMenuAndStartingANewGameStoreTheirStats()
     {
+        string folder;
         using (var run = new ProgramRun())
         {
             Assert.Contains("StoreStats - success", run.OpenMenu());
@@ -27,6 +28,17 @@ public class SteamTests
 
             run.StartNewGame();
             Assert.Equal(1, Stat("Funnel_090_NewGameStart"));
+            Object.FindObjectOfType<GameManager>().UnlockAchievement(SteamAchievementKey.MakeMoney);
+            Assert.Contains("achievement unlocked: Complete10Turns", run.Do("frames 2"));
+            folder = run.Folder;
+        }
+        // Steam keeps them for the next launch: the stat reads back, the achievement is not new.
+        using (var run = new ProgramRun(folder: folder))
+        {
+            run.OpenMenu();
+            Assert.Equal(1, Stat("Funnel_090_NewGameStart"));
+            SteamManager.Wrapper.UnlockAchievement(SteamAchievementKey.MakeMoney);
+            Assert.DoesNotContain("achievement unlocked", run.Do("frames 2"));
         }
     }
 
