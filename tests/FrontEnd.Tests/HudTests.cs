@@ -125,12 +125,11 @@ public class HudTests
             var tutorial = Object.FindObjectOfType<GameManager>().Game.TutorialStateManager;
             Assert.DoesNotContain("\"End Turn\"", run.Screen());
 
-            // The guided scenario's messages open the locks as it goes.
-            tutorial.Unlock(TutorialLock.ShowBottomRightPanel);
+            // The guided scenario's messages open the locks as it goes: the End Turn step opens the
+            // one that the toolbar and its End Turn button both read.
+            tutorial.Unlock(TutorialLock.EndTurn);
             run.Do("frames 2");
-            Assert.True(run.IsShownDisabled("End Turn"));
-            tutorial.Unlock(TutorialLock.EndTurnButton);
-            run.Do("frames 2");
+            Assert.Contains("\"End Turn\"", run.Screen());
             Assert.False(run.IsShownDisabled("End Turn"));
         }
     }

@@ -143,8 +143,9 @@ public class SaveLoadTests
     }
 
     /// <summary>
-    /// The guided scenario holds autosaves back until its lock opens. Its End Turn button stays
-    /// locked until the lessons reach it, so the turn is ended as that button does.
+    /// Autosaves wait for their tutorial lock, which the guided scenario opens from the start (no
+    /// lesson opens it); locked, they wait. Its End Turn button stays locked until the lessons
+    /// reach it, so the turn is ended as that button does.
     /// </summary>
     [Fact]
     public void AutosaveWaitsForTheTutorialLock()
@@ -157,6 +158,7 @@ public class SaveLoadTests
             GameManager manager = Object.FindObjectOfType<GameManager>();
             string saves = SavesFolder(run.Folder);
 
+            manager.Game.TutorialStateManager.Lock(TutorialLock.ProvialFilesOnly);
             manager.ActionManager.EndTurn();
             run.Do("frames 5");
             Assert.Empty(Directory.GetFiles(saves));

@@ -83,6 +83,17 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         /// <summary>
+        /// The locks the front end reads that no lesson opens, under any name: a tutorial game
+        /// starts with them open.
+        /// </summary>
+        private static readonly TutorialLock[] OpenFromStart =
+        {
+            TutorialLock.Resources, TutorialLock.Assignments, TutorialLock.InApp, TutorialLock.CloseFragmentedUpdates,
+            TutorialLock.PausedGame, TutorialLock.CompleteConceptMessages, TutorialLock.ProvialFilesOnly,
+            TutorialLock.AllowCombatRetreatChoice, TutorialLock.ExpeditionUpdateSeen
+        };
+
+        /// <summary>
         /// A tutorial game points its lessons at the player's systems, a neighbour to attack, and
         /// the characters they meet.
         /// </summary>
@@ -91,6 +102,11 @@ namespace Telmetra.StarDynasties.Engine
             var manager = new TutorialStateManager(isTutorialGame);
             if (isTutorialGame)
             {
+                foreach (TutorialLock tutorialLock in OpenFromStart)
+                {
+                    manager.Unlock(tutorialLock);
+                }
+
                 CharacterView pc = world.PlayerCharacter;
                 FactionView faction = pc.GetFaction();
                 StarSystemView home = world.Game.GalaxyView.PlayerHomeSystem;

@@ -4,8 +4,6 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
     public enum TutorialLock
     {
         ACouncilLeaderSelfSelectable,
-        ActionsButton,
-        ActionsTab,
         ActionsTutorial,
         AllowCombatRetreatChoice,
         ArmyLeft,
@@ -23,12 +21,9 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
         END_OF_TUTORIAL,
         EndPlayerTurn,
         EndTurn,
-        EndTurnButton,
         EnemyCanBeSelected,
-        ExpeditionTab,
         ExpeditionUpdateSeen,
         FleetLeft,
-        Galaxy,
         HeirDoesntMatter,
         InApp,
         InformationMenu,
@@ -38,7 +33,6 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
         LoadGame,
         MapButton,
         Marriage,
-        Navigate,
         PausedGame,
         PlayerCharacterSelfSelectable,
         Power,
@@ -47,9 +41,7 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
         RefineMenuCanBeOpened,
         Resources,
         RulerInLeftPanel,
-        ShowBottomRightPanel,
         SpyControls,
-        StarSystemSuggestions,
         SystemMapsAvailable,
         TUTORIAL_HEALTH,
         TUTORIAL_VASSAL_LIMIT,
@@ -62,6 +54,27 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
         UnlockDealFailedTooltip,
         VICTORY_SCORE_PANEL,
         VassalLimitShown,
-        WarsLeft
+        WarsLeft,
+
+        // Names the front end reads that no lesson opens, where the lesson that explains the same
+        // control opens it under another name: each is that name (same value).
+
+        // src/TurnAndEvents.cs:22-25: the End Turn step points at the End Turn button and opens
+        // EndTurn, which src/GameManager.cs:463 reads to show the bottom-right toolbar.
+        EndTurnButton = EndTurn,
+        ShowBottomRightPanel = EndTurn,
+        // src/ActionsTabMessage.cs:14,38,42: chained from src/RightClickMessage.cs:20, which opens
+        // ActionsTutorial, it boxes the toolbar's Actions button and the panel's Actions tab.
+        ActionsButton = ActionsTutorial,
+        ActionsTab = ActionsTutorial,
+        // src/IntrigueMessage.cs:28-31: opens SpyControls, then refreshes the expeditions panel
+        // that src/ExpeditionsPanelController.cs:94 shows.
+        ExpeditionTab = SpyControls,
+        // src/TutorialMessage.HaveFunTutorial.cs:48-51: opens END_OF_TUTORIAL and points at the
+        // hints panel (src/BottomLeftToolbarController.cs:105,236, src/GameManager.cs:467,
+        // src/RevisedSuggestionPanelController.cs:66).
+        Navigate = END_OF_TUTORIAL,
+        StarSystemSuggestions = END_OF_TUTORIAL,
+        Galaxy = END_OF_TUTORIAL
     }
 }

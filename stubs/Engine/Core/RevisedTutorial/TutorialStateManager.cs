@@ -99,7 +99,8 @@ namespace Telmetra.StarDynasties.Engine.RevisedTutorial
             {
                 foreach (TutorialLock tutorialLock in Enum.GetValues(typeof(TutorialLock)))
                 {
-                    if (LockedSet.Contains(tutorialLock.ToString()))
+                    // Remove, not Contains: an alias shares its name's value, and opens once.
+                    if (LockedSet.Remove(tutorialLock.ToString()))
                     {
                         opened.Add(tutorialLock);
                     }
