@@ -30,6 +30,9 @@ namespace Telmetra.StarDynasties.Engine
         /// <summary>Where a pending star-system choice goes; null when none is asked for.</summary>
         private Action<StarSystemView> StarSystemChoice;
 
+        /// <summary>Whose opinion of whom was asked for last, by character ids.</summary>
+        private (int From, int To) LastOpinionsOfView;
+
         /// <param name="makeTutorialStateManager">Makes the tutorial's state once the world's views exist.</param>
         internal Game(WorldData data, Func<World, TutorialStateManager> makeTutorialStateManager, ModSetup modSetup)
         {
@@ -308,6 +311,20 @@ namespace Telmetra.StarDynasties.Engine
             else
             {
                 PlayerUpdateSet?.Invoke(this, new PlayerUpdateSetEventArgs(update));
+            }
+        }
+
+        /// <summary>
+        /// One character's opinion of another is being looked at; the tutorial hears of it when
+        /// the pair is not the one looked at last.
+        /// </summary>
+        internal void ViewOpinions(CharacterView from, CharacterView to)
+        {
+            var pair = (from.Data.ID, to.Data.ID);
+            if (pair != LastOpinionsOfView)
+            {
+                LastOpinionsOfView = pair;
+                TutorialStateManager.Trigger(TutorialEvent.LastCharacterOpinionsOfViewChanged);
             }
         }
 

@@ -41,7 +41,10 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
             AgeAndDie(world, random);
             BeBorn(world, random);
             PostNews(world, random);
-            if (random.Next(2) == 0)
+            // The guided scenario's first turn ends with two decisions for the player: its lessons
+            // on events and on reactions each wait for one.
+            int petitions = data.IsTutorialGame && data.Tick == 1 ? 2 : random.Next(2) == 0 ? 1 : 0;
+            for (int i = 0; i < petitions; i++)
             {
                 AskPetition(world, random);
             }

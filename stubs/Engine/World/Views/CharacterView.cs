@@ -156,6 +156,10 @@ namespace Telmetra.StarDynasties.Engine.Views
         {
             if (character == null || character == this) return null;
             bool known = Data.Opinions.ContainsKey(character.Data.ID) || House == character.House;
+            if (known)
+            {
+                World.Game?.ViewOpinions(this, character);
+            }
             return known ? new RelationshipView(World, this, character) : null;
         }
 
