@@ -127,7 +127,8 @@ internal class TutorialDisplayManager : ExtendedBehaviour
     }
 
     /// <summary>
-    /// Glows over every system of the league, found by walking the lanes from its capital.
+    /// Glows over every system of the league that the map shows, found by walking the lanes from
+    /// its capital.
     /// </summary>
     public void ShowLeagueGlow(LeagueView league)
     {
@@ -324,8 +325,17 @@ internal class TutorialDisplayManager : ExtendedBehaviour
         return CreateAnnotation("Tutorial Arrow").SetConcise(AnnotationColor, MainManager.ResourceManager.GetImage("tutorial_arrow"));
     }
 
+    /// <summary>
+    /// Only over a system the map shows (as StarController shows its star), so that a glow gives
+    /// away no hidden system.
+    /// </summary>
     private void ShowGlow(StarSystemView starSystem)
     {
+        if (!starSystem.IsVisible && !GameManager.MapManager.ShowNonVisible)
+        {
+            return;
+        }
+
         Image glow = CreateAnnotation("Tutorial Glow").SetConcise(AnnotationColor.SetAlpha(0.5f), MainManager.ResourceManager.GetImage("tutorial_glow"));
         glow.rectTransform.anchorMin = Vector2.zero;
         glow.rectTransform.anchorMax = Vector2.zero;

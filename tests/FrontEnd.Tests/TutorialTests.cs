@@ -110,8 +110,12 @@ public class TutorialTests
             run.Do("click Next");
             Assert.Empty(Annotations("Tutorial Glow"));
             Assert.Empty(Annotations("Tutorial Arrow"));
+            // Leagues: a glow over each star the map shows (all in the league), none over hidden systems.
             run.Do("click Next");
-            Assert.Equal(Game.Game.GalaxyView.PlayerLeague.NumSystems, Annotations("Tutorial Glow").Count);
+            Transform stars = GameObject.Find("Stars").transform;
+            int shown = Enumerable.Range(0, stars.childCount).Count(i => stars.GetChild(i).gameObject.activeSelf);
+            Assert.Equal(shown, Annotations("Tutorial Glow").Count);
+            Assert.True(shown < Game.Game.GalaxyView.PlayerLeague.NumSystems);
         }
     }
 
