@@ -29,8 +29,10 @@ public class TutorialTests
             .Where(image => image.name == name).Select(image => image.rectTransform).ToList();
     }
 
+    private static string WindowTitle => Object.FindObjectOfType<TutorialWindow>()?.name;
+
     [Fact]
-    public void WelcomeChainRunsFromInitThroughNextAndTheSelectionToTheCharacterPanel()
+    public void WelcomeChainRunsFromInitThroughItsClicksTurnAndUpdatesToOpinionDetails()
     {
         using (var run = new ProgramRun())
         {
@@ -53,6 +55,43 @@ public class TutorialTests
             Assert.Contains("\"Your Character Panel\"", run.Screen());
             Assert.DoesNotContain("\"Your Character\"", run.Screen());
             Assert.Same(Game.Game.GalaxyView.PlayerCharacter, Game.EntityViewManager.LeftEntity);
+
+            // Each step's own title (the window is named after it) and no raw text key on screen.
+            string spouse = Game.Game.GalaxyView.PlayerCharacter.Spouses.Last().GetName();
+            var steps = new (string Title, string[] Commands)[]
+            {
+                ("Traits", new[] { "click Next" }), ("Skills", new[] { "click Next" }), ("Tabs", new[] { "click Next" }),
+                ("Colonies", new[] { "click Next" }), ("Factions", new[] { "click Next" }), ("Independence", new[] { "click Next" }),
+                ("Leagues", new[] { "click Next" }), ("Vassalage", new[] { "click Next" }), ("Unsettled Systems", new[] { "click Next" }),
+                ("Houses", new[] { "click Next" }), ("Members", new[] { "click Next" }),
+                // Waits for a member of the house to be selected anew.
+                ("Inheritance", new[] { "click [window_close_button]", CardPortrait }),
+                ("Victory and Loss", new[] { "click Next" }), ("End Turn", new[] { "click Next" }),
+                ("Events", new[] { "click End Turn", "frames 5" }), ("Reactions", new string[0]),
+                ("Happiness", new[] { "click Next" }), ("Opinions", new[] { "click Next" }),
+                // Waits for the spouse contrasted beside the player's own panel.
+                ("Opinion Details", new[] { "click [people]", "drag \"" + spouse + "\" \"Slot (1)\"" }),
+            };
+            foreach ((string title, string[] commands) in steps)
+            {
+                run.Do(commands);
+                // The first turn ends with decisions: the first brings Events, the next Reactions.
+                run.SeeUpdates(Game, () => WindowTitle == "Tutorial Window (" + title + ")");
+                Assert.Equal("Tutorial Window (" + title + ")", WindowTitle);
+                Assert.DoesNotContain("Tutorial.", run.Screen());
+                if (title == "End Turn")
+                {
+                    // The welcome update closes; End Turn, where the step points, is on screen and enabled.
+                    run.Do("click OK");
+                    Assert.True(Game.ActionManager.BottomRightToolbarController.isActiveAndEnabled);
+                    Assert.False(run.IsShownDisabled("End Turn"));
+                }
+            }
+
+            run.Do("click Next");
+            Assert.Null(WindowTitle);
+            Assert.True(Game.Game.TutorialStateManager.IsSeen<OpinionDetailsMessage>());
+            Assert.DoesNotContain("Missing text parameter", run.Printed);
         }
     }
 
