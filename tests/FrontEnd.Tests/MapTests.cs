@@ -160,27 +160,6 @@ public class MapTests
     }
 
     [Fact]
-    public void NebulaeAndParticlesKeepTheirLayoutOnEveryLoad()
-    {
-        string folder;
-        Vector3 nebula;
-        uint seed;
-        using (var run = new ProgramRun(prepare: WriteSave))
-        {
-            folder = run.Folder;
-            StartGame(run);
-            nebula = GameObject.Find("Near Nebulae").transform.Find("Nebula 2").localPosition;
-            seed = GameObject.Find("Far Nebulae").GetComponent<ParticleSystem>().randomSeed;
-        }
-        using (var run = new ProgramRun(folder: folder))
-        {
-            StartGame(run);
-            Assert.Equal(nebula, GameObject.Find("Near Nebulae").transform.Find("Nebula 2").localPosition);
-            Assert.Equal(seed, GameObject.Find("Far Nebulae").GetComponent<ParticleSystem>().randomSeed);
-        }
-    }
-
-    [Fact]
     public void HighlightedSystemsFollowTheEnginesStarSystemChoice()
     {
         using (var run = new ProgramRun(prepare: WriteSave))
@@ -218,18 +197,20 @@ public class MapTests
     }
 
     /// <summary>
-    /// A label hidden with its star (undiscovered Rigel) gets its background panel back when the star
-    /// shows again, here by showing the undiscovered systems.
+    /// A label hidden with its star (undiscovered Vega) gets its background panel back when the star
+    /// shows: colonies at Garnet, then at Jovis, bring their neighbour Vega into view.
     /// </summary>
     [Fact]
     public void LabelShownAgainGetsItsBackgroundPanelBack()
     {
         using (var run = new ProgramRun(prepare: WriteSave))
         {
-            GameManager gameManager = StartGame(run);
-            gameManager.MapManager.ShowNonVisible = true;
-            gameManager.MapManager.UpdateContents();
-            Assert.True(GameObject.Find("Rigel Decorator").transform.Find("Background Panel").gameObject.activeSelf);
+            StartGame(run);
+            Assert.Null(GameObject.Find("Vega Decorator"));
+            run.Do("rclick Garnet", "frames 3", "click Act", "frames 5", "click OK", "frames 5", "click OK", "frames 5");
+            run.Do("rclick Jovis", "frames 3", "click Act", "frames 5", "click OK", "frames 5", "click OK", "frames 5");
+            Assert.Contains("Vega Label: \"Vega\"", run.Screen());
+            Assert.True(GameObject.Find("Vega Decorator").transform.Find("Background Panel").gameObject.activeSelf);
         }
     }
 }

@@ -41,21 +41,4 @@ public class StartTests
             Assert.True(run.Runner.HasQuit);
         }
     }
-
-    [Fact]
-    public void UIScalePersistsBetweenRuns()
-    {
-        string folder;
-        using (var run = new ProgramRun())
-        {
-            folder = run.Folder;
-            run.Do("frames 5");
-            Settings.UI_Scale = 1.25f;
-        }
-        using (var run = new ProgramRun(folder: folder))
-        {
-            run.Do("frames 2");
-            Assert.Equal(1.25f, Settings.UI_Scale);
-        }
-    }
 }

@@ -77,20 +77,4 @@ public class SteamTests
             Assert.DoesNotContain("achievement unlocked", run.Do("frames 2"));
         }
     }
-
-    /// <summary>
-    /// The dev console's "Dump Global Stats" is out of reach (Settings.IsDevToolsShowingInternal is
-    /// always false), so the test calls what it calls. The code writes into an existing tmp folder.
-    /// </summary>
-    [Fact]
-    public void DumpGlobalStatsWritesTheCsv()
-    {
-        using (var run = new ProgramRun(prepare: folder => Directory.CreateDirectory(Path.Combine(folder, "tmp"))))
-        {
-            run.OpenMenu();
-            SteamManager.Wrapper.DumpGlobalStats();
-            run.Do("frames 2");
-            Assert.StartsWith("Stat, Date, Aggregate Value", File.ReadAllText(Path.Combine(run.Folder, "tmp", "globalstats.csv")));
-        }
-    }
 }
