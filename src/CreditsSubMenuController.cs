@@ -79,7 +79,7 @@ class CreditsSubMenuController : SubMenuController
 
         CreditsText = UIFactory.CreateWithComponent<TextRenderer>(creditsView);
         CreditsText.margin = new Vector4(8, 8, 8, 8);
-        // The file is read when the menu is built; if Config\credits.txt is missing,
+        // The file is read when the menu is built; if Config/credits.txt is missing,
         // File.ReadAllText throws here and the menu is not built.
         CreditsText.InitializeTextRenderer(null, TextType.NormalMedium, TextAlignmentOptions.Top, LazyText.Get(File.ReadAllText("Config/credits.txt")), TextLinkMode.Inactive);
 

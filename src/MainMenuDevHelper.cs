@@ -221,7 +221,7 @@ class MainMenuDevHelper : ExtendedBehaviour
     #region Private - Palette Methods
     private void SwitchToPalette(string filename)
     {
-        // "dark" is turned back into "Config\color_dark.pal", the reverse of the name trimming in
+        // "dark" is turned back into "Config/color_dark.pal", the reverse of the name trimming in
         // the static constructor.
         filename = "Config/color_" + filename + ".pal";
 

@@ -27,7 +27,7 @@ public class SaveFileManager
         SavesPath = @"Saves/";
         var version = Main.Version.ToString().Split(new char[] { '.' });
         // The folder uses only the first two version parts, e.g. version 0.10.3 saves to
-        // Saves\0.10\.
+        // Saves/0.10/.
         SavesPath += version[0] + "." + version[1] + @"/"; // 0.10
 
         Directory.CreateDirectory(SavesPath);

@@ -210,8 +210,7 @@ public class SteamWorkshopHandler
     {
         get
         {
-            // Follows the process working directory, not the executable location, and uses a
-            // Windows path separator.
+            // Follows the process working directory, not the executable location.
             return Environment.CurrentDirectory + "/Mods";
         }
     }
