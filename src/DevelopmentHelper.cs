@@ -7,15 +7,11 @@ using UnityEngine;
 /// <summary>
 /// Developer aids for a running game, on the game's Development Canvas. With the dev tools on,
 /// the F key toggles fast mode: updates that do not concern the player character are skipped
-/// unseen (UpdatePanelsManager) and game time runs faster, so timed waits (combat rounds, camera
-/// moves) pass sooner. The canvas is off while the main menu is over the game, and so is the
-/// faster time.
+/// unseen (UpdatePanelsManager). The canvas is off while the main menu is over the game.
 /// </summary>
 internal class DevelopmentHelper : ExtendedBehaviour
 {
     private static readonly ILog Log = LogManager.GetLogger(typeof(DevelopmentHelper));
-
-    private const float FastModeTimeScale = 4f;
 
     private GameManager GameManager;
     private TextRenderer FastModeLabel;
@@ -46,26 +42,6 @@ internal class DevelopmentHelper : ExtendedBehaviour
             Log.Info("Fast mode " + (IsFastMode ? "on" : "off"));
 
             FastModeLabel.ContainerObject.SetActive(IsFastMode);
-            Time.timeScale = IsFastMode ? FastModeTimeScale : 1f;
-        }
-    }
-
-    private void OnEnable()
-    {
-        if (IsFastMode)
-        {
-            Time.timeScale = FastModeTimeScale;
-        }
-    }
-
-    /// <summary>
-    /// Also runs when the game's screen is destroyed, so faster time never outlives it.
-    /// </summary>
-    private void OnDisable()
-    {
-        if (IsFastMode)
-        {
-            Time.timeScale = 1f;
         }
     }
 }
