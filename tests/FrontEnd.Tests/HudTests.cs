@@ -21,7 +21,7 @@ public class HudTests
             var faction = game.Game.GalaxyView.PlayerFaction;
             string vassals = faction.NumVassals + "/" + faction.MaxVassals;
             string screen = run.Screen();
-            Assert.Equal("Revised Character Card (" + pc.GetName() + ")", game.ActionManager.BottomLeftToolbarController.GetComponentInChildren<RevisedCharacterCardController>().name);
+            Assert.Equal("Revised Character Card (" + pc.GetName() + ")", game.ActionManager.BottomLeftToolbarController.gameObject.GetComponentInChildren<RevisedCharacterCardController>().name);
             Assert.Matches("\"" + Math.Floor(pc.Wealth) + "\"\\n\\s*Money Icon", screen);
             Assert.Matches("\"" + vassals + "\"\\n\\s*Vassal Icon", screen);
             Assert.Matches("\"3\"\\n\\s*AP Icon", screen);
@@ -210,7 +210,7 @@ public class HudTests
             run.Do("click End Turn", "frames 5", "hover \"Expeditions Panel/Tooltip Detector\"", "frames 30");
             Assert.Contains("\"Expedition points: " + game.Game.GalaxyView.ExpeditionPoints.ToString("n0") + " of 1,300. |", run.Screen());
             Assert.True(game.Game.GalaxyView.ExpeditionPoints > 0);
-            Assert.Equal(game.Game.GalaxyView.ExpeditionPoints / 1300f, game.ActionManager.BottomRightToolbarController.ExpeditionsPanel.GetComponentInChildren<BarController>().Value);
+            Assert.Equal(game.Game.GalaxyView.ExpeditionPoints / 1300f, game.ActionManager.BottomRightToolbarController.ExpeditionsPanel.gameObject.GetComponentInChildren<BarController>().Value);
 
             run.Do("click \"Expeditions Panel/Tooltip Detector\"", "frames 2");
             Assert.Equal("Codex: Expeditions", WindowTitle(run.Screen()));

@@ -89,8 +89,8 @@ public class ModsTests
             var mods = new System.Collections.Generic.List<ModMetadata>();
             game.ModSetup.AppendMods(mods);
             Assert.Equal("Alpha", Assert.Single(mods).Name);
-            Assert.Equal(7, MainManager.ResourceManager.GetImage("art").texture.width);
-            Assert.NotEqual(5, MainManager.ResourceManager.GetImage("other").texture.width);
+            Assert.Equal(7, MainManager.ResourceManager.GetImage("art").rect.width);
+            Assert.NotEqual(5, MainManager.ResourceManager.GetImage("other").rect.width);
 
             // A Workshop item arriving mid-game makes the engine reload its mods; the folders are
             // read again.
@@ -98,7 +98,7 @@ public class ModsTests
             Mod(run.Folder, "../Workshop/800", "Arrived", "800");
             SteamStandIn.AddSubscribedItem(800, Path.Combine(run.Folder, "Workshop", "800"), 1);
             run.Do("frames 3");
-            Assert.Equal(9, MainManager.ResourceManager.GetImage("later").texture.width);
+            Assert.Equal(9, MainManager.ResourceManager.GetImage("later").rect.width);
         }
     }
 

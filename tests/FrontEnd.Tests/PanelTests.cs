@@ -134,7 +134,7 @@ public class PanelTests
             ExtendedBehaviour panel = game.PanelManager.LeftPanelController;
 
             // The Accounts tab holds a list, a slider and a ribbon; the wrapper moves, its child fills it.
-            foreach (Component control in new Component[] { panel.GetComponentInChildren<ExternalListController>(), panel.GetComponentInChildren<ExternalSliderController>(), panel.GetComponentInChildren<ExternalCharacterRibbonController>() })
+            foreach (Component control in new Component[] { panel.gameObject.GetComponentInChildren<ExternalListController>(), panel.gameObject.GetComponentInChildren<ExternalSliderController>(), panel.gameObject.GetComponentInChildren<ExternalCharacterRibbonController>() })
             {
                 ((IControlController)control).Rect = new UIRect(10, 20, 300, 40);
                 Assert.Equal(Corners(control.transform), Corners(control.transform.GetChild(0)));
@@ -159,7 +159,7 @@ public class PanelTests
             // A text tooltip shows after the delay beside the pointer, and goes when the pointer leaves.
             run.Do("click " + home.GetName(), "frames 2", "hover [icon_importanceconcept]", "frames 12");
             Assert.Contains("\"Who claims " + home.GetName() + ".\"", run.Screen());
-            Assert.Equal(Input.mousePosition + new Vector3(16, -24), Corners(GameObject.Find("Text Tooltip ()").transform)[1]);
+            Assert.Equal(Input.mousePosition + new Vector3(16, -24, 0), Corners(GameObject.Find("Text Tooltip ()").transform)[1]);
             run.Do("hover Tabbed Sub Panels/Button", "frames 12");
             Assert.DoesNotContain("Who claims", run.Screen());
             Assert.Contains("\"The installations of " + home.GetName() + ".\"", run.Screen());
@@ -236,7 +236,7 @@ public class PanelTests
             // entity leave and its card centred under the pointer.
             run.Do("click " + home.GetName(), "frames 2");
             string cardUnderPointer = null;
-            game.Quickbar.transform.Find("Slot (2)").GetComponentInChildren<EntityDragListener>().EntityHoverExited += entity =>
+            game.Quickbar.transform.Find("Slot (2)").gameObject.GetComponentInChildren<EntityDragListener>().EntityHoverExited += entity =>
                 cardUnderPointer = entity.GetName() + " " + Centre(game.DragController.transform.Find("Entity Card (" + entity.GetName() + ")")) + " " + (Vector2)Input.mousePosition;
             run.Do("drag \"Portrait (" + player.GetName() + ")\" Slot (2)/Background Test", "frames 2");
             Assert.Matches("^" + player.GetName() + @" (\(.*\)) \1$", cardUnderPointer);

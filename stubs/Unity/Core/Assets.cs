@@ -78,7 +78,6 @@ namespace UnityEngine
     public class Sprite : Object
     {
         private Rect RectValue = new Rect(0, 0, 100, 100);
-        private Texture2D TextureValue;
 
         internal Sprite()
         {
@@ -86,11 +85,9 @@ namespace UnityEngine
 
         public Rect rect => RectValue;
 
-        public Texture2D texture => TextureValue ?? (TextureValue = new Texture2D(100, 100) { name = name });
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType)
         {
-            return new Sprite { RectValue = rect, TextureValue = texture, name = texture.name };
+            return new Sprite { RectValue = rect, name = texture.name };
         }
     }
 

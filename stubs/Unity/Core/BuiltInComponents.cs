@@ -55,21 +55,13 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Emits nothing; keeps its seed and whether it plays.</summary>
+    /// <summary>Emits nothing; keeps its seed.</summary>
     public sealed class ParticleSystem : Component
     {
         public uint randomSeed { get; set; }
 
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 

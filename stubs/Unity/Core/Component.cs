@@ -28,21 +28,6 @@ namespace UnityEngine
             return GameObjectValue.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return GameObjectValue.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return GameObjectValue.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return GameObjectValue.GetComponentInChildren<T>();
-        }
-
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             return GameObjectValue.GetComponentsInChildren<T>(includeInactive);
@@ -100,11 +85,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             Coroutines.Stop(routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Coroutines.StopAll(this);
         }
     }
 

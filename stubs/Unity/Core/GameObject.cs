@@ -161,11 +161,6 @@ namespace UnityEngine
             return Components.FirstOrDefault(type.IsInstanceOfType);
         }
 
-        public T[] GetComponents<T>()
-        {
-            return Components.OfType<T>().ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentsInChildren<T>(false).FirstOrDefault();

@@ -51,11 +51,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public static implicit operator bool(Object o)
-        {
-            return !ReferenceEquals(o, null) && !o.IsDestroyed;
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)SceneState.Instantiate(original, null);

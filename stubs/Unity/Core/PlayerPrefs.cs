@@ -44,11 +44,6 @@ namespace UnityEngine
             Set(key, value ?? string.Empty);
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
@@ -58,12 +53,6 @@ namespace UnityEngine
         public static void DeleteAll()
         {
             Values.Clear();
-            Write();
-        }
-
-        /// <summary>Every change is already on disk.</summary>
-        public static void Save()
-        {
             Write();
         }
 

@@ -9,38 +9,28 @@ namespace UnityEngine
     {
         internal const double Step = 0.05;
         internal static int FrameCount;
-        private static double UnscaledTimeValue;
         private static double TimeValue;
-        private static float TimeScaleValue = 1;
 
         public static float time => (float)TimeValue;
 
-        internal static float UnscaledTime => (float)UnscaledTimeValue;
+        /// <summary>Unity's unscaled time: the same as time, as nothing scales it.</summary>
+        internal static float UnscaledTime => time;
 
         public static float fixedTime => time;
 
         /// <summary>The frame's step in game time.</summary>
-        public static float deltaTime => (float)(Step * TimeScaleValue);
-
-        public static float timeScale
-        {
-            get { return TimeScaleValue; }
-            set { TimeScaleValue = value; }
-        }
+        public static float deltaTime => (float)Step;
 
         internal static void Reset()
         {
             FrameCount = 0;
-            UnscaledTimeValue = 0;
             TimeValue = 0;
-            TimeScaleValue = 1;
         }
 
         internal static void Advance()
         {
             FrameCount++;
-            UnscaledTimeValue += Step;
-            TimeValue += Step * TimeScaleValue;
+            TimeValue += Step;
         }
     }
 

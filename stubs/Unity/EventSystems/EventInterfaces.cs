@@ -49,9 +49,4 @@ namespace UnityEngine.EventSystems
     {
         void OnDrop(PointerEventData eventData);
     }
-
-    public interface IScrollHandler : IEventSystemHandler
-    {
-        void OnScroll(PointerEventData eventData);
-    }
 }

@@ -10,9 +10,6 @@ namespace UnityEngine.EventSystems
     {
         private static EventSystem CurrentValue;
 
-        /// <summary>The object last selected (Selectable.Select).</summary>
-        internal GameObject SelectedGameObject;
-
         /// <summary>The event system of the scene (the last one enabled).</summary>
         public static EventSystem current
         {
@@ -65,13 +62,6 @@ namespace UnityEngine.EventSystems
     {
         public BaseEventData(EventSystem eventSystem)
         {
-        }
-
-        public bool used { get; private set; }
-
-        public void Use()
-        {
-            used = true;
         }
     }
 

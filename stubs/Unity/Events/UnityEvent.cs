@@ -1,39 +1,9 @@
-// Stand-in for UnityEngine.Events: UnityAction delegates and UnityEvent lists of listeners.
+// Stand-in for UnityEngine.Events: the UnityAction delegate and UnityEvent lists of listeners.
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
-
     public delegate void UnityAction<T0>(T0 arg0);
-
-    public class UnityEvent
-    {
-        private readonly List<UnityAction> Listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call)
-        {
-            Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
-        }
-
-        public void Invoke()
-        {
-            foreach (UnityAction listener in Listeners.ToArray())
-            {
-                listener();
-            }
-        }
-    }
 
     public class UnityEvent<T0>
     {
@@ -42,16 +12,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Listeners.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            Listeners.Clear();
         }
 
         public void Invoke(T0 arg0)

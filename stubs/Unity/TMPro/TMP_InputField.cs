@@ -68,20 +68,15 @@ namespace TMPro
             }
         }
 
-        internal bool IsFocused { get; private set; }
-
-        /// <summary>Takes the keyboard focus; `type` ends the edit.</summary>
+        /// <summary>Nothing reads the keyboard focus, so none is kept.</summary>
         public void ActivateInputField()
         {
-            IsFocused = true;
         }
 
         /// <summary>What the `type` command does: the text changes, then the edit ends.</summary>
         internal void Type(string value)
         {
-            IsFocused = true;
             text = value;
-            IsFocused = false;
             onEndEdit.Invoke(TextValue);
         }
     }

@@ -36,9 +36,6 @@ namespace TMPro
 
     public class TMP_TextInfo
     {
-        public int characterCount;
-        public int lineCount;
-        public int linkCount;
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
     }
 
@@ -111,9 +108,6 @@ namespace TMPro
                 TextLayout layout = Layout;
                 return new TMP_TextInfo
                 {
-                    characterCount = layout.Visible.Length,
-                    lineCount = layout.Visible.Length == 0 ? 0 : LinesInRect(layout.Visible, EffectiveFontSize).Count,
-                    linkCount = layout.Links.Count,
                     linkInfo = layout.Links.ToArray()
                 };
             }
@@ -133,17 +127,13 @@ namespace TMPro
             }
         }
 
-        public float preferredWidth => GetPreferredValues().x;
-
-        public float preferredHeight => GetPreferredValues().y;
-
         public Bounds bounds
         {
             get
             {
                 Rect r = rectTransform.rect;
                 Vector2 size = Measure(VisibleText, r.width, EffectiveFontSize);
-                return new Bounds { center = new Vector3(r.center.x, r.center.y, 0), extents = new Vector3(size.x / 2, size.y / 2, 0) };
+                return new Bounds { extents = new Vector3(size.x / 2, size.y / 2, 0) };
             }
         }
 
@@ -156,11 +146,6 @@ namespace TMPro
         public Vector2 GetPreferredValues(float width, float height)
         {
             return Measure(VisibleText, width, fontSize);
-        }
-
-        public Vector2 GetPreferredValues(string text)
-        {
-            return Measure(TextLayout.Parse(text, richText).Visible, 0, fontSize);
         }
 
         public Vector2 GetPreferredValues(string text, float width, float height)

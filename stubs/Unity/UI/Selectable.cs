@@ -27,13 +27,9 @@ namespace UnityEngine.UI
 
         public Graphic targetGraphic { get; set; }
 
-        /// <summary>Makes this the event system's selected object.</summary>
+        /// <summary>Nothing reads the selection, so none is kept.</summary>
         public virtual void Select()
         {
-            if (EventSystem.current != null)
-            {
-                EventSystem.current.SelectedGameObject = gameObject;
-            }
         }
 
         /// <summary>interactable, and no CanvasGroup above forbids interaction.</summary>
@@ -43,21 +39,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
-        public class ButtonClickedEvent : UnityEvent
-        {
-        }
-
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-        public virtual void OnPointerClick(PointerEventData eventData)
-        {
-            if (eventData.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable())
-            {
-                onClick.Invoke();
-            }
-        }
     }
 
     public class Toggle : Selectable, IPointerClickHandler

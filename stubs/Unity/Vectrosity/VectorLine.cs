@@ -1,4 +1,4 @@
-// Stand-in for Vectrosity's VectorLine: a line with its points, colours and width on its own object under the shared "VectorCanvas"; nothing is rendered.
+// Stand-in for Vectrosity's VectorLine: a line with its points on its own object under the shared "VectorCanvas"; nothing is rendered.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -34,34 +34,21 @@ namespace Vectrosity
         public VectorLine(string name, List<Vector2> points, float width)
         {
             points2 = points;
-            lineWidth = width;
             LineObject = new GameObject(name, typeof(RectTransform));
             LineObject.transform.SetParent(canvas.transform, false);
         }
 
         public VectorLine(string name, List<Vector3> points, Texture texture, float width)
         {
-            points3 = points;
-            Texture = texture;
-            lineWidth = width;
             LineObject = new GameObject(name, typeof(RectTransform));
             LineObject.transform.SetParent(canvas.transform, false);
         }
 
         public List<Vector2> points2 { get; private set; }
 
-        public List<Vector3> points3 { get; private set; }
-
-        internal Texture Texture { get; }
-
-        public float lineWidth { get; set; }
-
         public LineType lineType { get; set; } = LineType.Discrete;
 
         public Color color { get; set; } = Color.white;
-
-        /// <summary>Colours per segment, as last given to SetColors.</summary>
-        internal List<Color32> Colors { get; } = new List<Color32>();
 
         public bool smoothColor { get; set; }
 
@@ -75,8 +62,6 @@ namespace Vectrosity
 
         public void SetColors(List<Color32> lineColors)
         {
-            Colors.Clear();
-            Colors.AddRange(lineColors);
         }
 
         public void Draw()
