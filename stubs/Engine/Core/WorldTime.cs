@@ -64,16 +64,6 @@ namespace Telmetra.StarDynasties.Engine
             return !(a == b);
         }
 
-        public static bool operator <(WorldTime a, WorldTime b)
-        {
-            return Compare(a, b) < 0;
-        }
-
-        public static bool operator >(WorldTime a, WorldTime b)
-        {
-            return Compare(a, b) > 0;
-        }
-
         public static bool operator <=(WorldTime a, WorldTime b)
         {
             return Compare(a, b) <= 0;

@@ -1,4 +1,4 @@
-// Stand-in for the engine's PointerData: a pointer event as the engine's controls see it (button and screen position).
+// Stand-in for the engine's PointerData: a pointer event the front end hands the engine's controls; nothing reads its button or position.
 using System;
 
 namespace Telmetra.StarDynasties.Engine.UI
@@ -7,13 +7,6 @@ namespace Telmetra.StarDynasties.Engine.UI
     {
         public PointerData(bool isRightButton, float x, float y)
         {
-            IsRightButton = isRightButton;
-            Position = new UIPoint(x, y);
         }
-
-        public bool IsRightButton { get; }
-
-        /// <summary>Screen position, from the bottom left.</summary>
-        public UIPoint Position { get; }
     }
 }

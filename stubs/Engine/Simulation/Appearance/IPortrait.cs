@@ -31,7 +31,6 @@ namespace Telmetra.StarDynasties.Engine.Appearance
         RGBColor CostumeHighlightColor { get; }
 
         float NormalizedSkinColor_HueShift { get; }
-        float NormalizedSkinColor_DarkContrast { get; }
         float NormalizedSkinColor_ValueShift { get; }
     }
 }

@@ -106,7 +106,6 @@ namespace Telmetra.StarDynasties.Engine.WorldModel
     {
         public int ID { get; set; }
         public string Name { get; set; }
-        public HouseType HouseType { get; set; }
         public int FactionID { get; set; }
         public int HeadID { get; set; }
         public int HeirID { get; set; }

@@ -4,9 +4,5 @@ namespace Telmetra.StarDynasties.Engine.UI.Interfaces
     public interface IListController : IControlController
     {
         void ReloadData();
-
-        float GetIndexOfTopRow();
-
-        void ScrollToRow(float index);
     }
 }
