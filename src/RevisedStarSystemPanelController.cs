@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// A star system's panel: its data card (faction, economy, ruler and heir) and the tabs:
-/// Installations, the system's details (its installations' cards), Claimants and Rebellion Risk.
+/// Claimants, the system's details (its installations' cards) and Rebellion Risk.
 /// </summary>
 internal class RevisedStarSystemPanelController : FixedEntityPanel
 {
@@ -32,7 +32,7 @@ internal class RevisedStarSystemPanelController : FixedEntityPanel
     }
 
     /// <summary>
-    /// The details tab is the second button, after Installations.
+    /// The details tab is the second button, after Claimants.
     /// </summary>
     protected override void SetTabs(Vector2 size)
     {

@@ -75,19 +75,14 @@ public class PanelTests
             StarSystemView home = game.Game.GalaxyView.PlayerHomeSystem;
             CharacterView player = game.Game.GalaxyView.PlayerCharacter;
 
-            // A star system opens on the engine's Installations tab: a list of buttons and a button.
+            // A star system opens on the engine's Claimants tab: a character card and two ribbons.
             run.Do("click " + home.GetName(), "frames 2");
             string screen = run.Screen();
-            Assert.Contains("\"Installations\"", screen);
-            Assert.Matches("\"[A-Za-z ]+ \\(working\\)\"", screen);
-            Assert.Contains("\"Show on map\"", screen);
-            // Its own tab shows the installations' cards; Claimants a character card and two ribbons.
-            run.Do("click [icon_investigator]", "frames 2");
-            Assert.Contains("InstallationControl: [", run.Screen());
-            run.Do("click [icon_importanceconcept]", "frames 2");
-            screen = run.Screen();
             Assert.Single(game.PanelManager.LeftPanelController.GetComponentsInChildren<ExternalCharacterCardController>());
             Assert.Contains("\"Leader of " + home.Faction.GetName() + "\"", screen);
+            // Its own tab shows the installations' cards.
+            run.Do("click [icon_investigator]", "frames 2");
+            Assert.Contains("InstallationControl: [", run.Screen());
 
             // A character: the skills bar, the data card, and the feelings tab first.
             run.Do("click Portrait (" + player.GetName() + ")", "frames 2");
@@ -157,12 +152,12 @@ public class PanelTests
             CharacterView player = game.Game.GalaxyView.PlayerCharacter;
 
             // A text tooltip shows after the delay beside the pointer, and goes when the pointer leaves.
-            run.Do("click " + home.GetName(), "frames 2", "hover [icon_importanceconcept]", "frames 12");
+            run.Do("click " + home.GetName(), "frames 2", "hover Tabbed Sub Panels/Button", "frames 12");
             Assert.Contains("\"Who claims " + home.GetName() + ".\"", run.Screen());
             Assert.Equal(Input.mousePosition + new Vector3(16, -24, 0), Corners(GameObject.Find("Text Tooltip ()").transform)[1]);
-            run.Do("hover Tabbed Sub Panels/Button", "frames 12");
+            run.Do("hover [icon_investigator]", "frames 12");
             Assert.DoesNotContain("Who claims", run.Screen());
-            Assert.Contains("\"The installations of " + home.GetName() + ".\"", run.Screen());
+            Assert.Contains("\"The installations of " + home.GetName() + " at a glance.\"", run.Screen());
             run.Do("hover " + home.GetName(), "frames 2");
             Assert.Null(GameObject.Find("Text Tooltip ()"));
 

@@ -9,7 +9,7 @@ namespace Telmetra.StarDynasties.Engine.UI
     {
         /// <summary>
         /// New factories for a game's UIManager, in tab order. The names are the ones the front end
-        /// and its tutorial select tabs by; a star system's Installations tab comes first.
+        /// and its tutorial select tabs by.
         /// </summary>
         public static IEnumerable<EntitySubPanelFactory> CreateList()
         {
@@ -17,7 +17,6 @@ namespace Telmetra.StarDynasties.Engine.UI
             {
                 new SubPanelFactory("Family", "people", "SubPanel.Family.Tooltip", typeof(CharacterView), typeof(FamilySubPanel)),
                 new SubPanelFactory("Accounts", "balance", "SubPanel.Accounts.Tooltip", typeof(HouseView), typeof(AccountsSubPanel)),
-                new SubPanelFactory("Installations", "administration", "SubPanel.Installations.Tooltip", typeof(StarSystemView), typeof(InstallationsSubPanel)),
                 new SubPanelFactory("Claimants", "icon_importanceconcept", "SubPanel.Claimants.Tooltip", typeof(StarSystemView), typeof(ClaimantsSubPanel)),
                 new SubPanelFactory("Rebellion Risk", "security", "SubPanel.RebellionRisk.Tooltip", typeof(StarSystemView), typeof(RebellionRiskSubPanel)),
                 new SubPanelFactory("Systems", "icon_vassals", "SubPanel.Systems.Tooltip", typeof(FactionView), typeof(FactionSystemsSubPanel)),
