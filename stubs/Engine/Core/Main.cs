@@ -1,4 +1,4 @@
-// Stand-in for the engine's Main: starts and stops the engine, and holds its version and language.
+// Stand-in for the engine's Main: starts and stops the engine, and holds its version, language and Steam services.
 using System;
 using System.IO;
 using Telmetra.StarDynasties.Engine.Creator;
@@ -24,6 +24,11 @@ namespace Telmetra.StarDynasties.Engine
         public static Language Language { get; private set; } = Language.English;
 
         /// <summary>
+        /// The host's Steam services, once SetRef has been called.
+        /// </summary>
+        internal static ISteamworks Steamworks { get; private set; }
+
+        /// <summary>
         /// Reads the language chosen for this start, loads the game's text and forgets any mods
         /// read before (the working directory may have changed).
         /// </summary>
@@ -35,10 +40,11 @@ namespace Telmetra.StarDynasties.Engine
         }
 
         /// <summary>
-        /// The engine holds nothing between starts; it may be started again.
+        /// Lets go of the host's services; the engine may be started again.
         /// </summary>
         public static void Stop()
         {
+            Steamworks = null;
         }
 
         /// <summary>
@@ -50,11 +56,9 @@ namespace Telmetra.StarDynasties.Engine
             File.WriteAllText(LanguageFilePath, language.ToString());
         }
 
-        /// <summary>
-        /// The stand-in calls none of the host's Steam services, so it keeps none.
-        /// </summary>
         public static void SetRef(ISteamworks steamworks)
         {
+            Steamworks = steamworks;
         }
 
         private static Language ReadChosenLanguage()

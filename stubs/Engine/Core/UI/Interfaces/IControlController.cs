@@ -5,10 +5,19 @@ namespace Telmetra.StarDynasties.Engine.UI.Interfaces
 {
     public interface IControlController
     {
+        UISize Size { get; }
+
         UIRect Rect { get; set; }
 
         event EventHandler<PointerData> Clicked;
 
+        event EventHandler<PointerData> PointerEntered;
+
+        event EventHandler<PointerData> PointerExited;
+
         void SetActive(bool isActive);
+
+        /// <summary>Removes the control.</summary>
+        void Release();
     }
 }

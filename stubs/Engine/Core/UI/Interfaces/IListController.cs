@@ -4,5 +4,9 @@ namespace Telmetra.StarDynasties.Engine.UI.Interfaces
     public interface IListController : IControlController
     {
         void ReloadData();
+
+        float GetIndexOfTopRow();
+
+        void ScrollToRow(float index);
     }
 }
