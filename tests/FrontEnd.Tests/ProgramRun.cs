@@ -175,6 +175,8 @@ internal sealed class ProgramRun : IDisposable
         SteamStandIn.IsOwned = false;
         SteamStandIn.ClearSubscribedItems();
         Console.SetOut(ConsoleOut);
+        // What the run printed, for `dotnet test --logger "console;verbosity=detailed"`.
+        ConsoleOut.Write(Output.ToString());
     }
 
     /// <summary>
