@@ -69,6 +69,7 @@ public class MainMenuTests
             Assert.Contains("\"1.0.0.0\"", run.Screen());
             run.Do("click 1.1.0.0");
             Assert.Contains("The load screen groups saves by campaign", run.Screen());
+            Assert.Contains("\"Release Notes 1.1.0.0\"", run.Screen());
 
             run.Do("click \"Version 1.2.0.0\"");
             Assert.Contains("The new-game screen shows your character", run.Screen());
@@ -158,6 +159,7 @@ public class MainMenuTests
             run.OpenMenu();
             Assert.Equal(Language.German, Main.Language);
             Assert.Contains("Text Toggle: [x]\n  Text Renderer: \"Deutsch\"", run.Screen());
+            Assert.Contains("\"Neues Spiel\"", run.Screen());
         }
     }
 

@@ -53,6 +53,9 @@ public class TurnTests
             Assert.Contains("\"HOUSEHOLD\"", screen);
             Assert.DoesNotContain("\"DYNASTY\"", screen);
             Assert.Contains("\"Travel\"", screen);
+            // A row's moral tokens explain themselves under their header.
+            run.Do("hover [moral_thoushaltnot]", "frames 30");
+            Assert.Contains("\"How others will judge it |  | Attack System", run.Screen());
 
             run.Do(Drill, "frames 2");
             screen = run.Screen();
