@@ -1,4 +1,4 @@
-// Stand-in for Unity's user-reporting (feedback) script: opens the report form and writes the report (time, scene, recent log lines) to UserReports/.
+// Stand-in for Unity's user-reporting (feedback) script: opens the report form, writes the report (time, scene, recent log lines) to UserReports/ and closes the form.
 using System;
 using System.IO;
 using System.Linq;
@@ -8,14 +8,18 @@ using UnityEngine.SceneManagement;
 
 public class UserReportingScript : MonoBehaviour
 {
-    /// <summary>Enables the "UserReportForm" canvas and writes a report file into UserReports/ in the working directory.</summary>
+    /// <summary>
+    /// Enables the "UserReportForm" canvas and writes a report file into UserReports/ in the working
+    /// directory; the stand-in's form is submitted at once, so the canvas is disabled again.
+    /// </summary>
     public void CreateUserReport()
     {
         GameObject form = GameObject.Find("UserReportForm");
+        Canvas canvas = form == null ? null : form.GetComponent<Canvas>();
 
-        if (form != null && form.GetComponent<Canvas>() != null)
+        if (canvas != null)
         {
-            form.GetComponent<Canvas>().enabled = true;
+            canvas.enabled = true;
         }
 
         Scene scene = SceneManager.GetActiveScene();
@@ -50,5 +54,10 @@ public class UserReportingScript : MonoBehaviour
 
         File.WriteAllText(path, report.ToString());
         Debug.Log("User report written to " + path);
+
+        if (canvas != null)
+        {
+            canvas.enabled = false;
+        }
     }
 }

@@ -109,7 +109,6 @@ public class HudTests
             run.Do("click [security]", "frames 2");
             Assert.Equal("Unrest", game.MapManager.MapMode.Icon.Text);
             run.Do("click [icon_feedback]", "frames 2");
-            Assert.True(GameObject.Find("UserReportForm").GetComponent<Canvas>().enabled);
             Assert.Single(System.IO.Directory.GetFiles(System.IO.Path.Combine(run.Folder, "UserReports")));
         }
     }

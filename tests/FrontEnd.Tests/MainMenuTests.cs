@@ -185,7 +185,10 @@ public class MainMenuTests
             run.StartNewGame();
             run.Do("click [icon_feedback]", "key Escape", "click Feedback");
             Assert.Equal(2, Directory.GetFiles(Path.Combine(run.Folder, "UserReports")).Length);
-            Assert.True(GameObject.Find("UserReportForm").GetComponent<Canvas>().enabled);
+            // The form is sent at once and closes, so Space closes Recent Events again.
+            Assert.False(MainManager.IsShowingFeedbackForm());
+            run.Do("click Resume", "click OK", "frames 3", "click Events", "frames 3", "key Space", "frames 2");
+            Assert.DoesNotContain("\"Recent Events\"", run.Screen());
         }
     }
 
