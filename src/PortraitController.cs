@@ -138,8 +138,8 @@ internal class PortraitController : PooledGalaxyUpdateLinkedBehaviour, IPointerC
     }
 
     /// <summary>
-    /// The pool keeps the object for another owner, so its subscribers, subject and layout are
-    /// dropped.
+    /// The pool keeps the object for another owner, so its subscribers, subject, hover and layout
+    /// are dropped.
     /// </summary>
     public override void OnPoolRelease()
     {
@@ -147,6 +147,7 @@ internal class PortraitController : PooledGalaxyUpdateLinkedBehaviour, IPointerC
 
         if (GameManager != null)
         {
+            GameManager.HoveredEntityManager.ClearHoveredEntity(this);
             GameManager.HoveredEntityManager.Unsubscribe(this);
         }
 
@@ -297,6 +298,13 @@ internal class PortraitController : PooledGalaxyUpdateLinkedBehaviour, IPointerC
             {
                 GameManager.EntityViewManager.HandleClick(Character, eventData);
             }
+        }
+
+        // A click that swaps panels hides or releases this portrait, and no pointer exit reaches a
+        // hidden object: the hover it set goes now.
+        if (!gameObject.activeInHierarchy && GameManager != null)
+        {
+            GameManager.HoveredEntityManager.ClearHoveredEntity(this);
         }
     }
 

@@ -34,6 +34,8 @@ public class PanelTests
             run.Do("click Portrait (" + player.GetName() + ")", "frames 2");
             Assert.Same(player, focus.LeftEntity);
             Assert.IsType<RevisedCharacterPanelController>(game.PanelManager.LeftPanelController);
+            // The clicked portrait went back to its pool with the old panel: nothing stays hovered.
+            Assert.Null(game.HoveredEntityManager.HoveredEntity);
 
             run.Do("click " + home.GetName() + " Decorator/Symbols/Capital", "frames 2");
             Assert.Same(faction, focus.LeftEntity);
