@@ -57,6 +57,9 @@ public class MapTests
             Assert.Equal(Color.white, Label("Jovis").color);
             Assert.Equal(11, GameObject.Find("Star Lanes").transform.childCount);
             Assert.True(GameObject.Find("Star Lane (Orion - Rigel)").activeInHierarchy);
+            // A new colony takes a colony's label, not a second capital's.
+            run.Do("rclick Garnet", "frames 3", "click Act", "frames 5", "click OK", "frames 5", "click OK", "frames 5");
+            Assert.Equal(14f, Label("Garnet").fontSize);
 
             run.Do("key Q", "key Q", "key Q", "key Q", "key Q");
             Assert.Equal(0f, GameObject.Find("Jovis Decorator").GetComponent<CanvasGroup>().alpha);

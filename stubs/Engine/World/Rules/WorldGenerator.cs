@@ -226,6 +226,11 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
         {
             system.Data.FactionID = faction.Data.ID;
             system.Data.RulerID = ruler.Data.ID;
+            if (faction.Data.CapitalSystemID == 0)
+            {
+                // The first system a faction holds is its capital.
+                faction.Data.CapitalSystemID = system.Data.ID;
+            }
             system.Data.IsColonized = true;
             system.Data.IsPopulated = true;
             system.Data.Installations.Add(new InstallationData { Name = Installations[random.Next(Installations.Length)] });

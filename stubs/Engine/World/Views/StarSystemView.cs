@@ -77,8 +77,8 @@ namespace Telmetra.StarDynasties.Engine.Views
 
         public LeagueView League => FactionEvenIfEmpty?.League;
 
-        /// <summary>The seat of its faction's leading house.</summary>
-        public bool IsCapitalSystem => Faction != null && Faction.CurrentLeader != null && Data.RulerID == Faction.CurrentLeader.Data.ID;
+        /// <summary>The capital of the faction holding it: the first system the faction held.</summary>
+        public bool IsCapitalSystem => Faction != null && Faction.Data.CapitalSystemID == Data.ID;
 
         public CharacterView CurrentRuler => World.Character(Data.RulerID);
 

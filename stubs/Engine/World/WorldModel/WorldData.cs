@@ -119,6 +119,7 @@ namespace Telmetra.StarDynasties.Engine.WorldModel
         public string Name { get; set; }
         public int LeadingHouseID { get; set; }
         public int LeagueID { get; set; }
+        public int CapitalSystemID { get; set; }
         public int MasterFactionID { get; set; }
         public bool IsDead { get; set; }
         public bool IsKnown { get; set; }
