@@ -42,6 +42,8 @@ public class CombatTests
             Assert.Equal(wealth - 10f, player.Wealth);
             Assert.Equal(strength + 3f, PlayerFleet.Strength.Total);
             Assert.Contains("hires 1 mercenary unit for 10 credits.", run.Screen());
+            // The toolbar shows the money left at once, before the battle.
+            Assert.Matches("\"" + (int)player.Wealth + "\"\\n\\s*Money Icon", run.Screen());
 
             run.Do("click Launch Attack", "frames 5");
             Assert.DoesNotContain("Preparing for Battle", run.Screen());

@@ -279,6 +279,15 @@ namespace Telmetra.StarDynasties.Engine
             ShowNextUpdate(true);
         }
 
+        /// <summary>
+        /// The player changed the world while an action is still under way (a hire in a build-up):
+        /// the front end shows the new state at once, as after the player's other changes.
+        /// </summary>
+        internal void RaiseGalaxyUpdated()
+        {
+            PlayerActionCompleted?.Invoke(this, new PlayerActionCompletedEventArgs());
+        }
+
         private void ShowNextUpdate(bool isCompletingAction)
         {
             if (IsStopped)

@@ -17,6 +17,9 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat
         /// <summary>Sets a fleet's strength (mercenaries joined, damage taken).</summary>
         void SetStrength(FleetView fleet, FleetStrength strength);
 
+        /// <summary>The player's side hired: the world tells the front end, as after the player's other changes.</summary>
+        void PlayerHired();
+
         /// <summary>
         /// The build-up is over: with a combat, the world announces it (CombatStarted); with null,
         /// the player's fleet retreated and there is no battle.

@@ -70,6 +70,11 @@ namespace Telmetra.StarDynasties.Engine.Views
             fleet.SetStrength(strength);
         }
 
+        void ICombatWorld.PlayerHired()
+        {
+            World.Game.RaiseGalaxyUpdated();
+        }
+
         void ICombatWorld.BuildupFinished(CombatBuildupController buildup, Combat combat)
         {
             if (combat != null)

@@ -82,6 +82,7 @@ namespace Telmetra.StarDynasties.Engine.Simulation.Combat.Buildup
             }
 
             Hire(PlayerFleet, units);
+            World.PlayerHired();
             if (!IsPlayerAttacker)
             {
                 UseDefenderMove();
