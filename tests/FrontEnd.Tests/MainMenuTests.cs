@@ -74,9 +74,13 @@ public class MainMenuTests
             run.Do("click \"Version 1.2.0.0\"");
             Assert.Contains("The new-game screen shows your character", run.Screen());
 
-            run.Do("click Credits", "frames 60");
+            // The credits' content is taller than their viewport: it starts at the top, then scrolls.
+            run.Do("click Credits");
+            ScrollRect credits = GameObject.Find("Credits Sub Menu").GetComponentInChildren<ScrollRect>();
+            Assert.Equal(1f, credits.verticalNormalizedPosition);
+            run.Do("frames 60");
             Assert.Contains("Thank you for playing!", run.Screen());
-            Assert.True(GameObject.Find("Credits Sub Menu").GetComponentInChildren<ScrollRect>().verticalNormalizedPosition < 1);
+            Assert.True(credits.verticalNormalizedPosition < 1);
         }
     }
 
