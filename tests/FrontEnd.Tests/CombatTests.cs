@@ -83,7 +83,7 @@ public class CombatTests
             // round plays out until the tutorial hears it continue; OK opens once the battle is over.
             for (int round = 1; round <= 5 && run.Screen().Contains("OK Button: (disabled)"); round++)
             {
-                run.Do("click Text Button");
+                run.Do("click \"Text Button#2\"");
                 for (int wait = 0; wait < 30 && events.FindAll(e => e == TutorialEvent.CombatContinue).Count < round; wait++)
                 {
                     run.Do("frames 10");
@@ -91,7 +91,7 @@ public class CombatTests
                 run.Do("frames 2");
             }
             // The first round's steps in order: tactics, (counters,) rolls, damage.
-            Assert.Matches("Round 1 \\| Choose your tactic on the left\\. \\| Attacker: \\w[^|]* \\| Defender: [^|]+ \\|.* Attacker rolls 10-40:\\d+ \\| "
+            Assert.Matches("Round 1 \\| Choose your tactic on the left\\. \\| Attacker: Flank \\| Defender: [^|]+ \\|.* Attacker rolls 10-40:\\d+ \\| "
                 + "Defender rolls 10-40:\\d+ \\|  \\| Attacker deals [\\d.]+ \\| Defender deals [\\d.]+", run.Screen());
             Assert.Matches("(wins the battle|holds the field)\\.", run.Screen());
             Assert.Contains("Playing effect suspense", run.Printed);

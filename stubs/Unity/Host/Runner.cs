@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -326,25 +327,29 @@ namespace UnityEngine.Host
         }
 
         /// <summary>
-        /// Finds the first shown match in scene order: (1) an object whose path ends with the name, (2) an
-        /// object whose visible text is the name (on its link if the text is one), or whose image shows the
-        /// sprite named in [brackets], (3) a text with a link whose visible text is the name (the pointer goes
-        /// over the link), (4) a button label of the last OnGUI pass.
+        /// Finds the first shown match in scene order (with a `#N` suffix, `NAME#3`, the Nth): (1) an object
+        /// whose path ends with the name, (2) an object whose visible text is the name (on its link if the
+        /// text is one), or whose image shows the sprite named in [brackets], (3) a text with a link whose
+        /// visible text is the name (the pointer goes over the link), (4) a button label of the last OnGUI pass.
         /// </summary>
         private Target Find(string name)
         {
+            string typed = name;
+            Match numbered = Regex.Match(name, @"^(.+)#(\d+)$");
+            int skip = numbered.Success ? int.Parse(numbered.Groups[2].Value) - 1 : 0;
+            name = numbered.Success ? numbered.Groups[1].Value : name;
             List<GameObject> objects = SceneState.AllActiveObjects().Where(IsShown).ToList();
-            GameObject found = objects.FirstOrDefault(g => ("/" + PathOf(g)).EndsWith("/" + name));
+            GameObject found = objects.Where(g => ("/" + PathOf(g)).EndsWith("/" + name)).Skip(skip).FirstOrDefault();
 
             if (found == null)
             {
-                found = objects.FirstOrDefault(g => g.GetComponent<TMP_Text>() is TMP_Text t && t.enabled && t.VisibleText.Trim() == name);
+                found = objects.Where(g => g.GetComponent<TMP_Text>() is TMP_Text t && t.enabled && t.VisibleText.Trim() == name).Skip(skip).FirstOrDefault();
             }
 
             if (found == null && name.StartsWith("[") && name.EndsWith("]"))
             {
                 // An icon, as `screen` shows it: [sprite name].
-                found = objects.FirstOrDefault(g => g.GetComponent<Image>() is Image i && i.enabled && i.sprite != null && "[" + i.sprite.name + "]" == name);
+                found = objects.Where(g => g.GetComponent<Image>() is Image i && i.enabled && i.sprite != null && "[" + i.sprite.name + "]" == name).Skip(skip).FirstOrDefault();
             }
 
             if (found != null)
@@ -360,7 +365,7 @@ namespace UnityEngine.Host
                 TMP_Text text = g.GetComponent<TMP_Text>();
                 int link = text != null && text.enabled ? text.LinkIndex(name) : -1;
 
-                if (link >= 0)
+                if (link >= 0 && skip-- == 0)
                 {
                     return new Target { GameObject = g, Position = text.LinkPosition(link) };
                 }
@@ -371,7 +376,7 @@ namespace UnityEngine.Host
                 return new Target { GuiButton = name };
             }
 
-            Print("Target not found: " + name);
+            Print("Target not found: " + typed);
             return null;
         }
 
