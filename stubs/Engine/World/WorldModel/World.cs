@@ -39,11 +39,6 @@ namespace Telmetra.StarDynasties.Engine.WorldModel
             foreach (var f in data.Fleets) FleetViews[f.ID] = new FleetView(this, f);
             foreach (var s in data.Secrets) SecretViews[s.ID] = new SecretView(this, s);
             foreach (var u in data.Updates) UpdateViews[u.ID] = new VisibleUpdate(this, u);
-            foreach (var f in FactionViews.Values)
-            {
-                // A save from before factions kept their capital: the capital is where the leader sits.
-                if (f.Data.CapitalSystemID == 0) f.Data.CapitalSystemID = f.CurrentLeader?.Data.LocationID ?? 0;
-            }
         }
 
         public Game Game { get; }
