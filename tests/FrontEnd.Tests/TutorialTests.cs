@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Steamworks;
 using Telmetra.StarDynasties.Engine.RevisedTutorial;
 using Telmetra.StarDynasties.Engine.Views;
@@ -58,19 +59,20 @@ public class TutorialTests
 
             // Each step's own title (the window is named after it) and no raw text key on screen.
             string spouse = Game.Game.GalaxyView.PlayerCharacter.Spouses.Last().GetName();
+            string heir = Game.Game.GalaxyView.PlayerHouse.Heir.GetName();
             var steps = new (string Title, string[] Commands)[]
             {
                 ("Traits", new[] { "click Next" }), ("Skills", new[] { "click Next" }), ("Tabs", new[] { "click Next" }),
                 ("Colonies", new[] { "click Next" }), ("Factions", new[] { "click Next" }), ("Independence", new[] { "click Next" }),
                 ("Leagues", new[] { "click Next" }), ("Vassalage", new[] { "click Next" }), ("Unsettled Systems", new[] { "click Next" }),
                 ("Houses", new[] { "click Next" }), ("Members", new[] { "click Next" }),
-                // Waits for a member of the house to be selected anew.
-                ("Inheritance", new[] { "click [window_close_button]", CardPortrait }),
+                // Waits for a member of the house, picked in the family tab of the panel the chain left.
+                ("Inheritance", new[] { "click [people]", "click \"" + heir + "\"" }),
                 ("Victory and Loss", new[] { "click Next" }), ("End Turn", new[] { "click Next" }),
                 ("Events", new[] { "click End Turn", "frames 5" }), ("Reactions", new string[0]),
                 ("Happiness", new[] { "click Next" }), ("Opinions", new[] { "click Next" }),
-                // Waits for the spouse contrasted beside the player's own panel.
-                ("Opinion Details", new[] { "click [people]", "drag \"" + spouse + "\" \"Slot (1)\"" }),
+                // Waits for the player's own panel, opened from the card, and the spouse contrasted beside it.
+                ("Opinion Details", new[] { CardPortrait, "click [people]", "drag \"" + spouse + "\" \"Slot (1)\"" }),
             };
             foreach ((string title, string[] commands) in steps)
             {
@@ -79,6 +81,12 @@ public class TutorialTests
                 run.SeeUpdates(Game, () => WindowTitle == "Tutorial Window (" + title + ")");
                 Assert.Equal("Tutorial Window (" + title + ")", WindowTitle);
                 Assert.DoesNotContain("Tutorial.", run.Screen());
+                if (title == "Events" || title == "Reactions")
+                {
+                    // Each of the first turn's two petitions comes from a system of the faction that people live in.
+                    string from = Regex.Match(run.Screen(), "A failed harvest has left (\\w+) hungry").Groups[1].Value;
+                    Assert.Contains(Game.Game.GalaxyView.PlayerFaction.Systems, system => system.GetName() == from && system.IsPopulated);
+                }
                 if (title == "End Turn")
                 {
                     // The welcome update closes; End Turn, where the step points, is on screen and enabled.

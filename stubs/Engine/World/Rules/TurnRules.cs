@@ -183,7 +183,7 @@ namespace Telmetra.StarDynasties.Engine.WorldRules
         private static void AskPetition(World world, Random random)
         {
             CharacterView pc = world.PlayerCharacter;
-            List<StarSystemView> systems = pc.GetFaction().Systems.ToList();
+            List<StarSystemView> systems = pc.GetFaction().Systems.Where(s => s.IsPopulated).ToList();
             StarSystemView system = systems.Count == 0 ? pc.Location : systems[random.Next(systems.Count)];
             UpdateData update = Updates.New("Petition.PetitionDecisionUpdate", 2, system,
                 "Petitioners from " + world.Token(system),
