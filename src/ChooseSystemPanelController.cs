@@ -28,6 +28,7 @@ internal class ChooseSystemPanelController : ExtendedBehaviour
     private TextStyledButtonController CancelButton;
 
     private readonly List<StarSystemView> _ChooseSystemList = new List<StarSystemView>();
+    private readonly object _ChooseSystemLock = new object();
     /// <summary>
     /// A read-only view over _ChooseSystemList, so outside code sees every Clear and refill without
     /// being able to change the list itself.
@@ -105,12 +106,17 @@ internal class ChooseSystemPanelController : ExtendedBehaviour
     {
         // The Contains check comes first. Since the list is filled only when LastEvent is set,
         // LastEvent is non-null whenever this reaches IsValid.
-        if (_ChooseSystemList.Contains(starSystem) && LastEvent.IsValid(starSystem))
+        bool chosen;
+        lock (_ChooseSystemLock)
         {
-            gameObject.SetActive(false);
+            chosen = _ChooseSystemList.Contains(starSystem) && LastEvent.IsValid(starSystem);
             // Emptying the list makes later focus events fail the Contains check until the next
             // request.
-            _ChooseSystemList.Clear();
+            if (chosen) _ChooseSystemList.Clear();
+        }
+        if (chosen)
+        {
+            gameObject.SetActive(false);
             GameManager.Game.SetPlayerStarSystemChoice(starSystem);
         }
     }
@@ -121,14 +127,16 @@ internal class ChooseSystemPanelController : ExtendedBehaviour
     /// </summary>
     private void Game_PlayerChooseStarSystemRequested(object sender, PlayerChooseStarSystemRequestEventArgs e)
     {
-        _ChooseSystemList.Clear();
-        _ChooseSystemList.AddFromList(e.CandidateList);
-
         // The text and cancel flag are copied into locals so the queued action uses this request's
         // values.
         var text2 = e.Text;
         var canCancel2 = e.CanCancel;
-        LastEvent = e;
+        lock (_ChooseSystemLock)
+        {
+            _ChooseSystemList.Clear();
+            _ChooseSystemList.AddFromList(e.CandidateList);
+            LastEvent = e;
+        }
 	
         Log.Info("Engine Event: Player Choosing System");
         //move gameobjects to mainthread
@@ -147,7 +155,10 @@ internal class ChooseSystemPanelController : ExtendedBehaviour
     private void CancelButton_Clicked(object sender, PointerEventData eventData)
     {
         gameObject.SetActive(false);
-        _ChooseSystemList.Clear();
+        lock (_ChooseSystemLock)
+        {
+            _ChooseSystemList.Clear();
+        }
         // A null choice is how cancellation is reported to the game.
         GameManager.Game.SetPlayerStarSystemChoice(null);
     }
