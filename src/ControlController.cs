@@ -17,6 +17,16 @@ internal class ControlController<TSubController> : ExtendedBehaviour, IControlCo
     /// </summary>
     private Dictionary<EventHandler<PointerData>, PointerEventHandler> HandlerMap;
 
+    /// <summary>
+    /// The same mapping for the PointerEntered event.
+    /// </summary>
+    private Dictionary<EventHandler<PointerData>, PointerEventHandler> EnterHandlerMap = new Dictionary<EventHandler<PointerData>, PointerEventHandler>();
+
+    /// <summary>
+    /// The same mapping for the PointerExited event.
+    /// </summary>
+    private Dictionary<EventHandler<PointerData>, PointerEventHandler> ExitHandlerMap = new Dictionary<EventHandler<PointerData>, PointerEventHandler>();
+
     #region Constructors
 
     public ControlController() : base() { }
@@ -149,16 +159,16 @@ internal class ControlController<TSubController> : ExtendedBehaviour, IControlCo
                     value(SubController, e.ToPointerData());
                 };
 
-            HandlerMap[value] = handler;
+            EnterHandlerMap[value] = handler;
 
             gameObject.GetAddComponent<PointerEnterHandler>().PointerEntered += handler;
         }
         remove
         {
             PointerEventHandler handler;
-            if (HandlerMap.TryGetValue(value, out handler))
+            if (EnterHandlerMap.TryGetValue(value, out handler))
             {
-                HandlerMap.Remove(value);
+                EnterHandlerMap.Remove(value);
                 gameObject.GetComponent<PointerEnterHandler>().PointerEntered -= handler;
             }
         }
@@ -178,16 +188,16 @@ internal class ControlController<TSubController> : ExtendedBehaviour, IControlCo
                     value(SubController, e.ToPointerData());
                 };
 
-            HandlerMap[value] = handler;
+            ExitHandlerMap[value] = handler;
 
             gameObject.GetAddComponent<PointerExitHandler>().PointerExited += handler;
         }
         remove
         {
             PointerEventHandler handler;
-            if (HandlerMap.TryGetValue(value, out handler))
+            if (ExitHandlerMap.TryGetValue(value, out handler))
             {
-                HandlerMap.Remove(value);
+                ExitHandlerMap.Remove(value);
                 // Unlike the other removers, this uses GetAddComponent, so it can add an exit
                 // handler only to detach from it.
                 gameObject.GetAddComponent<PointerExitHandler>().PointerExited -= handler;
