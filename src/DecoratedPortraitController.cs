@@ -111,6 +111,8 @@ internal class DecoratedPortraitController : PooledGalaxyUpdateLinkedBehaviour
 		TooltipController.InitializeTooltipController (gameManager);
 
 
+		// The card holding this portrait is pooled and initializes it again on reuse.
+		GameManager.ContrastedCharacterManager.ContrastedCharacterChanged	-= ContrastedCharacterManager_ContrastedCharacterChanged;
 		GameManager.ContrastedCharacterManager.ContrastedCharacterChanged	+= ContrastedCharacterManager_ContrastedCharacterChanged;
 	}
 
