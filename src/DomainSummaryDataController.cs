@@ -50,13 +50,12 @@ internal class DomainSummaryDataController : GalaxyUpdateLinkedBehaviour {
         // 8 = 91.
         float firstHeight = size.y - textHeight - 1 - spacing.y * 2;
 
-        // The head portrait is a square pinned to the top-right corner, laid over the right edge
-        // of the full-width text area.
+        // The head portrait is a square pinned to the top-right corner, beside the text area.
         Rect headRect = new Rect(size.x - HeadPortraitHeight, 0, HeadPortraitHeight, HeadPortraitHeight);
         UIFactory.SetPositionInFixedParent(HeadPortrait.gameObject, headRect);
         HeadPortrait.InitializeDecoratedPortraitController(gameManager, true, true, true, true);
 
-        Rect textRect = new Rect(0, 0, size.x, firstHeight);
+        Rect textRect = new Rect(0, 0, size.x - HeadPortraitHeight - spacing.x, firstHeight);
         UIFactory.SetPositionInFixedParent(DataText.ContainerObject, textRect);
         DataText.InitializeTextRenderer(gameManager, TextType.Explanatory, TextAlignmentOptions.TopLeft, null, TextLinkMode.TooltipOnly);
 

@@ -105,6 +105,9 @@ public class PanelTests
             FixedEntityPanel panel = (FixedEntityPanel)game.PanelManager.LeftPanelController;
             Assert.Same(player.House, panel.Entity);
             Assert.Equal("Accounts", panel.LastSelectedTab);
+            // The house's data card keeps its text left of the head portrait, not under it.
+            GameObject card = panel.gameObject.GetComponentInChildren<DomainSummaryDataController>().gameObject;
+            Assert.True(Corners(card.GetComponentsInChildren<TextRenderer>()[1].ContainerObject.transform)[2].x <= Corners(card.GetComponentInChildren<DecoratedPortraitController>().transform)[0].x);
             screen = run.Screen();
             Assert.Contains("\"Income this turn: ", screen);
             Assert.Contains("\"" + home.GetName() + ": wealth ", screen);
