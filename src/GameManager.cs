@@ -598,7 +598,10 @@ internal class GameManager : ExtendedBehaviour
 	{
 		Log.Info("Engine Event: Player Action Completed");
 		MainManager.ActionQueue.Add(OnGalaxyUpdated);
-		Game.TutorialStateManager.Trigger(TutorialEvent.PlayerActionCompleted);
+		MainManager.ActionQueue.Add(() =>
+		{
+			Game.TutorialStateManager.Trigger(TutorialEvent.PlayerActionCompleted);
+		});
 	}
 
 	private void OnPlayerTurnStarted()
