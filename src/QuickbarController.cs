@@ -424,7 +424,10 @@ internal class QuickbarController : GalaxyUpdateLinkedBehaviour
 			{
 				if (SlotList[i].Entity == null)
 				{
-					SetSlot(i, entity);
+					if (i == 0)
+						Contrast(entity as CharacterView);
+					else
+						SetSlot(i, entity);
 					
 					break;
 				}
