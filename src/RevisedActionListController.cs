@@ -435,7 +435,7 @@ internal class RevisedActionListController : ExtendedBehaviour, IListViewControl
 			var summaryRect = backRect;
 			UIFactory.SetPositionInFixedParent(SummaryText.ContainerObject, summaryRect);
 
-			var text = LazyText.Get(actionNode.GroupName.ToUpper());
+			var text = LazyText.Get((actionNode.GroupName ?? string.Empty).ToUpper());
 
 			SummaryText.InitializeTextRenderer(
 				gameManager,
