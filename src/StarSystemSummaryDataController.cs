@@ -119,6 +119,7 @@ internal class StarSystemSummaryDataController : GalaxyUpdateLinkedBehaviour
 		}
 		lazyText2.Append(System.Environment.NewLine, new SimpleTextElement(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Wealth", "Amount", StarSystem.BaseWealthGenerated), StarSystem.BaseWealthGeneratedTooltip));
 		lazyText2.Append(System.Environment.NewLine);
+		LazyText lazyText3 = LazyText.Get();
 		// Tax is shown for member systems and for a vassal's capital. An independent capital pays
 		// no tax, so its line stays empty.
 		if (!StarSystem.IsCapitalSystem || StarSystem.Faction.IsVassalFaction)
@@ -126,9 +127,10 @@ internal class StarSystemSummaryDataController : GalaxyUpdateLinkedBehaviour
 			// The tax rate is a fraction shown as a whole percent, so 0.125 shows as "13". A
 			// capital's master is the league archon; any other system's master is the faction
 			// leader.
-			lazyText2.Append(new SimpleTextElement(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Tax", "Amount", (StarSystem.EffectiveTaxRate * 100f).ToString("n0")), base.GameManager.Game.GetText("StarSystemPanel.Tax.Tooltip", "Subject", StarSystem.CurrentRuler, "Master", StarSystem.IsCapitalSystem ? StarSystem.League.CurrentArchon : StarSystem.Faction.CurrentLeader)));
+			lazyText3.Append(new SimpleTextElement(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Tax", "Amount", (StarSystem.EffectiveTaxRate * 100f).ToString("n0")), base.GameManager.Game.GetText("StarSystemPanel.Tax.Tooltip", "Subject", StarSystem.CurrentRuler, "Master", StarSystem.IsCapitalSystem ? StarSystem.League.CurrentArchon : StarSystem.Faction.CurrentLeader)));
 		}
 		EconText.SetText(lazyText2);
+		TaxText.SetText(lazyText3);
 	}
 
 	private void EconText_Clicked(object sender, PointerEventData eventData)

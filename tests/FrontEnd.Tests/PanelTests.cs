@@ -85,6 +85,14 @@ public class PanelTests
             // Its own tab shows the installations' cards.
             run.Do("click [icon_investigator]", "frames 2");
             Assert.Contains("InstallationControl: [", run.Screen());
+            // A member system's card puts its tax on a line of its own, which opens the tax topic.
+            StarSystemView member = game.Game.GalaxyView.PlayerFaction.Systems.First(s => !s.IsCapitalSystem && s.IsPopulated);
+            string tax = "Tax " + (member.EffectiveTaxRate * 100f).ToString("n0") + "%";
+            run.Do("click " + member.GetName(), "frames 2");
+            Assert.Contains("Text Renderer: \"" + tax + "\"", run.Screen());
+            run.Do("click \"" + tax + "\"", "frames 2");
+            Assert.Contains("\"Codex: Taxes\"", run.Screen());
+            run.Do("click OK", "frames 2");
 
             // A character: the skills bar, the data card, and the feelings tab first.
             run.Do("click Portrait (" + player.GetName() + ")", "frames 2");
