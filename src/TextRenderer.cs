@@ -366,6 +366,7 @@ internal class TextRenderer : TextMeshProUGUI, IPointerDownHandler, IPointerUpHa
                     }
 
                     MainManager.AudioManager.PlayEffectSeperately("ButtonClick");
+                    handled = true;
                 }
                 else
                 {
