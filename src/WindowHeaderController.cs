@@ -233,7 +233,7 @@ internal class WindowHeaderController : ExtendedBehaviour, IBeginDragHandler, ID
     {
         if (BackButton != null)
         {
-            BackClicked.Invoke();
+            BackClicked?.Invoke();
         }
     }
 
@@ -241,7 +241,7 @@ internal class WindowHeaderController : ExtendedBehaviour, IBeginDragHandler, ID
     {
         if (ForwardButton != null)
         {
-            ForwardClicked.Invoke();
+            ForwardClicked?.Invoke();
         }
     }
 
