@@ -45,34 +45,34 @@ internal class StarSystemSummaryDataController : GalaxyUpdateLinkedBehaviour
 		// Portrait side is what is left of the height after two text rows, the 1-unit separator
 		// and three gaps. Example: size.y 100, textHeight 16, spacing.y 4 gives 100 - 32 - 1 - 12
 		// = 55.
-		float num = size.y - textHeight * 2f - 1f - spacing.y * 3f;
+		float portraitSide = size.y - textHeight * 2f - 1f - spacing.y * 3f;
 		// Only its xMax and yMax are used, to place the ruler portrait at the right edge and the
 		// rows below the portrait band.
-		Rect position = new Rect(0f, 0f, size.x - num - spacing.x, num);
-		Rect position2 = new Rect(position.xMax + spacing.x, 0f, num, num);
-		UIFactory.SetPositionInFixedParent(CurrentRulerPortrait.gameObject, position2);
+		Rect portraitBand = new Rect(0f, 0f, size.x - portraitSide - spacing.x, portraitSide);
+		Rect rulerRect = new Rect(portraitBand.xMax + spacing.x, 0f, portraitSide, portraitSide);
+		UIFactory.SetPositionInFixedParent(CurrentRulerPortrait.gameObject, rulerRect);
 		CurrentRulerPortrait.InitializeDecoratedPortraitController(gameManager);
 		// The legal-or-heir portrait is 65% of the ruler portrait's size and sits just to its
 		// left, top-aligned. With a side of 55 it is 35.75.
-		Rect position3 = new Rect(position2.xMin - spacing.x - num * 0.65f, 0f, num * 0.65f, num * 0.65f);
-		UIFactory.SetPositionInFixedParent(LegalOrHeirPortrait.gameObject, position3);
+		Rect legalOrHeirRect = new Rect(rulerRect.xMin - spacing.x - portraitSide * 0.65f, 0f, portraitSide * 0.65f, portraitSide * 0.65f);
+		UIFactory.SetPositionInFixedParent(LegalOrHeirPortrait.gameObject, legalOrHeirRect);
 		LegalOrHeirPortrait.InitializeDecoratedPortraitController(gameManager);
 		// Economy text height reaches from the top down to just above the separator, so it
 		// overlaps the portrait band and the tax row.
-		float num2 = size.y - textHeight - 1f - spacing.y * 2f;
-		Rect position4 = new Rect(0f, position.yMax + spacing.y, size.x, textHeight);
-		Rect position5 = new Rect(0f, 0f, size.x, num2);
+		float econHeight = size.y - textHeight - 1f - spacing.y * 2f;
+		Rect taxRow = new Rect(0f, portraitBand.yMax + spacing.y, size.x, textHeight);
+		Rect econRect = new Rect(0f, 0f, size.x, econHeight);
 		// The tax text takes the right 35% of the row below the portraits, sharing that row with
 		// the lower lines of the economy text.
-		Rect position6 = new Rect(position4.xMax - position4.width * 0.35f, position4.yMin, position4.width * 0.35f, position4.height);
-		UIFactory.SetPositionInFixedParent(EconText.ContainerObject, position5);
-		UIFactory.SetPositionInFixedParent(TaxText.ContainerObject, position6);
+		Rect taxRect = new Rect(taxRow.xMax - taxRow.width * 0.35f, taxRow.yMin, taxRow.width * 0.35f, taxRow.height);
+		UIFactory.SetPositionInFixedParent(EconText.ContainerObject, econRect);
+		UIFactory.SetPositionInFixedParent(TaxText.ContainerObject, taxRect);
 		EconText.InitializeTextRenderer(gameManager, TextType.SmallText, TMPro.TextAlignmentOptions.TopLeft, null, TextLinkMode.TooltipOnly);
 		TaxText.InitializeTextRenderer(gameManager, TextType.SmallText, TMPro.TextAlignmentOptions.Right, null, TextLinkMode.TooltipOnly);
-		Rect position7 = new Rect(0f, position4.yMax + spacing.y, size.x, 1f);
-		UIFactory.SetPositionInFixedParent(Seperator.gameObject, position7);
-		Rect position8 = new Rect(0f, position7.yMax + spacing.y, size.x, textHeight);
-		UIFactory.SetPositionInFixedParent(StarNameFaction.ContainerObject, position8);
+		Rect seperatorRect = new Rect(0f, taxRow.yMax + spacing.y, size.x, 1f);
+		UIFactory.SetPositionInFixedParent(Seperator.gameObject, seperatorRect);
+		Rect nameRect = new Rect(0f, seperatorRect.yMax + spacing.y, size.x, textHeight);
+		UIFactory.SetPositionInFixedParent(StarNameFaction.ContainerObject, nameRect);
 		// Only the name line uses active links; the economy and tax text only show tooltips,
 		// because a click on them opens a help page instead.
 		StarNameFaction.InitializeTextRenderer(gameManager, TextType.SmallText, TMPro.TextAlignmentOptions.Left, null, TextLinkMode.Active);
@@ -91,35 +91,35 @@ internal class StarSystemSummaryDataController : GalaxyUpdateLinkedBehaviour
 			TaxText.SetText(LazyText.Empty);
 			return;
 		}
-		LazyText lazyText = LazyText.Get();
+		LazyText nameText = LazyText.Get();
 		if (StarSystem.IsCapitalSystem)
 		{
-			lazyText.Append(base.GameManager.Game.GetText("StarSystemPanel.NameLabel.CapitalOf", "Faction", StarSystem.Faction));
+			nameText.Append(base.GameManager.Game.GetText("StarSystemPanel.NameLabel.CapitalOf", "Faction", StarSystem.Faction));
 		}
 		else
 		{
-			lazyText.Append(base.GameManager.Game.GetText("StarSystemPanel.NameLabel.MemberOf", "Faction", StarSystem.Faction));
+			nameText.Append(base.GameManager.Game.GetText("StarSystemPanel.NameLabel.MemberOf", "Faction", StarSystem.Faction));
 		}
-		StarNameFaction.SetText(lazyText);
-		LazyText lazyText2 = LazyText.Get(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.ActiveInstallations", "Amount", StarSystem.NumFunctionalInstallations));
+		StarNameFaction.SetText(nameText);
+		LazyText econText = LazyText.Get(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.ActiveInstallations", "Amount", StarSystem.NumFunctionalInstallations));
 		float unrest = StarSystem.Unrest;
 		// Unrest bands: below 35 uses the positive wording, 35 up to below 65 neutral, 65 and
 		// above negative. The value is shown rounded with no decimals.
 		if (unrest < 35f)
 		{
-			lazyText2.Append(System.Environment.NewLine, Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Unrest.Positive", "Amount", unrest.ToString("n0")));
+			econText.Append(System.Environment.NewLine, Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Unrest.Positive", "Amount", unrest.ToString("n0")));
 		}
 		else if (unrest < 65f)
 		{
-			lazyText2.Append(System.Environment.NewLine, Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Unrest.Neutral", "Amount", unrest.ToString("n0")));
+			econText.Append(System.Environment.NewLine, Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Unrest.Neutral", "Amount", unrest.ToString("n0")));
 		}
 		else
 		{
-			lazyText2.Append(System.Environment.NewLine, Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Unrest.Negative", "Amount", unrest.ToString("n0")));
+			econText.Append(System.Environment.NewLine, Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Unrest.Negative", "Amount", unrest.ToString("n0")));
 		}
-		lazyText2.Append(System.Environment.NewLine, new SimpleTextElement(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Wealth", "Amount", StarSystem.BaseWealthGenerated), StarSystem.BaseWealthGeneratedTooltip));
-		lazyText2.Append(System.Environment.NewLine);
-		LazyText lazyText3 = LazyText.Get();
+		econText.Append(System.Environment.NewLine, new SimpleTextElement(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Wealth", "Amount", StarSystem.BaseWealthGenerated), StarSystem.BaseWealthGeneratedTooltip));
+		econText.Append(System.Environment.NewLine);
+		LazyText taxText = LazyText.Get();
 		// Tax is shown for member systems and for a vassal's capital. An independent capital pays
 		// no tax, so its line stays empty.
 		if (!StarSystem.IsCapitalSystem || StarSystem.Faction.IsVassalFaction)
@@ -127,10 +127,10 @@ internal class StarSystemSummaryDataController : GalaxyUpdateLinkedBehaviour
 			// The tax rate is a fraction shown as a whole percent, so 0.125 shows as "13". A
 			// capital's master is the league archon; any other system's master is the faction
 			// leader.
-			lazyText3.Append(new SimpleTextElement(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Tax", "Amount", (StarSystem.EffectiveTaxRate * 100f).ToString("n0")), base.GameManager.Game.GetText("StarSystemPanel.Tax.Tooltip", "Subject", StarSystem.CurrentRuler, "Master", StarSystem.IsCapitalSystem ? StarSystem.League.CurrentArchon : StarSystem.Faction.CurrentLeader)));
+			taxText.Append(new SimpleTextElement(Telmetra.StarDynasties.Engine.Parameters.Format("StarSystemPanel.Tax", "Amount", (StarSystem.EffectiveTaxRate * 100f).ToString("n0")), base.GameManager.Game.GetText("StarSystemPanel.Tax.Tooltip", "Subject", StarSystem.CurrentRuler, "Master", StarSystem.IsCapitalSystem ? StarSystem.League.CurrentArchon : StarSystem.Faction.CurrentLeader)));
 		}
-		EconText.SetText(lazyText2);
-		TaxText.SetText(lazyText3);
+		EconText.SetText(econText);
+		TaxText.SetText(taxText);
 	}
 
 	private void EconText_Clicked(object sender, PointerEventData eventData)
