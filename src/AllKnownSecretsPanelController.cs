@@ -79,28 +79,28 @@ internal class AllKnownSecretsPanelController : TopLevelWindowController, IListV
 			// Icons are laid out right to left from the space left of the indicator (70) and
 			// chance (50) columns. With a cell width of 570 the investigator icon starts at x 434,
 			// awareness at 414 and honor at 394.
-			Rect position = new Rect(CellSize.x - 50f - 70f - 16f, 1f, 16f, 16f);
-			Image image = UIFactory.CreateWithComponent<Image>(base.gameObject);
-			image.sprite = MainManager.ResourceManager.GetImage("icon_investigator");
-			UIFactory.SetPositionInFixedParent(image.gameObject, position);
-			Rect position2 = new Rect(position.xMin - 16f - 4f, position.yMin, position.width, position.height);
+			Rect investigatorRect = new Rect(CellSize.x - 50f - 70f - 16f, 1f, 16f, 16f);
+			Image investigatorIcon = UIFactory.CreateWithComponent<Image>(base.gameObject);
+			investigatorIcon.sprite = MainManager.ResourceManager.GetImage("icon_investigator");
+			UIFactory.SetPositionInFixedParent(investigatorIcon.gameObject, investigatorRect);
+			Rect awarenessRect = new Rect(investigatorRect.xMin - 16f - 4f, investigatorRect.yMin, investigatorRect.width, investigatorRect.height);
 			AwarenessIndicator = UIFactory.CreateWithComponent<Image>(base.gameObject);
 			AwarenessIndicator.sprite = MainManager.ResourceManager.GetImage("people");
-			UIFactory.SetPositionInFixedParent(AwarenessIndicator.gameObject, position2);
-			Rect position3 = new Rect(position2.xMin - 16f - 4f, position.yMin, position.width, position.height);
+			UIFactory.SetPositionInFixedParent(AwarenessIndicator.gameObject, awarenessRect);
+			Rect honorRect = new Rect(awarenessRect.xMin - 16f - 4f, investigatorRect.yMin, investigatorRect.width, investigatorRect.height);
 			HonorIndicator = UIFactory.CreateWithComponent<Image>(base.gameObject);
 			HonorIndicator.sprite = MainManager.ResourceManager.GetImage("balance");
-			UIFactory.SetPositionInFixedParent(HonorIndicator.gameObject, position3);
-			Rect position4 = new Rect(position.xMax, 0f, 70f, 18f);
+			UIFactory.SetPositionInFixedParent(HonorIndicator.gameObject, honorRect);
+			Rect indicatorRect = new Rect(investigatorRect.xMax, 0f, 70f, 18f);
 			IndicatorText = TextRenderer.CreateWithinContainer(base.gameObject);
-			UIFactory.SetPositionInFixedParent(IndicatorText.ContainerObject, position4);
-			Rect position5 = new Rect(position4.xMax, 0f, 50f, 18f);
+			UIFactory.SetPositionInFixedParent(IndicatorText.ContainerObject, indicatorRect);
+			Rect chanceRect = new Rect(indicatorRect.xMax, 0f, 50f, 18f);
 			ChanceText = TextRenderer.CreateWithinContainer(base.gameObject);
-			UIFactory.SetPositionInFixedParent(ChanceText.ContainerObject, position5);
+			UIFactory.SetPositionInFixedParent(ChanceText.ContainerObject, chanceRect);
 			SecretTextRect = new Rect(0f, 18f, CellSize.x, SecretTextHeight);
-			Image image2 = UIFactory.CreateWithComponent<Image>(base.gameObject);
-			UIFactory.SetPositionInFixedParent(image2.gameObject, SecretTextRect);
-			image2.color = ColorLibrary.Textbox.ToColor();
+			Image secretBackground = UIFactory.CreateWithComponent<Image>(base.gameObject);
+			UIFactory.SetPositionInFixedParent(secretBackground.gameObject, SecretTextRect);
+			secretBackground.color = ColorLibrary.Textbox.ToColor();
 			SecretText = TextRenderer.CreateWithinContainer(base.gameObject);
 			UIFactory.SetPositionInFixedParent(SecretText.ContainerObject, SecretTextRect);
 		}
@@ -148,44 +148,44 @@ internal class AllKnownSecretsPanelController : TopLevelWindowController, IListV
 
 		private void SetPerpetratorCards(SecretView secret)
 		{
-			int num = 0;
+			int cardIndex = 0;
 			foreach (CharacterView perpetrator in secret.Perpetrators)
 			{
 				// Perpetrator cards run left to right from x 0, directly below the secret text.
-				Rect position = new Rect((float)num * (CardSize.x + Spacing.x), SecretTextRect.yMax + Spacing.y, CardSize.x, CardSize.y);
-				if (CardList.Count <= num)
+				Rect cardRect = new Rect(cardIndex * (CardSize.x + Spacing.x), SecretTextRect.yMax + Spacing.y, CardSize.x, CardSize.y);
+				if (CardList.Count <= cardIndex)
 				{
 					CardList.Add(UIFactory.CreateWithComponent<RevisedCharacterCardController>(base.gameObject));
 				}
-				CardList[num].InitializeRevisedCharacterCardController(GameManager);
-				UIFactory.SetPositionInFixedParent(CardList[num].gameObject, position);
-				CardList[num].gameObject.SetActive(value: true);
-				CardList[num].Set(perpetrator);
-				num++;
+				CardList[cardIndex].InitializeRevisedCharacterCardController(GameManager);
+				UIFactory.SetPositionInFixedParent(CardList[cardIndex].gameObject, cardRect);
+				CardList[cardIndex].gameObject.SetActive(value: true);
+				CardList[cardIndex].Set(perpetrator);
+				cardIndex++;
 			}
 		}
 
 		private void SetVictimCards(SecretView secret)
 		{
-			int num = secret.Perpetrators.Count();
+			int perpetratorCount = secret.Perpetrators.Count();
 			// Victim cards start after all perpetrator cards plus a 30-unit gap, and take the card
 			// slots that follow the perpetrators' slots in CardList.
-			float num2 = (float)secret.Perpetrators.Count() * (CardSize.x + Spacing.x) + 30f;
-			int num3 = 0;
+			float victimsLeft = secret.Perpetrators.Count() * (CardSize.x + Spacing.x) + 30f;
+			int victimIndex = 0;
 			foreach (CharacterView victim in secret.Victims)
 			{
-				Rect position = new Rect(num2 + (float)num3 * (CardSize.x + Spacing.x), SecretTextRect.yMax + Spacing.y, CardSize.x, CardSize.y);
+				Rect cardRect = new Rect(victimsLeft + victimIndex * (CardSize.x + Spacing.x), SecretTextRect.yMax + Spacing.y, CardSize.x, CardSize.y);
 				// CardList only grows. A slot is created the first time an index is needed and is
 				// reused after that.
-				if (CardList.Count <= num3 + num)
+				if (CardList.Count <= victimIndex + perpetratorCount)
 				{
 					CardList.Add(UIFactory.CreateWithComponent<RevisedCharacterCardController>(base.gameObject));
 				}
-				CardList[num3 + num].InitializeRevisedCharacterCardController(GameManager);
-				UIFactory.SetPositionInFixedParent(CardList[num3 + num].gameObject, position);
-				CardList[num3 + num].gameObject.SetActive(value: true);
-				CardList[num3 + num].Set(victim);
-				num3++;
+				CardList[victimIndex + perpetratorCount].InitializeRevisedCharacterCardController(GameManager);
+				UIFactory.SetPositionInFixedParent(CardList[victimIndex + perpetratorCount].gameObject, cardRect);
+				CardList[victimIndex + perpetratorCount].gameObject.SetActive(value: true);
+				CardList[victimIndex + perpetratorCount].Set(victim);
+				victimIndex++;
 			}
 		}
 
@@ -205,35 +205,35 @@ internal class AllKnownSecretsPanelController : TopLevelWindowController, IListV
 
 		private void SetHonorIndicator(SecretView secret)
 		{
-			List<MoralActOutcomeView> list = new List<MoralActOutcomeView>();
+			List<MoralActOutcomeView> outcomeList = new List<MoralActOutcomeView>();
 			foreach (CharacterView perpetrator in secret.Perpetrators)
 			{
-				secret.AppendOutcomes(perpetrator, list);
+				secret.AppendOutcomes(perpetrator, outcomeList);
 			}
 			// With no moral outcomes for any perpetrator, the honor icon is switched off
 			// completely.
-			if (list.Count == 0)
+			if (outcomeList.Count == 0)
 			{
 				HonorIndicator.gameObject.SetActive(value: false);
 				return;
 			}
 			HonorIndicator.gameObject.SetActive(value: true);
-			TooltipController.SetTooltipText(HonorIndicator.gameObject, MoralityStatusConsequences.Get(list));
+			TooltipController.SetTooltipText(HonorIndicator.gameObject, MoralityStatusConsequences.Get(outcomeList));
 		}
 
 		private void SetIndicatorText(SecretView secret)
 		{
-			LazyText lazyText = LazyText.Get();
-			LazyText lazyText2 = LazyText.Get(Telmetra.StarDynasties.Engine.Parameters.GetString("SecretsWindow.DifficultyIndicator.Tooltip"));
+			LazyText indicatorText = LazyText.Get();
+			LazyText difficultyTooltip = LazyText.Get(Telmetra.StarDynasties.Engine.Parameters.GetString("SecretsWindow.DifficultyIndicator.Tooltip"));
 			LazyText difficultyRules = secret.DifficultyRules;
 			if (difficultyRules != null)
 			{
 				// Secret-specific difficulty rules, when present, follow the general tooltip after
 				// a blank line.
-				lazyText2.Append(System.Environment.NewLine + System.Environment.NewLine, difficultyRules);
+				difficultyTooltip.Append(System.Environment.NewLine + System.Environment.NewLine, difficultyRules);
 			}
-			lazyText.Append(new SimpleTextElement(secret.EffectiveDiscoveryDifficulty.Text, lazyText2));
-			IndicatorText.SetText(lazyText);
+			indicatorText.Append(new SimpleTextElement(secret.EffectiveDiscoveryDifficulty.Text, difficultyTooltip));
+			IndicatorText.SetText(indicatorText);
 		}
 
 		private void SetChanceText(SecretView secret)
