@@ -28,13 +28,13 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 
 	private const int TitleMargin = 10;
 
-	private static readonly float ContentWidth = 400f - Margin.x - Margin.z;
+	private static readonly float ContentWidth = Width - Margin.x - Margin.z;
 
 	private static readonly Vector2 ContentPos = new Vector2(Margin.x, Margin.y);
 
 	private static readonly float SceneImageHeight = 225f;
 
-	private static readonly Rect SceneImageRect = new Rect(0f, (170f - SceneImageHeight) / 2f, 400f, SceneImageHeight);
+	private static readonly Rect SceneImageRect = new Rect(0f, (TruncatedSceneImageHeight - SceneImageHeight) / 2f, Width, SceneImageHeight);
 
 	private static readonly Rect ExpeditionsIconRect = new Rect(0f, 122f, 48f, 48f);
 
@@ -172,21 +172,21 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 			// In dynamic mode the box follows its map anchor every frame: centred horizontally on
 			// the projected anchor (minus half of the 400 width) and offset by any drag still in
 			// progress.
-			Vector2 vector = GameManager.MapCameraMovement.Camera.WorldToScreenPoint(MapAnchor).Scale();
-			UIFactory.SetPositionFromBottomLeft(gameObject, vector.x - 400f / 2f + DynamicDragOffset.x, vector.y + DynamicDragOffset.y);
+			Vector2 anchorOnScreen = GameManager.MapCameraMovement.Camera.WorldToScreenPoint(MapAnchor).Scale();
+			UIFactory.SetPositionFromBottomLeft(gameObject, anchorOnScreen.x - Width / 2f + DynamicDragOffset.x, anchorOnScreen.y + DynamicDragOffset.y);
 		}
 		// Pulse period is 1.5 s measured from ShowTime, so each new update restarts the animation.
 		// The first half fades from the scout colour towards white; the second half lerps back
-		// starting at t = 0.25 (num - 0.5), so the colour jumps at the midpoint rather than
+		// starting at t = 0.25 (pulseTime - 0.5), so the colour jumps at the midpoint rather than
 		// reversing smoothly.
-		float num = (Time.time - ShowTime) % 1.5f;
-		if (num < 0.75f)
+		float pulseTime = (Time.time - ShowTime) % 1.5f;
+		if (pulseTime < 0.75f)
 		{
-			ExpeditionsIcon.color = Color.Lerp(ColorLibrary.GetColor(HouseRole.Scout).ToColor(), Color.white, num);
+			ExpeditionsIcon.color = Color.Lerp(ColorLibrary.GetColor(HouseRole.Scout).ToColor(), Color.white, pulseTime);
 		}
 		else
 		{
-			ExpeditionsIcon.color = Color.Lerp(Color.white, ColorLibrary.GetColor(HouseRole.Scout).ToColor(), num - 0.5f);
+			ExpeditionsIcon.color = Color.Lerp(Color.white, ColorLibrary.GetColor(HouseRole.Scout).ToColor(), pulseTime - 0.5f);
 		}
 	}
 
@@ -200,13 +200,13 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 		// the current update.
 		UpdateContextPanel.InitializeUpdateContextPanelController(GameManager, VisibleUpdate.Graph, VisibleUpdate, "Context", true, false);
 		Vector2 actualSize = UpdateContextPanel.ActualSize;
-		Vector3[] array = new Vector3[4];
-		ContextImage.GetComponent<RectTransform>().GetWorldCorners(array);
+		Vector3[] iconCorners = new Vector3[4];
+		ContextImage.GetComponent<RectTransform>().GetWorldCorners(iconCorners);
 		// Places the context panel at the icon's top-left corner in scaled units, clamped so the
 		// panel stays fully on screen. X lies in [0, width - panel width]; Y is a non-positive
 		// anchored offset from the top, bounded so the panel's bottom stays above the screen
 		// bottom.
-		Vector2 anchoredPosition = new Vector2(Math.Max(0f, Math.Min(MainManager.UIScaleManager.ScaledScreenWidth - actualSize.x, array[1].x / MainManager.UIScaleManager.ScaleMultiplier - 1f)), Math.Min(0f, Math.Max(MainManager.UIScaleManager.ScaledScreenHeight * -1f + actualSize.y, -1f * ((RectTransform)GameManager.MainUICanvas.transform).rect.height + array[1].y / MainManager.UIScaleManager.ScaleMultiplier)));
+		Vector2 anchoredPosition = new Vector2(Math.Max(0f, Math.Min(MainManager.UIScaleManager.ScaledScreenWidth - actualSize.x, iconCorners[1].x / MainManager.UIScaleManager.ScaleMultiplier - 1f)), Math.Min(0f, Math.Max(MainManager.UIScaleManager.ScaledScreenHeight * -1f + actualSize.y, -1f * ((RectTransform)GameManager.MainUICanvas.transform).rect.height + iconCorners[1].y / MainManager.UIScaleManager.ScaleMultiplier)));
 		UpdateContextPanel.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
 	}
 
@@ -224,8 +224,8 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 			}
 			else
 			{
-				Vector2 vector = GameManager.MapCameraMovement.Camera.WorldToScreenPoint(MapAnchor).Scale();
-				LockedDragOffset = vector.x + 400f / 2f - MainManager.UIScaleManager.ScaledScreenWidth;
+				Vector2 anchorOnScreen = GameManager.MapCameraMovement.Camera.WorldToScreenPoint(MapAnchor).Scale();
+				LockedDragOffset = anchorOnScreen.x + Width / 2f - MainManager.UIScaleManager.ScaledScreenWidth;
 			}
 		}
 		// Flipping the global setting affects every update box; the fragmented panel controller is
@@ -254,36 +254,36 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 	/// </summary>
 	public Vector2 CalculateDimensions(VisibleUpdate update, DecisionView decision, bool showOnlySummary)
 	{
-		float num = Margin.w;
-		num += UpdateDescriptionBox.CalculateHeight(update, decision, showOnlySummary);
-		num += 10f;
-		float num2 = ContentWidth;
+		float height = Margin.w;
+		height += UpdateDescriptionBox.CalculateHeight(update, decision, showOnlySummary);
+		height += TitleMargin;
+		float titleWidth = ContentWidth;
 		// The title width shrinks to make room for the icons on its right. With both icons: 380 +
 		// 10 - 8 - 2 - 24 - 24 = 332.
 		if (update.HasContext || HasShownExplanation(update))
 		{
-			num2 += Margin.z - ContextOrShownExplanationContainerMargin.x * 2f;
+			titleWidth += Margin.z - ContextOrShownExplanationContainerMargin.x * 2f;
 		}
 		if (update.HasContext && HasShownExplanation(update))
 		{
-			num2 -= IconSpacing;
+			titleWidth -= IconSpacing;
 		}
 		if (update.HasContext)
 		{
-			num2 -= ContextContainerSize.x;
+			titleWidth -= ContextContainerSize.x;
 		}
 		if (HasShownExplanation(update))
 		{
-			num2 -= ShownExplanationContainerSize.x;
+			titleWidth -= ShownExplanationContainerSize.x;
 		}
 		// Title height is at least 40, and 20 of padding is added to the text's preferred height.
-		num += Math.Max(40f, TitleText.GetPreferredValues((showOnlySummary ? update.Summary : update.Title).ToString(), num2, 0).y + 20f);
+		height += Math.Max(40f, TitleText.GetPreferredValues((showOnlySummary ? update.Summary : update.Title).ToString(), titleWidth, 0).y + 20f);
 		if (!showOnlySummary)
 		{
-			num += 170f;
+			height += TruncatedSceneImageHeight;
 		}
-		num += Margin.y;
-		return new Vector2(400f, num);
+		height += Margin.y;
+		return new Vector2(Width, height);
 	}
 
 	public void SetUpdate(VisibleUpdate update, DecisionView decision, bool showOnlySummary, bool isDynamicMode)
@@ -294,10 +294,10 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 		IsDynamicMode = isDynamicMode;
 		ShowTime = Time.time;
 		PanelHeight = Margin.w;
-		float num = UpdateDescriptionBox.Set(update, decision, showOnlySummary);
-		UIFactory.SetPositionInFixedParent(UpdateDescriptionBox.gameObject, new Rect(0f, PanelHeight, 400f, num));
-		PanelHeight += num;
-		PanelHeight += 10f;
+		float descriptionHeight = UpdateDescriptionBox.Set(update, decision, showOnlySummary);
+		UIFactory.SetPositionInFixedParent(UpdateDescriptionBox.gameObject, new Rect(0f, PanelHeight, Width, descriptionHeight));
+		PanelHeight += descriptionHeight;
+		PanelHeight += TitleMargin;
 		if (!showOnlySummary)
 		{
 			Window.SetSigilType(WindowBackgroundController.SigilType.Normal);
@@ -306,34 +306,34 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 		{
 			Window.SetSigilType(WindowBackgroundController.SigilType.None);
 		}
-		UIFactory.SetPositionInFixedParent(DarkBack.gameObject, new Rect(0f, 0f, 400f, PanelHeight));
+		UIFactory.SetPositionInFixedParent(DarkBack.gameObject, new Rect(0f, 0f, Width, PanelHeight));
 		TitleText.SetText(showOnlySummary ? update.Summary : update.Title);
-		float num2 = ContentWidth;
+		float titleWidth = ContentWidth;
 		if (update.HasContext || HasShownExplanation(update))
 		{
-			num2 += Margin.z - ContextOrShownExplanationContainerMargin.x * 2f;
+			titleWidth += Margin.z - ContextOrShownExplanationContainerMargin.x * 2f;
 		}
 		if (update.HasContext && HasShownExplanation(update))
 		{
-			num2 -= IconSpacing;
+			titleWidth -= IconSpacing;
 		}
 		if (update.HasContext)
 		{
-			num2 -= ContextContainerSize.x;
+			titleWidth -= ContextContainerSize.x;
 		}
 		if (HasShownExplanation(update))
 		{
-			num2 -= ShownExplanationContainerSize.x;
+			titleWidth -= ShownExplanationContainerSize.x;
 		}
-		float num3 = Math.Max(40f, TitleText.GetPreferredValues(num2, 0).y + 20f);
-		UIFactory.SetPositionInFixedParent(TitleText.ContainerObject, new Rect(ContentPos.x, PanelHeight, num2, num3));
-		PanelHeight += num3;
+		float titleHeight = Math.Max(40f, TitleText.GetPreferredValues(titleWidth, 0).y + 20f);
+		UIFactory.SetPositionInFixedParent(TitleText.ContainerObject, new Rect(ContentPos.x, PanelHeight, titleWidth, titleHeight));
+		PanelHeight += titleHeight;
 		// Icons are vertically centred on the title row; PanelHeight is already at the row's
 		// bottom here, hence the subtractions.
 		if (VisibleUpdate.HasContext)
 		{
 			ContextContainer.gameObject.SetActive(true);
-			UIFactory.SetPositionInFixedParent(ContextContainer.gameObject, new Rect(400f - ContextOrShownExplanationContainerMargin.x - ContextContainerSize.x, PanelHeight - ContextContainerSize.y - (num3 - ContextContainerSize.y) / 2f, ContextContainerSize.x, ContextContainerSize.y));
+			UIFactory.SetPositionInFixedParent(ContextContainer.gameObject, new Rect(Width - ContextOrShownExplanationContainerMargin.x - ContextContainerSize.x, PanelHeight - ContextContainerSize.y - (titleHeight - ContextContainerSize.y) / 2f, ContextContainerSize.x, ContextContainerSize.y));
 		}
 		else
 		{
@@ -346,15 +346,15 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 			// IconSpacing.
 			if (VisibleUpdate.HasContext)
 			{
-				UIFactory.SetPositionInFixedParent(ShownExplanationContainer.gameObject, new Rect(400f - ContextOrShownExplanationContainerMargin.x - ShownExplanationContainerSize.x - ContextContainerSize.x - IconSpacing, PanelHeight - ShownExplanationContainerSize.y - (num3 - ShownExplanationContainerSize.y) / 2f, ShownExplanationContainerSize.x, ShownExplanationContainerSize.y));
+				UIFactory.SetPositionInFixedParent(ShownExplanationContainer.gameObject, new Rect(Width - ContextOrShownExplanationContainerMargin.x - ShownExplanationContainerSize.x - ContextContainerSize.x - IconSpacing, PanelHeight - ShownExplanationContainerSize.y - (titleHeight - ShownExplanationContainerSize.y) / 2f, ShownExplanationContainerSize.x, ShownExplanationContainerSize.y));
 			}
 			else
 			{
-				UIFactory.SetPositionInFixedParent(ShownExplanationContainer.gameObject, new Rect(400f - ContextOrShownExplanationContainerMargin.x - ShownExplanationContainerSize.x, PanelHeight - ShownExplanationContainerSize.y - (num3 - ShownExplanationContainerSize.y) / 2f, ShownExplanationContainerSize.x, ShownExplanationContainerSize.y));
+				UIFactory.SetPositionInFixedParent(ShownExplanationContainer.gameObject, new Rect(Width - ContextOrShownExplanationContainerMargin.x - ShownExplanationContainerSize.x, PanelHeight - ShownExplanationContainerSize.y - (titleHeight - ShownExplanationContainerSize.y) / 2f, ShownExplanationContainerSize.x, ShownExplanationContainerSize.y));
 			}
-			LazyText lazyText = LazyText.Get();
-			update.AppendShownExplanation(lazyText);
-			TooltipController.SetTooltipText(ShownExplanationContainer.gameObject, lazyText);
+			LazyText explanation = LazyText.Get();
+			update.AppendShownExplanation(explanation);
+			TooltipController.SetTooltipText(ShownExplanationContainer.gameObject, explanation);
 		}
 		else
 		{
@@ -369,23 +369,23 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 		{
 			SceneImage.gameObject.SetActive(true);
 			SceneImage.sprite = update.GetSceneSprite();
-			UIFactory.SetPositionInFixedParent(SceneImageContainer, new Rect(0f, PanelHeight, 400f, 170f));
+			UIFactory.SetPositionInFixedParent(SceneImageContainer, new Rect(0f, PanelHeight, Width, TruncatedSceneImageHeight));
 			ExpeditionsIcon.gameObject.SetActive(update.HasParameter("__EXPEDITIONSEVENT__"));
 			// Cover-fits the scene image into the 400x170 masked area: a wider image is scaled to
 			// the full height and centred horizontally, otherwise it takes the full width and is
 			// centred vertically. The RectMask2D crops the overflow. A missing sprite is treated
 			// as square.
-			float num4 = 400f / 170f;
-			float num5 = ((SceneImage.sprite == null) ? 1f : ((float)SceneImage.sprite.rect.width / (float)SceneImage.sprite.rect.height));
-			if (num5 > num4)
+			float areaAspect = Width / TruncatedSceneImageHeight;
+			float imageAspect = ((SceneImage.sprite == null) ? 1f : (SceneImage.sprite.rect.width / SceneImage.sprite.rect.height));
+			if (imageAspect > areaAspect)
 			{
-				UIFactory.SetPositionInFixedParent(SceneImage.gameObject, new Rect((400f - 170f * num5) * 0.5f, 0f, 170f * num5, 170f));
+				UIFactory.SetPositionInFixedParent(SceneImage.gameObject, new Rect((Width - TruncatedSceneImageHeight * imageAspect) * 0.5f, 0f, TruncatedSceneImageHeight * imageAspect, TruncatedSceneImageHeight));
 			}
 			else
 			{
-				UIFactory.SetPositionInFixedParent(SceneImage.gameObject, new Rect(0f, (170f - 400f / num5) * 0.5f, 400f, 400f / num5));
+				UIFactory.SetPositionInFixedParent(SceneImage.gameObject, new Rect(0f, (TruncatedSceneImageHeight - Width / imageAspect) * 0.5f, Width, Width / imageAspect));
 			}
-			PanelHeight += 170f;
+			PanelHeight += TruncatedSceneImageHeight;
 		}
 		PanelHeight += Margin.y;
 		ToggleModeButton.gameObject.SetActive(!showOnlySummary);
@@ -402,7 +402,7 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 		// The toggle button sits near the bottom-right corner, which is why it is hidden together
 		// with the scene image in summary mode.
 		UIFactory.SetPositionInFixedParent(ToggleModeButton.gameObject, new Rect(379f, PanelHeight - 23f, 12f, 12f));
-		UIFactory.SetSize(base.gameObject, new Vector2(400f, PanelHeight));
+		UIFactory.SetSize(base.gameObject, new Vector2(Width, PanelHeight));
 		// Only docked boxes are positioned here; dynamic boxes are positioned by Update from the
 		// map anchor.
 		if (!IsDynamicMode)
@@ -501,20 +501,20 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 		// right edge, the lower bound stops it one box-width short of the left edge. On a
 		// 1920-wide scaled screen the range is -1120 to 0; below 800 wide the bound turns positive
 		// and the offset is pinned to 0.
-		LockedDragOffset = Math.Max(-1f * (MainManager.UIScaleManager.ScaledScreenWidth - 400f - 400f), Math.Min(0f, LockedDragOffset));
+		LockedDragOffset = Math.Max(-1f * (MainManager.UIScaleManager.ScaledScreenWidth - Width - Width), Math.Min(0f, LockedDragOffset));
 		// Vertical centre of the screen area above a 120-unit band, e.g. (1080 - 120) / 2 + 120 =
 		// 600 on a 1080-high screen. The box top is placed 323 above that, then the panel height
 		// is subtracted so the box grows downward from a fixed top.
-		float num = (MainManager.UIScaleManager.ScaledScreenHeight - 120f) / 2f + 120f;
-		float num2 = num + 323f;
-		float num3 = num2 - PanelHeight;
+		float centreY = (MainManager.UIScaleManager.ScaledScreenHeight - 120f) / 2f + 120f;
+		float boxTop = centreY + 323f;
+		float boxBottom = boxTop - PanelHeight;
 		// A summary-only panel skips the 170-high scene image, so it is shifted down by the same
 		// amount to keep its lower part where the full panel's would be.
 		if (IsShowingOnlySummary)
 		{
-			num3 -= 170f;
+			boxBottom -= TruncatedSceneImageHeight;
 		}
-		UIFactory.SetPositionInFixedParent(gameObject, new Rect(MainManager.UIScaleManager.ScaledScreenWidth - 400f + LockedDragOffset, num3, 400f, PanelHeight));
+		UIFactory.SetPositionInFixedParent(gameObject, new Rect(MainManager.UIScaleManager.ScaledScreenWidth - Width + LockedDragOffset, boxBottom, Width, PanelHeight));
 	}
 
 	/// <summary>
