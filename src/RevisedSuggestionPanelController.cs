@@ -67,66 +67,65 @@ internal class RevisedSuggestionPanelController : GalaxyUpdateLinkedBehaviour
          return;
       this.NextSuggestionInfo.Clear();
       this.TooltipController.Hide();
-      List<IPlayerSuggestion> list = this.GameManager.Game.GalaxyView.Suggestions.ToList<IPlayerSuggestion>();
-      if (list.Count == 0)
+      List<IPlayerSuggestion> suggestionList = this.GameManager.Game.GalaxyView.Suggestions.ToList<IPlayerSuggestion>();
+      if (suggestionList.Count == 0)
       {
          this.gameObject.SetActive(false);
       }
       else
       {
          this.gameObject.SetActive(true);
-         int index1 = -1;
-         for (int index2 = 0; index2 < list.Count; ++index2)
+         int shownIndex = -1;
+         for (int suggestionIndex = 0; suggestionIndex < suggestionList.Count; ++suggestionIndex)
          {
-            int num;
+            int hiddenAt;
             // A key that was never hidden defaults to -10, so its hide window of 4 ticks has long
             // passed and it shows from tick -6 on.
-            if (!this.SuggestionStartHide.TryGetValue(list[index2].Key, out num))
-               num = -10;
+            if (!this.SuggestionStartHide.TryGetValue(suggestionList[suggestionIndex].Key, out hiddenAt))
+               hiddenAt = -10;
             // Shown once at least 4 ticks have passed since the hide. A hide at tick 12 shows the
             // hint again at tick 16.
-            if (this.GameManager.Game.GalaxyView.CurrentTime.Tick >= num + 4)
+            if (this.GameManager.Game.GalaxyView.CurrentTime.Tick >= hiddenAt + HideInTicks)
             {
-               // index1 counts only visible icons, so hidden suggestions leave no gaps in the
+               // shownIndex counts only visible icons, so hidden suggestions leave no gaps in the
                // strip.
-               ++index1;
-               if (this.SuggestionViewList.Count <= index1)
+               ++shownIndex;
+               if (this.SuggestionViewList.Count <= shownIndex)
                {
-                  IconStyledButtonController withComponent = UIFactory.CreateWithComponent<IconStyledButtonController>(this.gameObject);
-                  withComponent.HighlightType = StyledButtonControllerBase.HighlightTypes.Off;
-                  withComponent.BackColor = new Color(0.0f, 0.0f, 0.0f, 0.0f);
+                  IconStyledButtonController button = UIFactory.CreateWithComponent<IconStyledButtonController>(this.gameObject);
+                  button.HighlightType = StyledButtonControllerBase.HighlightTypes.Off;
+                  button.BackColor = new Color(0.0f, 0.0f, 0.0f, 0.0f);
                   // Left and right clicks share one handler, which branches on the pointer button.
-                  withComponent.Clicked += new PointerEventHandler(this.Suggestion_Clicked);
-                  withComponent.RightClicked += new PointerEventHandler(this.Suggestion_Clicked);
+                  button.Clicked += new PointerEventHandler(this.Suggestion_Clicked);
+                  button.RightClicked += new PointerEventHandler(this.Suggestion_Clicked);
                   this.SuggestionViewList.Add(new SuggestionView());
-                  this.SuggestionViewList[index1].Button = withComponent;
+                  this.SuggestionViewList[shownIndex].Button = button;
                }
-               this.SuggestionViewList[index1].Button.gameObject.SetActive(true);
-               // x = index1 * (32 + Spacing) + Margin. The third icon (index1 2) sits at x = 72.
-               UIFactory.SetPositionInFixedParent(this.SuggestionViewList[index1].Button.gameObject, new Rect((float) index1 * (RevisedSuggestionPanelController.IconSize.x + 2f) + 4f, 4f, RevisedSuggestionPanelController.IconSize.x, RevisedSuggestionPanelController.IconSize.y));
-               this.SuggestionViewList[index1].Suggestion = list[index2];
-               LazyText lazyText = LazyText.Get((object) list[index2].Icon.SubText, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null);
-               if (list[index2].SuggestedInfos.Any<SuggestedInfoView>())
+               this.SuggestionViewList[shownIndex].Button.gameObject.SetActive(true);
+               // x = shownIndex * (32 + Spacing) + Margin. The third icon (shownIndex 2) sits at
+               // x = 72.
+               UIFactory.SetPositionInFixedParent(this.SuggestionViewList[shownIndex].Button.gameObject, new Rect(shownIndex * (RevisedSuggestionPanelController.IconSize.x + Spacing) + Margin, Margin, RevisedSuggestionPanelController.IconSize.x, RevisedSuggestionPanelController.IconSize.y));
+               this.SuggestionViewList[shownIndex].Suggestion = suggestionList[suggestionIndex];
+               LazyText tooltip = LazyText.Get(suggestionList[suggestionIndex].Icon.SubText);
+               if (suggestionList[suggestionIndex].SuggestedInfos.Any<SuggestedInfoView>())
                {
                   // The tooltip suffix depends on whether a click cycles through several infos or
                   // focuses the single one.
-                  if (list[index2].SuggestedInfos.Count<SuggestedInfoView>() > 1)
-                     lazyText.Append((object) Parameters.GetString("Suggestions.TooltipSuffix.FocusInTurn", true, (object) null));
+                  if (suggestionList[suggestionIndex].SuggestedInfos.Count<SuggestedInfoView>() > 1)
+                     tooltip.Append(Parameters.GetString("Suggestions.TooltipSuffix.FocusInTurn", true));
                   else
-                     lazyText.Append((object) Parameters.GetString("Suggestions.TooltipSuffix.FocusOnOne", true, (object) null));
+                     tooltip.Append(Parameters.GetString("Suggestions.TooltipSuffix.FocusOnOne", true));
                }
-               // The number of turns in the hide note is the literal 4 and must be kept in step
-               // with the hide test above.
-               lazyText.Append((object) Environment.NewLine, (object) Parameters.Format("Suggestions.TooltipSuffix.HideNote", "Turns", (object) 4, (string) null, (object) null, (string) null, (object) null, (string) null, (object) null, (string) null, (object) null, (string) null, (object) null, (string) null, (object) null, (string) null, (object) null), (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null);
-               this.TooltipController.SetTooltipText(this.SuggestionViewList[index1].Button.gameObject, lazyText, false);
-               this.SuggestionViewList[index1].Button.Icon.SetConcise(list[index2].Icon.Image);
+               tooltip.Append(Environment.NewLine, Parameters.Format("Suggestions.TooltipSuffix.HideNote", "Turns", HideInTicks));
+               this.TooltipController.SetTooltipText(this.SuggestionViewList[shownIndex].Button.gameObject, tooltip, false);
+               this.SuggestionViewList[shownIndex].Button.Icon.SetConcise(suggestionList[suggestionIndex].Icon.Image);
             }
          }
          // Buttons beyond the visible count are deactivated rather than destroyed so later
          // rebuilds can reuse them.
-         for (int index3 = index1 + 1; index3 < this.SuggestionViewList.Count; ++index3)
-            this.SuggestionViewList[index3].Button.gameObject.SetActive(false);
-         if (index1 == -1)
+         for (int hiddenIndex = shownIndex + 1; hiddenIndex < this.SuggestionViewList.Count; ++hiddenIndex)
+            this.SuggestionViewList[hiddenIndex].Button.gameObject.SetActive(false);
+         if (shownIndex == -1)
          {
             this.gameObject.SetActive(false);
          }
@@ -134,7 +133,7 @@ internal class RevisedSuggestionPanelController : GalaxyUpdateLinkedBehaviour
          {
             // Width = 32n + 2(n-1) + 2*Margin. Three icons give 96 + 4 + 8 = 108. Height is 32 + 8
             // = 40.
-            this.Size = new Vector2(RevisedSuggestionPanelController.IconSize.x * (float) (index1 + 1) + 2f * (float) index1 + 8f, RevisedSuggestionPanelController.IconSize.y + 8f);
+            this.Size = new Vector2(RevisedSuggestionPanelController.IconSize.x * (shownIndex + 1) + Spacing * shownIndex + 8f, RevisedSuggestionPanelController.IconSize.y + 8f);
             UIFactory.SetSize(this.gameObject, this.Size);
          }
       }
@@ -147,31 +146,29 @@ internal class RevisedSuggestionPanelController : GalaxyUpdateLinkedBehaviour
          return;
       // The sender is matched by reference to find which button was clicked. A sender that is no
       // longer in the list is ignored.
-      SuggestionView suggestionView = ((IEnumerable<SuggestionView>) this.SuggestionViewList).FirstOrDefault<SuggestionView>((Func<SuggestionView, bool>) (s => object.ReferenceEquals((object) s.Button, sender)));
+      SuggestionView suggestionView = this.SuggestionViewList.FirstOrDefault(s => object.ReferenceEquals(s.Button, sender));
       if (suggestionView == null)
          return;
       if (eventData.button == PointerEventData.InputButton.Left)
       {
          this.GameManager.EntityViewManager.MoveCamera(suggestionView.Suggestion.Icon.ContextObject);
-         using (PooledList<SuggestedInfoView> suggestedInfoViewList = PooledList<SuggestedInfoView>.Get(16))
+         using (PooledList<SuggestedInfoView> infoList = PooledList<SuggestedInfoView>.Get(16))
          {
-            using (PooledList<SuggestedInfoView> suggestedInfoViewList2 = PooledList<SuggestedInfoView>.Get(1))
+            using (PooledList<SuggestedInfoView> dispatchedInfoList = PooledList<SuggestedInfoView>.Get(1))
             {
-               suggestedInfoViewList.AddRange(suggestionView.Suggestion.SuggestedInfos);
+               infoList.AddRange(suggestionView.Suggestion.SuggestedInfos);
                // A suggestion with no infos only moves the camera and dispatches nothing.
-               if (suggestedInfoViewList.Count <= 0)
+               if (infoList.Count <= 0)
                   return;
-               int num1;
-               this.NextSuggestionInfo.TryGetValue(suggestionView.Suggestion, out num1);
-               int index = num1;
+               int index;
+               this.NextSuggestionInfo.TryGetValue(suggestionView.Suggestion, out index);
                // Wraps to the first info once the stored index runs past the end, including when
                // the info list has shrunk since the last click.
-               if (index >= suggestedInfoViewList.Count)
+               if (index >= infoList.Count)
                   index = 0;
-               suggestedInfoViewList2.Add(suggestedInfoViewList[index]);
-               int num2 = index + 1;
-               this.NextSuggestionInfo[suggestionView.Suggestion] = num2;
-               this.GameManager.SuggestedInfoDispatcher.Dispatch(suggestedInfoViewList2);
+               dispatchedInfoList.Add(infoList[index]);
+               this.NextSuggestionInfo[suggestionView.Suggestion] = index + 1;
+               this.GameManager.SuggestedInfoDispatcher.Dispatch(dispatchedInfoList);
             }
          }
       }
@@ -182,7 +179,7 @@ internal class RevisedSuggestionPanelController : GalaxyUpdateLinkedBehaviour
          // All buttons are destroyed before the rebuild, so UpdateContents recreates them from
          // scratch.
          for (int index = 0; index < this.SuggestionViewList.Count; ++index)
-            UnityEngine.Object.Destroy((UnityEngine.Object) this.SuggestionViewList[index].Button.gameObject);
+            UnityEngine.Object.Destroy(this.SuggestionViewList[index].Button.gameObject);
          this.SuggestionViewList.Clear();
          this.UpdateContents();
       }
