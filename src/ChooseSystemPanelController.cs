@@ -129,8 +129,8 @@ internal class ChooseSystemPanelController : ExtendedBehaviour
     {
         // The text and cancel flag are copied into locals so the queued action uses this request's
         // values.
-        var text2 = e.Text;
-        var canCancel2 = e.CanCancel;
+        var text = e.Text;
+        var canCancel = e.CanCancel;
         lock (_ChooseSystemLock)
         {
             _ChooseSystemList.Clear();
@@ -144,11 +144,11 @@ internal class ChooseSystemPanelController : ExtendedBehaviour
         {
             GameManager.OnGalaxyUpdated();
             gameObject.SetActive(true);
-            Message.SetText(text2);
+            Message.SetText(text);
             Info.SetText(LazyText.Get());
-            if (canCancel2) CancelButton.gameObject.SetActive(true);
+            if (canCancel) CancelButton.gameObject.SetActive(true);
             else CancelButton.gameObject.SetActive(false);
-            UpdateSize(canCancel2);
+            UpdateSize(canCancel);
         });
     }
 

@@ -205,12 +205,12 @@ internal class LoadGameSubMenuController : SubMenuController
         MainManager.ResourceManager.SaveFileManager.RefreshSaveFileDictionary();
         foreach (var dynasty in MainManager.ResourceManager.SaveFileManager.GetDynasties())
         {
-            SavedFilePanelController kontroller = MainManager.GlobalObjectPool.Get<SavedFilePanelController>(container);
-            kontroller.InitializeSavedFilePanelController(dynasty, MainMenuController, true);
-            ChooseDynastyFilePanelList.Add (kontroller);
+            SavedFilePanelController dynastyPanel = MainManager.GlobalObjectPool.Get<SavedFilePanelController>(container);
+            dynastyPanel.InitializeSavedFilePanelController(dynasty, MainMenuController, true);
+            ChooseDynastyFilePanelList.Add (dynastyPanel);
 
-            kontroller.FileClicked += DynastySavedFileClicked;
-            kontroller.FileDeleteRequesed += DynastedSavedFileDeleteRequested;
+            dynastyPanel.FileClicked += DynastySavedFileClicked;
+            dynastyPanel.FileDeleteRequesed += DynastedSavedFileDeleteRequested;
         }
 
         ChooseDynastyScrollView.SetContents (container);
@@ -255,12 +255,12 @@ internal class LoadGameSubMenuController : SubMenuController
         ClearPreviousChooseSave ();
         foreach (var save in MainManager.ResourceManager.SaveFileManager.GetSaves(savedGameSummary))
         {
-            SpecificSavedFilePanelController kontroller = MainManager.GlobalObjectPool.Get<SpecificSavedFilePanelController>(container);
-            kontroller.InitializeSpecificSavedFilePanelController(save, MainMenuController, true);
-            ChooseSaveFilePanelList.Add (kontroller);
+            SpecificSavedFilePanelController savePanel = MainManager.GlobalObjectPool.Get<SpecificSavedFilePanelController>(container);
+            savePanel.InitializeSpecificSavedFilePanelController(save, MainMenuController, true);
+            ChooseSaveFilePanelList.Add (savePanel);
 
-            kontroller.FileClicked += SaveFileClicked;
-            kontroller.FileDeleteRequesed += SaveFileDeleteRequested;
+            savePanel.FileClicked += SaveFileClicked;
+            savePanel.FileDeleteRequesed += SaveFileDeleteRequested;
         }
 
         ChooseSaveScrollView.SetContents (container);

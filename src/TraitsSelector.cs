@@ -567,9 +567,9 @@ internal class TraitsSelector : ExtendedBehaviour
     {
         // The trait must already be in the selection; IndexOf returns -1 otherwise and RemoveAt
         // throws. Both parallel lists are trimmed at the same index so they stay aligned.
-        var num = SelectedList.TraitList.IndexOf(trait);
-        SelectedList.TraitList.RemoveAt(num);
-        SelectedList.IsDisabledList.RemoveAt(num);
+        var index = SelectedList.TraitList.IndexOf(trait);
+        SelectedList.TraitList.RemoveAt(index);
+        SelectedList.IsDisabledList.RemoveAt(index);
 
         UpdateContents();
     }

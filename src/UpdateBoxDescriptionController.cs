@@ -255,19 +255,19 @@ internal class UpdateBoxDescriptionController
     /// </summary>
     private int GetNumItems()
     {
-        var num = ShowOnlySummary || Update.Description.IsEmpty ? 0 : 1;
+        var numItems = ShowOnlySummary || Update.Description.IsEmpty ? 0 : 1;
         if(Decision != null)
         {
             if(Decision.IsDataEntryForm)
-                num += 2;
+                numItems += 2;
             else
-                num += Decision.GetChoices().Count();
+                numItems += Decision.GetChoices().Count();
         }
         else
         {
-            num++;
+            numItems++;
         }
-        return num;
+        return numItems;
     }
 
     private class DescriptionCell : PooledBehaviour
