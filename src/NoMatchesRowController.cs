@@ -26,12 +26,12 @@ internal class NoMatchesRowController : PooledBehaviour
    {
       this.name = "No Matches Row (Uninitialized)";
       // Pooled objects may be created without a RectTransform, and sizing requires one.
-      if ((UnityEngine.Object) this.gameObject.GetComponent<RectTransform>() == (UnityEngine.Object) null)
+      if (this.gameObject.GetComponent<RectTransform>() == null)
          this.gameObject.AddComponent<RectTransform>();
       UIFactory.SetSize(this.gameObject, NoMatchesRowController.Size.x, NoMatchesRowController.Size.y);
       this.MsgTxt = TextRenderer.CreateWithinContainer(this.gameObject);
       UIFactory.SetPositionInFixedParent(this.MsgTxt.ContainerObject, new Rect(2f, 2f, NoMatchesRowController.InnerSize.x, NoMatchesRowController.InnerSize.y));
-      this.MsgTxt.InitializeTextRenderer((GameManager) null, TextType.Normal, TextAlignmentOptions.Center, LazyText.Get((object) Parameters.GetString("RecentEventsWindow.EmptyListMessage", true, (object) null), (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null), TextLinkMode.Inactive, new Color?(), null, true);
+      this.MsgTxt.InitializeTextRenderer(null, TextType.Normal, TextAlignmentOptions.Center, LazyText.Get(Parameters.GetString("RecentEventsWindow.EmptyListMessage", true)), TextLinkMode.Inactive, null, null, true);
    }
 
    public void InitializeNoMatchesRowController()

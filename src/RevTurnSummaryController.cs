@@ -26,7 +26,7 @@ internal class RevTurnSummaryController : TopLevelWindowController, IListViewCon
    /// The list area is the window size minus the side margins, and for height also minus 37, twice
    /// the top margin, the bottom margin and 32.
    /// </summary>
-   private static readonly Rect ContentsRect = new Rect(0.0f, 0.0f, RevTurnSummaryController.Size.x - TopLevelWindowController.Margin.x - TopLevelWindowController.Margin.z, (float) ((double) RevTurnSummaryController.Size.y - 37.0 - (double) TopLevelWindowController.Margin.y * 2.0 - (double) TopLevelWindowController.Margin.w - 32.0));
+   private static readonly Rect ContentsRect = new Rect(0.0f, 0.0f, RevTurnSummaryController.Size.x - TopLevelWindowController.Margin.x - TopLevelWindowController.Margin.z, RevTurnSummaryController.Size.y - 37f - TopLevelWindowController.Margin.y * 2f - TopLevelWindowController.Margin.w - 32f);
    public static readonly float ContentWidth = RevTurnSummaryController.ContentsRect.width - 22f;
    /// <summary>
    /// The row of toggles sits below the list, so the list is shortened by one toggle height plus an
@@ -54,36 +54,36 @@ internal class RevTurnSummaryController : TopLevelWindowController, IListViewCon
       this.TooltipController = this.Content.AddComponent<TooltipController>();
       this.ToggleHideYours = ToggleController.CreateText(this.Content);
       UIFactory.SetPositionInFixedParent(this.ToggleHideYours.gameObject, RevTurnSummaryController.HideYoursRect);
-      this.ToggleHideYours.SetText(LazyText.Get((object) Parameters.GetString("RecentEventsWindow.HideYoursLabel", true, (object) null), (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null));
+      this.ToggleHideYours.SetText(LazyText.Get(Parameters.GetString("RecentEventsWindow.HideYoursLabel", true)));
       this.ToggleHideYours.SetTextColor(Color.white);
       this.ToggleHideYours.IsChecked = Settings.TurnLog_HideYours;
       this.ToggleHideYours.ValueChanged += new ToggleController.ValueChangedEventHandler(this.ToggleHideYours_ValueChanged);
       this.ToggleHideAlreadyShown = ToggleController.CreateText(this.Content);
       UIFactory.SetPositionInFixedParent(this.ToggleHideAlreadyShown.gameObject, RevTurnSummaryController.HideAlreadyShownRect);
-      this.ToggleHideAlreadyShown.SetText(LazyText.Get((object) Parameters.GetString("RecentEventsWindow.HideAlreadyShownLabel", true, (object) null), (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null));
+      this.ToggleHideAlreadyShown.SetText(LazyText.Get(Parameters.GetString("RecentEventsWindow.HideAlreadyShownLabel", true)));
       this.ToggleHideAlreadyShown.SetTextColor(Color.white);
       this.ToggleHideAlreadyShown.IsChecked = Settings.TurnLog_HideAlreadyShown;
       this.ToggleHideAlreadyShown.ValueChanged += new ToggleController.ValueChangedEventHandler(this.ToggleHideAlreadyPoppedYes_ValueChanged);
       this.ToggleHideTrivial = ToggleController.CreateText(this.Content);
       UIFactory.SetPositionInFixedParent(this.ToggleHideTrivial.gameObject, RevTurnSummaryController.HideTrivialRect);
-      this.ToggleHideTrivial.SetText(LazyText.Get((object) Parameters.GetString("RecentEventsWindow.HideTrivial", true, (object) null), (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null, (object) null));
+      this.ToggleHideTrivial.SetText(LazyText.Get(Parameters.GetString("RecentEventsWindow.HideTrivial", true)));
       this.ToggleHideTrivial.SetTextColor(Color.white);
       this.ToggleHideTrivial.IsChecked = Settings.TurnLog_HideTrivial;
       this.ToggleHideTrivial.ValueChanged += new ToggleController.ValueChangedEventHandler(this.ToggleHideTrivial_ValueChanged);
-      Image withComponent = UIFactory.CreateWithComponent<Image>(this.UnMarginedContent);
-      withComponent.color = ColorLibrary.WindowBackgroundDarkerTint.ToColor();
-      withComponent.transform.SetAsFirstSibling();
+      Image backdrop = UIFactory.CreateWithComponent<Image>(this.UnMarginedContent);
+      backdrop.color = ColorLibrary.WindowBackgroundDarkerTint.ToColor();
+      backdrop.transform.SetAsFirstSibling();
       // Darker backdrop drawn first so it sits behind the list, covering the list height plus its
       // margins.
-      UIFactory.SetCustomStretch(withComponent.gameObject, new Rect(0.0f, 0.0f, RevTurnSummaryController.Size.x, RevTurnSummaryController.Size.y), new Rect(0.0f, 0.0f, RevTurnSummaryController.Size.x, (float) ((double) RevTurnSummaryController.UpdateListRect.height + (double) TopLevelWindowController.Margin.y * 2.0 + 32.0)));
+      UIFactory.SetCustomStretch(backdrop.gameObject, new Rect(0.0f, 0.0f, RevTurnSummaryController.Size.x, RevTurnSummaryController.Size.y), new Rect(0.0f, 0.0f, RevTurnSummaryController.Size.x, RevTurnSummaryController.UpdateListRect.height + TopLevelWindowController.Margin.y * 2f + 32f));
       this.UpdateListView = ListViewController.Create(this.Content);
       UIFactory.SetCustomStretch(this.UpdateListView.gameObject, RevTurnSummaryController.ContentsRect, RevTurnSummaryController.UpdateListRect);
-      this.UpdateListView.InitializeListViewController((IListViewController) this);
+      this.UpdateListView.InitializeListViewController(this);
    }
 
    public void InitializeRevTurnSummaryController(GameManager gameManager)
    {
-      this.SetTitle(Parameters.GetString("RecentEventsWindow.Title", true, (object) null));
+      this.SetTitle(Parameters.GetString("RecentEventsWindow.Title", true));
       this.InitializeTopLevelWindowController(gameManager, null, WindowBackgroundController.ShadowType.Normal, WindowBackgroundController.SigilType.Normal, true, WindowController.HeaderType.Window, true, false);
       this.TooltipController.InitializeTooltipController(this.GameManager);
       this.name = "Turn Summary Panel";
@@ -100,7 +100,7 @@ internal class RevTurnSummaryController : TopLevelWindowController, IListViewCon
 
    public override void UpdateContents()
    {
-      RevTurnSummaryController.Log.Debug((object) "Showing Recent Events window");
+      RevTurnSummaryController.Log.Debug("Showing Recent Events window");
       this.RefreshList();
       MainManager.AudioManager.PlayEffectSeperately("Notification");
    }

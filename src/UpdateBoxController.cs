@@ -448,7 +448,7 @@ internal class UpdateBoxController : ExtendedBehaviour, IUpdatePanelController, 
 			// so Update can add it to the moving anchor position each frame.
 			DynamicDragOffset = eventData.position.Scale() - StartDragPosition;
 		}
-		else if ((float)Screen.width >= 1600f)
+		else if (Screen.width >= 1600f)
 		{
 			LockedDragOffset += eventData.delta.x / MainManager.UIScaleManager.ScaleMultiplier;
 			SetLockedPosition();

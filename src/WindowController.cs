@@ -180,10 +180,10 @@ internal class WindowController : ExtendedBehaviour
         WindowSize = adjustedRect.size;
 
         UIFactory.SetPositionInFixedParent(HeaderReplacementTopbar.gameObject,
-            new Rect(0f, (float)WindowSize.y - 3f, (float)WindowSize.x, 3f));
+            new Rect(0f, WindowSize.y - 3f, WindowSize.x, 3f));
 
         UIFactory.SetPositionInFixedParent(BottomBar.gameObject,
-            new Rect(0f, 0f, (float)WindowSize.x, 4f));
+            new Rect(0f, 0f, WindowSize.x, 4f));
 
         // Re-applies the last title so the header tab and title sizing follow the new width.
         Set(Title);
