@@ -179,12 +179,7 @@ internal class CharacterSkillsBarController : GalaxyUpdateLinkedBehaviour
             {
                 tooltip = LazyText.Get(string.Format(Parameters.GetString("CharacterSummary.SkillsBar.Child.Unknown"), skill.DisplayName));
             }
-            // For characters who are not alive, the tooltip is not replaced and keeps whatever
-            // text it had before.
-            if (Character.IsAlive)
-            {
-                TooltipController.SetTooltipText(MarkerObjects[skill.Name], tooltip);
-            }
+            TooltipController.SetTooltipText(MarkerObjects[skill.Name], tooltip);
 
             if (skill.HouseRole == Character.BestRole)
             {

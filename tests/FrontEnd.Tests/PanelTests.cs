@@ -199,6 +199,13 @@ public class PanelTests
             string screen = run.Screen();
             Assert.Contains("\"Expanded Tooltip\"", screen);
             Assert.Contains("\"How hard the secret is to discover.", screen);
+
+            // A skills bar that showed the player shows a dead child's own tooltips next.
+            CharacterView child = game.Game.GalaxyView.VisibleCharacters.Single(c => !c.IsAlive);
+            run.Do("click OK", "click Portrait (" + player.GetName() + ")", "frames 2", "click [people]", "frames 2", "click \"" + child.GetName() + "\"", "frames 2");
+            Assert.Same(child, game.EntityViewManager.LeftEntity);
+            run.Do("hover \"Skills Bar/Skill Marker\"", "frames 12");
+            Assert.Contains("\"Administration: too young to tell.\"", run.Screen());
         }
     }
 
@@ -256,7 +263,7 @@ public class PanelTests
         }
     }
 
-    /// <summary>A saved game in which the faction holding the first known colonised system not the player's is dead; returns that system.</summary>
+    /// <summary>A saved game in which the faction holding the first known colonised system not the player's is dead, and so is the player's youngest child; returns that system.</summary>
     private static string WriteSaveWithADeadFaction(string folder)
     {
         var loader = new GameLoader();
@@ -277,6 +284,8 @@ public class PanelTests
         JsonNode system = world["Systems"].AsArray().First(s => (bool)s["IsKnown"] && (bool)s["IsColonized"]
             && world["Factions"].AsArray().Any(f => (int)f["ID"] == (int)s["FactionID"] && (string)f["Name"] != game.GalaxyView.PlayerFaction.GetName()));
         world["Factions"].AsArray().First(f => (int)f["ID"] == (int)system["FactionID"])["IsDead"] = true;
+        // The player's youngest child has died.
+        world["Characters"].AsArray().Last(c => c["ParentIDs"].AsArray().Any(id => (int)id == (int)world["PlayerCharacterID"]))["IsAlive"] = false;
         File.WriteAllText(file, save.ToJsonString());
         return (string)system["Name"];
     }
