@@ -140,8 +140,14 @@ class GameLoadingControl : ExtendedBehaviour
 
     private void GameLoader_GameLoadFailed(object sender, GameLoadFailedEventArgs e)
     {
-        // A failed load is only logged; the loading screen stays open.
         LoggingHelper.ErrorPause(Log, "Game Load Failed: " + e.Message + ", Exception: " + e.Exception);
+
+        // The loading screen goes and the menu comes back, as after a game that ended.
+        MainManager.ActionQueue.Add(() =>
+        {
+            Destroy(gameObject);
+            MainMenuController.BackToMenu(true);
+        });
     }
 
     void OnDestroy()

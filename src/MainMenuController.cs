@@ -431,9 +431,10 @@ internal class MainMenuController : ExtendedBehaviour
         if (FeatureToggles.CanChangeLanguage)
             ChooseLanguageController.gameObject.SetActive(true);
 
-        if (endGame && CurrentGameManager != null)
+        if (endGame)
         {
-            Destroy(CurrentGameManager.gameObject);
+            if (CurrentGameManager != null)
+                Destroy(CurrentGameManager.gameObject);
             CurrentGameManager = null;
 
             SaveGameButton.gameObject.SetActive(false);

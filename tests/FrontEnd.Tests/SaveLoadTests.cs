@@ -116,12 +116,23 @@ public class SaveLoadTests
     }
 
     [Fact]
-    public void ContinueLoadsTheMostRecentSave()
+    public void ContinueLoadsTheMostRecentSaveAndADamagedOneBringsTheMenuBack()
     {
         var saved = PlayACampaign();
         using (var run = new ProgramRun(folder: saved.Folder))
         {
             run.OpenMenu();
+            // A damaged save fails to load: the menu comes back, with Continue and no Save Game.
+            string autosave = Directory.GetFiles(SavesFolder(saved.Folder)).Single(f => f.Contains("_autosave"));
+            byte[] kept = File.ReadAllBytes(autosave);
+            File.WriteAllText(autosave, "damaged");
+            run.Do("click Continue");
+            run.RunUntil(() => GameObject.Find("Loading Control") == null);
+            Assert.Null(GameObject.Find("Loading Control"));
+            Assert.Contains("\"Continue\"", run.Screen());
+            Assert.DoesNotContain("\"Save Game\"", run.Screen());
+
+            File.WriteAllBytes(autosave, kept);
             run.Do("click Continue");
             AssertLoaded(run, saved);
         }
