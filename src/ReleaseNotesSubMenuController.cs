@@ -17,8 +17,8 @@ using UI = Telmetra.StarDynasties.Engine.UI;
 internal class ReleaseNotesSubMenuController : SubMenuController
 {
     /// <summary>
-    /// Any failure here (missing file, no "Earlier Versions" marker) is swallowed, leaving the
-    /// lists empty or partly filled; the menu then shows fewer buttons.
+    /// Any failure here (a missing file) is swallowed, leaving the lists empty; the menu then shows
+    /// no buttons.
     /// </summary>
     static ReleaseNotesSubMenuController()
     {
@@ -29,8 +29,8 @@ internal class ReleaseNotesSubMenuController : SubMenuController
             {
                 releaseNotes = sr.ReadToEnd();
             }
-            // IndexOf returns -1 when the marker is absent, which makes the Substring below throw
-            // and skips all older versions via the catch.
+            // IndexOf returns -1 when the marker is absent; then the whole file belongs to the
+            // current version.
             int nextStart = releaseNotes.IndexOf("Earlier Versions");
 
             // Get latest version
@@ -38,7 +38,7 @@ internal class ReleaseNotesSubMenuController : SubMenuController
             // The current build's version label is always entry 0, paired with everything above
             // the "Earlier Versions" marker; OpenLast relies on this index.
             ChangeLogVersionList.Add(version.ToString());
-            ChangeLogContentList.Add(Environment.NewLine + Environment.NewLine + releaseNotes.Substring(0, nextStart));
+            ChangeLogContentList.Add(Environment.NewLine + Environment.NewLine + releaseNotes.Substring(0, nextStart < 0 ? releaseNotes.Length : nextStart));
 
             // Get other versions
             var matches = Regex.Matches(releaseNotes, @"\n([0-9]+[.][0-9]+[.][0-9]+[.][0-9]+[^\s]*)[\s]*(.*?)----", RegexOptions.Singleline);
