@@ -20,7 +20,7 @@ internal class FamilyMessage : TutorialMessage
 
     public override void OnTutorialEvent(TutorialEvent tutEvent)
     {
-        if (tutEvent == TutorialEvent.CharacterAdded)
+        if (tutEvent == TutorialEvent.CharacterAdded || tutEvent == TutorialEvent.EntityFocusChanged)
         {
             UpdateAnnotations();
         }

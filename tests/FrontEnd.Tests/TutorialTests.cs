@@ -163,6 +163,15 @@ public class TutorialTests
             int shown = Enumerable.Range(0, stars.childCount).Count(i => stars.GetChild(i).gameObject.activeSelf);
             Assert.Equal(shown, Annotations("Tutorial Glow").Count);
             Assert.True(shown < Game.Game.GalaxyView.PlayerLeague.NumSystems);
+
+            // Nothing starts the Council lesson that leads to Family, so it is shown directly: a box
+            // over the player's panel, gone once that panel closes.
+            Game.TutorialDisplayManager.ShowMessage<FamilyMessage>();
+            run.Do("frames 2");
+            Assert.Single(Annotations("Tutorial Rectangle"));
+            run.Do("click Left RevisedCharacterPanelController/Header/Button (window_close_button)", "frames 2");
+            Assert.Null(Game.EntityViewManager.LeftEntity);
+            Assert.Empty(Annotations("Tutorial Rectangle"));
         }
     }
 
